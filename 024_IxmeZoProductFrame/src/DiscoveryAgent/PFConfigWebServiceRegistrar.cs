@@ -1,0 +1,39 @@
+using System;
+using System.Net;
+
+using Microsoft.Web.Services3.Addressing;
+using Microsoft.Web.Services3.Messaging;
+
+namespace IxmeZo.ProductFrame.DiscoveryAgent
+{
+    public class PFConfigWebServiceRegistrar
+    {
+        const int GVPFWebServicePort = 18262;
+
+        public static string WebServiceURL(string ipAddress)
+        {
+            int port = GVPFWebServicePort;
+            return "soap.tcp://" + ipAddress + ":" + port.ToString() + "/PFConfigWebService";
+        }
+
+        public static EndpointReference WebServiceEndpointReference(string ipAddress)
+        {
+            IPHostEntry ipHostInfo = Dns.GetHostEntry(Dns.GetHostName());
+            return new EndpointReference(new Uri(WebServiceURL(ipAddress)), new Uri(WebServiceURL(ipHostInfo.HostName)));
+        }
+
+        public static void RegisterService(string ipAddress)
+        {
+            SoapReceivers.Add(WebServiceEndpointReference(ipAddress), typeof(PFConfigWebService));
+        }
+        public static void UnregisterService(string ipAddress)
+        {
+            SoapReceivers.Remove(WebServiceEndpointReference(ipAddress));
+        }
+
+        public static void UnregisterAllServices()
+        {
+            SoapReceivers.Clear();
+        }
+    }
+}
