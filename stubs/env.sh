@@ -1,0 +1,12 @@
+# Stand-in environment for running the programs on this machine: source it from the repository root
+# (". stubs/env.sh"). Mono's file-backed registry and event log take the place of Windows' own,
+# stubs/bin the Windows tools, and every stand-in keeps its state under STUBS_STATE_DIR.
+# A variable already set is kept, so tests and users can point each at a folder of their own.
+: "${STUBS_STATE_DIR:=$PWD/state}"
+: "${MONO_REGISTRY_PATH:=$STUBS_STATE_DIR/registry}"
+: "${MONO_EVENTLOG_TYPE:=local:$STUBS_STATE_DIR/eventlog}"
+export STUBS_STATE_DIR MONO_REGISTRY_PATH MONO_EVENTLOG_TYPE MONO_IOMAP=all
+case ":$PATH:" in *":$PWD/stubs/bin:"*) ;; *) export PATH="$PWD/stubs/bin:$PATH" ;; esac
+mkdir -p "$STUBS_STATE_DIR" "$MONO_REGISTRY_PATH"
+# The keys a Windows machine has, copied once; later runs keep what the programs wrote.
+cp -rn stubs/registry/. "$MONO_REGISTRY_PATH/"

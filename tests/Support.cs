@@ -1,0 +1,98 @@
+namespace IxmeZo.Tests
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Diagnostics;
+	using System.IO;
+	using System.Reflection;
+
+	/// <summary>
+	/// A temp state folder of one test: its own Mono registry (seeded from stubs/registry), event
+	/// log and stand-in state, and the environment of the README's start commands.
+	/// </summary>
+	public sealed class StateDir : IDisposable
+	{
+		public static readonly string Repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(StateDir).Assembly.Location), "..", ".."));
+		public static readonly string Out = Path.Combine(Repo, "out");
+
+		public readonly string Path_;
+		public readonly Dictionary<string, string> Env = new Dictionary<string, string>();
+
+		public StateDir()
+		{
+			Path_ = Path.Combine(Path.GetTempPath(), "ixmezo-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path_);
+			Env["STUBS_STATE_DIR"] = Path_;
+			Env["MONO_REGISTRY_PATH"] = Path.Combine(Path_, "registry");
+			Env["MONO_EVENTLOG_TYPE"] = "local:" + Path.Combine(Path_, "eventlog");
+			Env["MONO_IOMAP"] = "all";
+			Env["PATH"] = Path.Combine(Repo, "stubs", "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
+			Process.Start(new ProcessStartInfo("cp", "-r \"" + Path.Combine(Repo, "stubs", "registry") + "\" \"" + Env["MONO_REGISTRY_PATH"] + "\"") { UseShellExecute = false }).WaitForExit();
+		}
+
+		public string File(params string[] parts)
+		{
+			return Path.Combine(Path_, Path.Combine(parts));
+		}
+
+		/// <summary>The text of a stand-in's record, empty when it was never called.</summary>
+		public string Log(string name)
+		{
+			string f = File(name);
+			return System.IO.File.Exists(f) ? System.IO.File.ReadAllText(f) : string.Empty;
+		}
+
+		/// <summary>Writes string values under an HKLM key in Mono's registry layout, as a machine would hold them.</summary>
+		public void SetValues(string key, params string[] nameValue)
+		{
+			string dir = Path.Combine(Env["MONO_REGISTRY_PATH"], "LocalMachine", key.ToLowerInvariant().Replace('\\', '/'));
+			Directory.CreateDirectory(dir);
+			var xml = new System.Text.StringBuilder("<values>\n");
+			for (int i = 0; i < nameValue.Length; i += 2)
+				xml.AppendFormat("<value name=\"{0}\" type=\"string\">{1}</value>\n", nameValue[i], System.Security.SecurityElement.Escape(nameValue[i + 1]));
+			System.IO.File.WriteAllText(Path.Combine(dir, "values.xml"), xml.Append("</values>\n").ToString());
+		}
+
+		/// <summary>Runs out/exe under Mono with this state's environment; returns exit code and output.</summary>
+		public int Run(string exe, string args, out string output, string input = null, int timeoutMs = 60000)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Out, exe) + "\" " + args);
+			psi.UseShellExecute = false;
+			psi.RedirectStandardOutput = psi.RedirectStandardError = psi.RedirectStandardInput = true;
+			psi.WorkingDirectory = Repo;
+			foreach (KeyValuePair<string, string> e in Env)
+				psi.EnvironmentVariables[e.Key] = e.Value;
+			using (Process p = Process.Start(psi))
+			{
+				var err = p.StandardError.ReadToEndAsync();
+				var std = p.StandardOutput.ReadToEndAsync();
+				if (input != null)
+					p.StandardInput.Write(input);
+				p.StandardInput.Close();
+				if (!p.WaitForExit(timeoutMs))
+				{
+					p.Kill();
+					throw new TimeoutException(exe + " " + args);
+				}
+				output = std.Result + err.Result;
+				return p.ExitCode;
+			}
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(Path_, true); } catch { }
+		}
+
+		/// <summary>Calls a non-public member the way the form's own event wiring does.</summary>
+		public static object Call(object target, string method, params object[] args)
+		{
+			return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+		}
+
+		public static T Field<T>(object target, string name)
+		{
+			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+		}
+	}
+}
