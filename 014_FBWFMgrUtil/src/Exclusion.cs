@@ -32,8 +32,8 @@ namespace FBWFMgrUtil
 
             // We need to split the full path into the path on the given
             // volume name (ie, \Device\HarddiskVolume2) and the path
-            // under the volume name (ie, \Windows\Temp)
-            pos        = path.IndexOf('\\');
+            // under the volume name (ie, \Windows\Temp); a Unix path splits after its root "/"
+            pos        = path.StartsWith("/") ? 1 : path.IndexOf('\\');
             // With no backslash at all, volumeName and pathName stay null.
             if (pos != -1)
             {

@@ -219,8 +219,8 @@ namespace FBWFMgrUtil
             string sysDir = System.Environment.GetFolderPath(Environment.SpecialFolder.System);
             // Takes the first two characters of the system folder, e.g. "C:" from
             // "C:\Windows\system32". This is matched against each drive name with its backslash
-            // trimmed ("C:\" to "C:").
-            string sysVol = sysDir.Substring(0, 2);
+            // trimmed ("C:\" to "C:"). Where the system folder is empty (Mono), the runtime's root volume.
+            string sysVol = (sysDir.Length != 0) ? sysDir.Substring(0, 2) : Path.GetPathRoot(RuntimeEnvironment.GetRuntimeDirectory());
             DriveInfo[] drives = DriveInfo.GetDrives();
             foreach (DriveInfo di in drives)
             {
@@ -1049,8 +1049,8 @@ namespace FBWFMgrUtil
             }
 
             // Splits at the first backslash, e.g. "C:\Data\log.txt" gives drive "C:" and name
-            // "\Data\log.txt".
-            int pos = filePath.IndexOf('\\');
+            // "\Data\log.txt"; a Unix path splits after its root "/".
+            int pos = filePath.StartsWith("/") ? 1 : filePath.IndexOf('\\');
             string drvLetter = filePath.Substring(0, pos);
             string fileName = filePath.Substring(pos);
 
