@@ -401,8 +401,8 @@ namespace FBWFMgrUtil
 
                     //
                     // Enumerate subkeys under key and retrieve value for each named value element.
-                    //   
-                    foreach (string keyName in regFilterKey.GetSubKeyNames())
+                    // In the name order Windows enumerates them in (Mono's registry gives no order).
+                    foreach (string keyName in new SortedSet<string>(regFilterKey.GetSubKeyNames(), StringComparer.OrdinalIgnoreCase))
                     {
                         using (RegistryKey monitoredKey = regFilterKey.OpenSubKey(keyName))
                         {
