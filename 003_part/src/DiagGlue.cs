@@ -28,6 +28,13 @@ public class DiagGlue : IDisposable
     public int gCurrPromptChan = 0;
     public unsafe PubData* pPubData;
 
+    // each instance holds its own kill and result semaphores, one holder at a time
+    public unsafe DiagGlue()
+    {
+        this.ghKillSemaphore = Module1.CreateSemaphoreW(null, 1, 1, null);
+        this.ghResultSemaphore = Module1.CreateSemaphoreW(null, 1, 1, null);
+    }
+
     // closes the semaphore handles when the object is disposed
     unsafe void CloseSemaphores()
     {

@@ -1,0 +1,105 @@
+namespace IxmeZo.Tests
+{
+	using System.IO;
+	using System.Linq;
+	using Xunit;
+
+	/// <summary>DiagGlue's calls through examples/DiagGlueExample, over the appliance stand-in's state.</summary>
+	public class DiagGlueTests
+	{
+		static string Run(StateDir state, string args)
+		{
+			string output;
+			Assert.Equal(0, state.Run("DiagGlueExample.exe", args, out output));
+			return output;
+		}
+
+		static void SetDevice(StateDir state, string name, string value)
+		{
+			Directory.CreateDirectory(state.File("appliance"));
+			File.WriteAllText(state.File("appliance", name), value + "\n");
+		}
+
+		[Fact]
+		public void KillFlag_InitClearsKillSets()
+		{
+			using (var state = new StateDir())
+			{
+				string output = Run(state, "1");
+				Assert.Contains("InitThreads: True, kill: False\n", output);
+				Assert.Contains("KillThreads: True, kill: True\n", output);
+				Assert.Contains("SemSetKill(false): True, kill: False\n", output);
+			}
+		}
+
+		[Fact]
+		public void BootProgress_IsTheChannelsOwn()
+		{
+			using (var state = new StateDir())
+			{
+				SetDevice(state, "boot3", "42");
+				SetDevice(state, "boot1", "99");
+				SetDevice(state, "platformid", "7");
+				string output = Run(state, "3");
+				Assert.Contains("GetBootProgress(3): 42\n", output);
+				Assert.Contains("PlatformID: 7\n", output);
+			}
+		}
+
+		[Fact]
+		public void SharedData_ReadsBackWhatWasSet()
+		{
+			using (var state = new StateDir())
+			{
+				SetDevice(state, "boot2", "9");
+				Assert.Contains("SetSharedData: True, GetSharedData: 10\n", Run(state, "2"));
+			}
+		}
+
+		[Fact]
+		public void BoardInfo_WrittenRecordsReadBackInALaterRun()
+		{
+			using (var state = new StateDir())
+			{
+				Assert.Contains("SetBoardInfo: True\nGetBoardInfo: True\n  [SN 0042]\n  [REV B]\n", Run(state, "1 \"SN 0042\" \"REV B\""));
+				string output = Run(state, "1");
+				Assert.Contains("GetBoardInfo: True\n  [SN 0042]\n  [REV B]\n  [" + new string('\uFFFD', 32) + "]\n", output);
+			}
+		}
+
+		[Fact]
+		public void BoardInfo_SlotsHold32BytesAndWrapAfterEight()
+		{
+			using (var state = new StateDir())
+			{
+				string[] records = { "a", "b", "c", "d", "e", "f", "g", "h", "ninth" };
+				string output = Run(state, "1 " + string.Join(" ", records));
+				string[] read = output.Split('\n').SkipWhile(l => l != "GetBoardInfo: True").Skip(1).Take(9).ToArray();
+				Assert.Equal("  [ninth]", read[0]);
+				Assert.Equal("  [ninth]", read[8]);
+				Assert.Equal("  [h]", read[7]);
+				Assert.Contains("  [" + new string('y', 32) + "]\n", Run(state, "1 " + new string('y', 40)));
+			}
+		}
+
+		[Fact]
+		public void ReportInfoGUI_ReachesTheLog()
+		{
+			using (var state = new StateDir())
+			{
+				SetDevice(state, "boot4", "100");
+				Run(state, "4");
+				string log = string.Concat(Directory.GetFiles(state.File("eventlog", "Application"), "*.log").Select(File.ReadAllText));
+				Assert.Contains("Source: DiagGlue", log);
+				Assert.Contains("channel 4 boot progress 100", log);
+			}
+		}
+
+		[Fact]
+		public void Dispose_ClosesTheSemaphores()
+		{
+			using (var state = new StateDir())
+				Assert.EndsWith("Dispose: kill semaphore closed: True\n", Run(state, "1"));
+		}
+	}
+}
