@@ -35,6 +35,7 @@ class viewmovie
 	/// Set by the static initializer before Main runs, so every colour call uses this one handle.
 	/// </summary>
 	private static IntPtr hConsole = GetStdHandle(STD_OUTPUT_HANDLE);
+	private static ConsoleCtrl consoleCtrl = new ConsoleCtrl();
 
 	private static void Usage()
 	{
@@ -73,6 +74,7 @@ class viewmovie
 		string domain = "";
 		string movieName = "";
 		string host = "";
+		consoleCtrl.ControlEvent += new ConsoleCtrl.ControlEventHandler(inputHandler);
 
 		try
 		{
