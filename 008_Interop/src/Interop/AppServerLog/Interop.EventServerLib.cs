@@ -5,7 +5,6 @@ using System.Security.Permissions;
 namespace Interop.AppServerLog
 {
     /// <summary>Defines types of entry points messages.</summary>
-    [System.Runtime.InteropServices.TypeIdentifier("89BB84AA-610E-43EF-B4C2-90865121A3E9", "Interop.AppServerLog.EntryPointMsgType")]
     public enum EntryPointMsgType
     {
         eStartupMsg,
@@ -25,5 +24,14 @@ namespace Interop.AppServerLog
         eOwnerMsg,
         ePerfOpMsg,
         ePerfMsg,
+    }
+
+    /// <summary>The application server's logger (coclass 17299374-2B43-4BB9-9D08-37F398E4E800).</summary>
+    [System.Runtime.InteropServices.ComImport]
+    [System.Runtime.InteropServices.Guid("2B10DD98-6504-4F00-9A4A-442068328259")]
+    [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+    public interface AppServerLog
+    {
+        void LogMsg(EntryPointMsgType msgType, int msgCode, string msg);
     }
 }
