@@ -112,7 +112,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                 // two instances.
                 if (pluginFileName == string.Empty) continue;
 
-                string fullPluginFileName = pluginDirectory + "\\" + pluginFileName;
+                string fullPluginFileName = System.IO.Path.Combine(pluginDirectory, pluginFileName);
 
                 // What is the type and interface of the pluging class?
                 ProductFramePluginType pType = PluginLoader.GetPluginType(fullPluginFileName, typeof(IDeviceIdentificationPlugin));
@@ -162,7 +162,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             {
                 if (pluginFileName == string.Empty) continue;
 
-                string fullPluginFileName = pluginDirectory + "\\" + pluginFileName;
+                string fullPluginFileName = System.IO.Path.Combine(pluginDirectory, pluginFileName);
 
                 // What is the type and interface of the pluging class?
                 ProductFramePluginType pType = PluginLoader.GetPluginType(fullPluginFileName, typeof(INetworkConfigurationPlugin));

@@ -147,16 +147,16 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
         public bool Shutdown(ShutdownType type, string requestor)
         {
             EventLogger.LogInfo("Received Shutdown (" + type.ToString() + ") Device command from " + requestor);
-            NetworkInterfaceManager.ShutDown shutDown = NetworkInterfaceManager.ShutDown.Restart;
+            NetworkInterfaceManager.ShutDown shutDown = NetworkInterfaceManager.ShutDown.Reboot;
             if (type == ShutdownType.PowerOff)
             {
                 shutDown = NetworkInterfaceManager.ShutDown.PowerOff;
             }
             else if (type == ShutdownType.Shutdown)
             {
-                shutDown = NetworkInterfaceManager.ShutDown.Halt;
+                shutDown = NetworkInterfaceManager.ShutDown.Shutdown;
             }
-            bool success = NetworkInterfaceManager.InitiateShutDown(shutDown, NetworkInterfaceManager.RebootBehavior.Forced, requestor);
+            bool success = NetworkInterfaceManager.InitiateShutDown(shutDown, NetworkInterfaceManager.RebootBehavior.IMMEDIATE, requestor);
             if (success && OnShuttingDown != null)
             {
                 OnShuttingDown(this, new EventArgs());

@@ -6,9 +6,8 @@ using System.Net;
 using Microsoft.Win32;
 
 using IxmeZo.ProductFrame.DiscoveryAgent;
-using IxmeZo.ProductFrame.DiscoveryAgent.DeviceInfo;
 using IxmeZo.ProductFrame.Networking;
-using IxmeZo.NetConfig.v2;
+using IxmeZo.NetConfig;
 
 namespace IxmeZo.NetConfig.NetworkDevice
 {
@@ -231,9 +230,9 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
 				// Disabled takes precedence over the operational status. Statuses other than "Up"
 				// and "Down" stay Unknown.
-				if (!m_bEnabled) { nic.Status = nicStatus.Operational_Disabled; }
-				else if (m_operationalStatus == "Up") { nic.Status = nicStatus.Operational; }
-				else if (m_operationalStatus == "Down") { nic.Status = nicStatus.Failed; }
+				if (!m_bEnabled) { nic.Status = nicStatus.Disabled; }
+				else if (m_operationalStatus == "Up") { nic.Status = nicStatus.Up; }
+				else if (m_operationalStatus == "Down") { nic.Status = nicStatus.Down; }
                 
 				nic.Type = this.m_type;
 
@@ -405,8 +404,8 @@ namespace IxmeZo.NetConfig.NetworkDevice
             foreach (NetworkInterfaceInfo nii in nicList.Items)
             {
 				// We currently don't support NetConfig functionality for these two types of network interfaces.
-				if (nii.Type == NetworkInterfaceInfo.NetworkInterfaceType.CAN ||
-					nii.Type == NetworkInterfaceInfo.NetworkInterfaceType.Tunnel)
+				if (nii.Type == NetworkInterfaceInfo.AdapterType.CAN ||
+					nii.Type == NetworkInterfaceInfo.AdapterType.TUNNEL)
 				{
 					continue;
 				}
@@ -418,7 +417,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
                     // Determine ID of primary NIC
                     if (nii.IsEnabled && primaryNICID == "" && 
-						nii.Type != NetworkInterfaceInfo.NetworkInterfaceType.CAN && nii.OperationalStatus == "Up")
+						nii.Type != NetworkInterfaceInfo.AdapterType.CAN && nii.OperationalStatus == "Up")
                     {
                         primaryNICID = nii.Id;
                     }
@@ -604,7 +603,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
         public override void resetDevice()
         {
-            m_nim.InitiateShutDown(NetworkInterfaceManager.ShutDown.Reboot, NetworkInterfaceManager.RebootBehavior.Normal, "NetConfig client application");            
+            m_nim.InitiateShutDown(NetworkInterfaceManager.ShutDown.Reboot, NetworkInterfaceManager.RebootBehavior.DEFERRED, "NetConfig client application");            
         }
 
         public override uint getIpAddress(int nicNum)
@@ -949,9 +948,9 @@ namespace IxmeZo.NetConfig.NetworkDevice
         /// Queries the system each time, and unlike the constructor it does not skip CAN or Tunnel
         /// adapters.
         /// </summary>
-        public override IxmeZo.NetConfig.v2.nicInfo[] getCurrentNicInfoList()
+        public override IxmeZo.NetConfig.nicInfo[] getCurrentNicInfoList()
         {
-            List<IxmeZo.NetConfig.v2.nicInfo> nicInfoList = new List<IxmeZo.NetConfig.v2.nicInfo>();
+            List<IxmeZo.NetConfig.nicInfo> nicInfoList = new List<IxmeZo.NetConfig.nicInfo>();
 
             NetworkInterfaceInfoList nicList = m_nim.GetNetworkInterfaceInfoList();
 
