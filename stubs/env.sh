@@ -5,8 +5,11 @@
 : "${STUBS_STATE_DIR:=$PWD/state}"
 : "${MONO_REGISTRY_PATH:=$STUBS_STATE_DIR/registry}"
 : "${MONO_EVENTLOG_TYPE:=local:$STUBS_STATE_DIR/eventlog}"
-export STUBS_STATE_DIR MONO_REGISTRY_PATH MONO_EVENTLOG_TYPE MONO_IOMAP=all
+: "${WMI_REPOSITORY:=$STUBS_STATE_DIR/wmi.xml}"
+export STUBS_STATE_DIR MONO_REGISTRY_PATH MONO_EVENTLOG_TYPE MONO_IOMAP=all WMI_REPOSITORY
 case ":$PATH:" in *":$PWD/stubs/bin:"*) ;; *) export PATH="$PWD/stubs/bin:$PATH" ;; esac
 mkdir -p "$STUBS_STATE_DIR" "$MONO_REGISTRY_PATH"
 # The keys a Windows machine has, copied once; later runs keep what the programs wrote.
 cp -rn stubs/registry/. "$MONO_REGISTRY_PATH/"
+# The WMI repository of the System.Management stand-in: the sample machine, also copied once.
+[ -e "$WMI_REPOSITORY" ] || cp stubs/wmi.xml "$WMI_REPOSITORY"
