@@ -3,7 +3,8 @@
 // agent (005) call, and answers them from a repository file: WMI_REPOSITORY, else
 // $STUBS_STATE_DIR/wmi.xml (stubs/wmi.xml is a sample). WQL "SELECT ... FROM class [WHERE p = v
 // AND ...]" and object paths (Class.Key="v",...) read it; Put and the methods below change it, and
-// each method call is recorded in wmi.log beside it. Win32Shutdown is recorded only.
+// each method call is recorded in wmi.log beside it. Win32Shutdown is recorded only. Like Windows, the
+// Win32_NetworkAdapterConfiguration methods also write the adapter's Tcpip\Parameters registry key.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +13,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using Microsoft.Win32;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
@@ -399,6 +401,35 @@ namespace System.Management
             }
         }
 
+        /// <summary>What Windows also writes to the adapter's TCP/IP parameters in the registry (MONO_REGISTRY_PATH here).</summary>
+        static void WriteTcpipParameters(XElement instance, string method, ManagementBaseObject args)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\Tcpip\Parameters\Interfaces\" + Property(instance, "SettingID").Value))
+            {
+                switch (method)
+                {
+                    case "EnableStatic":
+                        key.SetValue("EnableDHCP", 0);
+                        key.SetValue("IPAddress", (string[])ToCim(args["IPAddress"], "string[]"));
+                        key.SetValue("SubnetMask", (string[])ToCim(args["SubnetMask"], "string[]"));
+                        break;
+                    case "SetGateways":
+                        key.SetValue("DefaultGateway", (string[])ToCim(args["DefaultIPGateway"], "string[]") ?? new string[0]);
+                        key.SetValue("DefaultGatewayMetric", (string[])ToCim(args["GatewayCostMetric"], "string[]") ?? new string[0]);
+                        break;
+                    case "EnableDHCP":
+                        key.SetValue("EnableDHCP", 1);
+                        break;
+                    case "SetDNSDomain":
+                        key.SetValue("Domain", Text(args["DNSDomain"]) ?? "");
+                        break;
+                    case "SetDNSServerSearchOrder":
+                        key.SetValue("NameServer", Text(args["DNSServerSearchOrder"]) ?? "");
+                        break;
+                }
+            }
+        }
+
         static bool Addresses(string[] values)
         {
             IPAddress ignored;
@@ -456,6 +487,8 @@ namespace System.Management
                             Write(Property(instance, "DNSServerSearchOrder"), servers);
                         break;
                 }
+                if (result == 0 && o.ClassName == "Win32_NetworkAdapterConfiguration")
+                    WriteTcpipParameters(instance, method, args);
                 doc.Save(FilePath, SaveOptions.DisableFormatting);
                 File.AppendAllText(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(FilePath)), "wmi.log"),
                     string.Format("{0}.{1} {2}({3}) = {4}\n", o.ClassName, string.Join(",", o.Keys.Select(k => k.Key + "=\"" + k.Value + "\"")), method,
