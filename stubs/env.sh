@@ -13,3 +13,7 @@ mkdir -p "$STUBS_STATE_DIR" "$MONO_REGISTRY_PATH"
 cp -rn stubs/registry/. "$MONO_REGISTRY_PATH/"
 # The WMI repository of the System.Management stand-in: the sample machine, also copied once.
 [ -e "$WMI_REPOSITORY" ] || cp stubs/wmi.xml "$WMI_REPOSITORY"
+# Windows' folder (%SystemRoot%) is the state folder: the hosts file is System32/drivers/etc/Hosts there.
+: "${SystemRoot:=$STUBS_STATE_DIR}"
+export SystemRoot
+mkdir -p "$SystemRoot/System32/drivers/etc" && touch "$SystemRoot/System32/drivers/etc/Hosts"

@@ -4,4 +4,4 @@ set -e
 cd "$(dirname "$0")/.."
 dotnet build IxmeZo.slnx -nologo -v:q
 runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48)
-xvfb-run -a mono "$runner/xunit.console.exe" out/tests/IxmeZo.Tests.dll -noappdomain -parallel none "$@"
+MONO_IOMAP=all xvfb-run -a mono "$runner/xunit.console.exe" out/tests/IxmeZo.Tests.dll -noappdomain -parallel none "$@"

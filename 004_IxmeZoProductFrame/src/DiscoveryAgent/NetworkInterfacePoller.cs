@@ -18,6 +18,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
         private const int POLL_INTERVAL_MS = 5000;
 
         private InterfaceHandler m_OnNewInterface;
+        private DiscoveryAgentEventLogger m_EventLogger = new DiscoveryAgentEventLogger();
         private List<IPAddress> m_KnownAddresses = new List<IPAddress>();
 
         public event InterfaceHandler OnInterfaceDisabled;
@@ -49,15 +50,20 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                 {
                     if (!m_KnownAddresses.Contains(address))
                     {
+                        m_EventLogger.LogInfo("Network Interface Poller:  New address " + address);
                         m_OnNewInterface(this, address);
                     }
                 }
                 foreach (IPAddress address in m_KnownAddresses)
                 {
-                    InterfaceHandler onInterfaceDisabled = OnInterfaceDisabled;
-                    if (!addresses.Contains(address) && onInterfaceDisabled != null)
+                    if (!addresses.Contains(address))
                     {
-                        onInterfaceDisabled(this, address);
+                        m_EventLogger.LogInfo("Network Interface Poller:  Removed address " + address);
+                        InterfaceHandler onInterfaceDisabled = OnInterfaceDisabled;
+                        if (onInterfaceDisabled != null)
+                        {
+                            onInterfaceDisabled(this, address);
+                        }
                     }
                 }
                 m_KnownAddresses = addresses;
