@@ -7,4 +7,4 @@ runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2
 # Mono keeps one registry per process: the in-process tests get a temp one, not the machine's.
 export MONO_REGISTRY_PATH="$(mktemp -d)"
 trap 'rm -rf "$MONO_REGISTRY_PATH"' EXIT
-xvfb-run -a mono "$runner/xunit.console.exe" out/tests/IxmeZo.Tests.dll -noappdomain -parallel none "$@"
+MONO_IOMAP=all xvfb-run -a mono "$runner/xunit.console.exe" out/tests/IxmeZo.Tests.dll -noappdomain -parallel none "$@"
