@@ -20,7 +20,7 @@ namespace K2ConfigWCFService
          
         static object netDLLLock = new object();
         
-        const string hostPath= @"C:\Windows\System32\drivers\etc\hosts";
+        static readonly string hostPath= Environment.ExpandEnvironmentVariables(@"%SystemRoot%\System32\drivers\etc\hosts");
 
         public XElement GetDeviceInfo()
         {
