@@ -8,7 +8,8 @@ namespace IxmeZo.Tests
 
 	/// <summary>
 	/// A temp state folder of one test: its own Mono registry (seeded from stubs/registry), event
-	/// log and stand-in state, and the environment of the README's start commands.
+	/// log, WMI repository and Windows folder (from stubs/wmi.xml and stubs/Windows) and stand-in
+	/// state, and the environment of the README's start commands.
 	/// </summary>
 	public sealed class StateDir : IDisposable
 	{
@@ -28,6 +29,10 @@ namespace IxmeZo.Tests
 			Env["MONO_IOMAP"] = "all";
 			Env["PATH"] = Path.Combine(Repo, "stubs", "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
 			Process.Start(new ProcessStartInfo("cp", "-r \"" + Path.Combine(Repo, "stubs", "registry") + "\" \"" + Env["MONO_REGISTRY_PATH"] + "\"") { UseShellExecute = false }).WaitForExit();
+			Env["WMI_REPOSITORY"] = Path.Combine(Path_, "wmi.xml");
+			System.IO.File.Copy(Path.Combine(Repo, "stubs", "wmi.xml"), Env["WMI_REPOSITORY"]);
+			Env["SystemRoot"] = Path.Combine(Path_, "Windows");
+			Process.Start(new ProcessStartInfo("cp", "-r \"" + Path.Combine(Repo, "stubs", "Windows") + "\" \"" + Env["SystemRoot"] + "\"") { UseShellExecute = false }).WaitForExit();
 		}
 
 		public string File(params string[] parts)
