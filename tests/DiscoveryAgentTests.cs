@@ -25,7 +25,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void Service_StartsUnderMonoService_AndStopsOnSigterm()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				ProcessStartInfo psi = new ProcessStartInfo("mono-service", "--no-daemon -d:\"" + StateDir.Out + "\" -l:\"" + state.File("agent.lock") + "\" PFDiscoveryAgent.exe");
 				psi.UseShellExecute = false;
@@ -50,7 +50,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void AdapterInfoList_FromRepositoryRegistryAndDevices()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				WithAgent(state, () =>
 				{
@@ -77,7 +77,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void StaticIP_RefusedWhenAnotherMacAnswersArp_ElseApplied()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				File.WriteAllText(state.File("arp.txt"), "192.168.10.77 00-11-22-33-44-55\n192.168.10.20 00-15-5d-0a-00-01\n");
 				WithAgent(state, () =>
@@ -104,7 +104,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void Dhcp_OnlyOnAConnectedInterface()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				// The first adapter is made one of this machine's interfaces that are up, as the OS reports them.
 				string up = NetworkInterface.GetAllNetworkInterfaces().First(n => n.OperationalStatus == OperationalStatus.Up).Id;
@@ -133,7 +133,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void Dns_StaticServersOnly_AndInvalidServerRefused()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				WithAgent(state, () =>
 				{
@@ -162,7 +162,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void HostNameDomainAndHostsFile()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				WithAgent(state, () =>
 				{
@@ -177,7 +177,7 @@ namespace IxmeZo.Tests
 					Assert.Contains("Index=\"2\" SetDNSDomain(DNSDomain=lab.local) = 0", StateLog("wmi.log"));
 
 					Assert.True(ws.SetHostFileContents("127.0.0.1 pf-node1\n", "test", out error, out reboot), error);
-					Assert.Equal("127.0.0.1 pf-node1\n", StateLog("System32/drivers/etc/Hosts"));
+					Assert.Equal("127.0.0.1 pf-node1\n", StateLog("Windows/System32/drivers/etc/hosts"));
 					Assert.True(ws.GetHostFileContents(out hosts, out error));
 					Assert.Equal("127.0.0.1 pf-node1\n", hosts);
 				});
@@ -187,7 +187,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void EnableAdapter_MarksTheDeviceAndPing_Loopback()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				WithAgent(state, () =>
 				{
@@ -207,7 +207,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void Shutdown_ImmediateFromWebService_DeferredFromNetConfig()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				WithAgent(state, () =>
 				{
@@ -227,7 +227,7 @@ namespace IxmeZo.Tests
 		[Fact]
 		public void Settings_PluginDeviceTypeAndProductOrdinals()
 		{
-			using (StateDir state = Machine())
+			using (StateDir state = new StateDir())
 			{
 				WithAgent(state, () =>
 				{
@@ -244,18 +244,6 @@ namespace IxmeZo.Tests
 		}
 
 		const string Adapter1 = "{5C1B3B2A-7A4E-4F0B-9C1D-2E8F6A0B1C01}";
-
-		/// <summary>A state folder holding the sample machine, as stubs/env.sh prepares it.</summary>
-		static StateDir Machine()
-		{
-			StateDir state = new StateDir();
-			File.Copy(Path.Combine(StateDir.Repo, "stubs", "wmi.xml"), state.File("wmi.xml"));
-			Directory.CreateDirectory(state.File("System32", "drivers", "etc"));
-			File.WriteAllText(state.File("System32", "drivers", "etc", "Hosts"), "");
-			state.Env["WMI_REPOSITORY"] = state.File("wmi.xml");
-			state.Env["SystemRoot"] = state.Path_;
-			return state;
-		}
 
 		/// <summary>
 		/// Runs the agent in a new application domain over a copy of its folder (with the given settings
