@@ -282,14 +282,14 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			sanCfgXml = sanDesc.SANConfigXmlDoc;
 			// SANType is held as a string, so each check compares it with an enum member's name.
 			// The text tells the user which device types this system type accepts.
-			if(sanDesc.SANType == SANTypeEnum.NEARLINE.ToString())
+			if(sanDesc.SANType == SANTypeEnum.IAM.ToString())
 			{
 				instructionText.Text = "A nearline K2 system can only have K2 Servers.  Define the number of"
 					+" servers on this K2 system by selecting the K2 Server device type and clicking the \"Select\""
 					+" button.";
 	
 			}
-			else if (sanDesc.SANType == SANTypeEnum.K2PROXYSTORAGE.ToString())
+			else if (sanDesc.SANType == SANTypeEnum.SiteDesign_CustomSAN.ToString())
 			{
 				instructionText.Text = "A K2 Proxy Storage system can only have K2 STRATUS Servers.  Define the number of"
 					+" servers on this K2 system by selecting the STRATUS Server device type and clicking the \"Select\""
@@ -346,71 +346,71 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				// The Tag keeps the exact type string read from the XML, and OnWizardNext writes
 				// it back as DeviceType.
 				item.Tag = devType;
-				if(devType == DeviceTypeEnum.K2SERVER.ToString())
+				if(devType == DeviceTypeEnum.K2Server.ToString())
 				{
 					item.Text = SANSERVER;
 					item.ImageIndex = 0;
 					assignedlistView.Items.Add(item);
 					svrCount++;
 				}
-				else if(devType == DeviceTypeEnum.ETHERNETSWITCH.ToString())
+				else if(devType == DeviceTypeEnum.EthernetSwitch.ToString())
 				{
 					item.Text = ETHERNETSWITCH;
 					item.ImageIndex = 1;
 					assignedlistView.Items.Add(item);
 					switchCount++;
 				}	
-				else if(devType == DeviceTypeEnum.GENERICCLIENT.ToString())
+				else if(devType == DeviceTypeEnum.GenericClient.ToString())
 				{
 					item.Text = GENERICCLIENT;
 					item.ImageIndex = 2;
 					assignedlistView.Items.Add(item);
 					genericClientCount++;
 				}
-				else if(devType == DeviceTypeEnum.MXCLIENT.ToString())
+				else if(devType == DeviceTypeEnum.MediaClient.ToString())
 				{
 					item.Text = MX;
 					item.ImageIndex = 3;
 					assignedlistView.Items.Add(item);
 					mxCount++;
 				}
-				else if(devType == DeviceTypeEnum.FCSWITCH.ToString())
+				else if(devType == DeviceTypeEnum.FibreChannelSwitch.ToString())
 				{
 					item.Text = FCSWITCH;
 					item.ImageIndex = 4;
 					assignedlistView.Items.Add(item);
 					fcSwitchCount++;
 				}
-				else if(devType == DeviceTypeEnum.K2APPLIANCECLIENT.ToString())
+				else if(devType == DeviceTypeEnum.K2Appliance.ToString())
 				{
 					item.Text = K2APPLIANCE;
 					item.ImageIndex = 2;
 					assignedlistView.Items.Add(item);
 					k2ApplianceCount++;
 				}
-				else if(devType == DeviceTypeEnum.K2SUMMITCLIENT.ToString())
+				else if(devType == DeviceTypeEnum.SummitSCSIClient.ToString())
 				{
 					item.Text = K2SUMMIT;
 					item.ImageIndex = 3;
 					assignedlistView.Items.Add(item);
 					summitCount++;
 				}
-				else if(devType == DeviceTypeEnum.MACCLIENT.ToString())
+				else if(devType == DeviceTypeEnum.MacClient.ToString())
 				{
 					item.Text = MACCLIENT;
 					item.ImageIndex = 5;
 					assignedlistView.Items.Add(item);
 					macClientCount++;
 				}
-				else if(devType == DeviceTypeEnum.STRATUS_SERVER.ToString())
+				else if(devType == DeviceTypeEnum.STRATUSServer.ToString())
 				{
 					item.Text = STRATUS_SERVER;
 					item.ImageIndex = 0;
 					assignedlistView.Items.Add(item);
 					stratusServerCount++;
 				}
-				else if(devType == DeviceTypeEnum.STRATUS_IO_APPLIANCE.ToString()
-				     || devType == DeviceTypeEnum.GV_IO.ToString())
+				else if(devType == DeviceTypeEnum.XCode.ToString()
+				     || devType == DeviceTypeEnum.GVIOClient.ToString())
 				{
 					item.Text = GVIOCLIENT;
 					item.ImageIndex = 2;
@@ -459,14 +459,14 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                    item.Text == GVIOCLIENT)
 				{
 					// Nearline systems accept no client types.
-					if (sanDesc.SANType == SANTypeEnum.NEARLINE.ToString())
+					if (sanDesc.SANType == SANTypeEnum.IAM.ToString())
 					{
 						this.selectDevice.Enabled = false;
 						break;
 					}
 				}
 				// Proxy storage accepts only STRATUS servers and Ethernet switches.
-				if (sanDesc.SANType == SANTypeEnum.K2PROXYSTORAGE.ToString())
+				if (sanDesc.SANType == SANTypeEnum.SiteDesign_CustomSAN.ToString())
 				{
 					if (item.Text == STRATUS_SERVER
 						|| item.Text == ETHERNETSWITCH)
@@ -487,7 +487,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 						if(sanDesc.SANType != SANTypeEnum.MDXGVTRINIUM.ToString()
 							&& sanDesc.SANType != SANTypeEnum.MDXOMNEON.ToString()
 							&& sanDesc.SANType != SANTypeEnum.FIBRECHANNEL.ToString()
-							&& sanDesc.SANType != SANTypeEnum.NEARLINE.ToString()
+							&& sanDesc.SANType != SANTypeEnum.IAM.ToString()
 							&& sanDesc.SANType != SANTypeEnum.NEARLINESTRATUS.ToString()
 							&& sanDesc.SANType != SANTypeEnum.STRATUS_GV_IO.ToString()
                             && sanDesc.SANType != SANTypeEnum.NPLUSONE.ToString())
@@ -560,55 +560,55 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				&& sanDesc.SANType != SANTypeEnum.MDXGVTRINIUM.ToString()
 				&& sanDesc.SANType != SANTypeEnum.MDXOMNEON.ToString() 
 				&& sanDesc.SANType != SANTypeEnum.FIBRECHANNEL.ToString() 
-				&& sanDesc.SANType != SANTypeEnum.NEARLINE.ToString()
+				&& sanDesc.SANType != SANTypeEnum.IAM.ToString()
 				&& sanDesc.SANType != SANTypeEnum.NEARLINESTRATUS.ToString()
 				&& sanDesc.SANType != SANTypeEnum.STRATUS_GV_IO.ToString()
-				&& sanDesc.SANType != SANTypeEnum.K2PROXYSTORAGE.ToString())
+				&& sanDesc.SANType != SANTypeEnum.SiteDesign_CustomSAN.ToString())
 			{
 				//remove items to be replaced
-				string xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.GENERICCLIENT.ToString());
+				string xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.GenericClient.ToString());
 				XmlNodeList nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
 					child.ParentNode.RemoveChild(child);
 				}
-				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.MXCLIENT.ToString());
+				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.MediaClient.ToString());
 				nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
 					child.ParentNode.RemoveChild(child);
 				}
-				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.FCSWITCH.ToString());
+				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.FibreChannelSwitch.ToString());
 				nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
 					child.ParentNode.RemoveChild(child);
 				}
-				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.K2APPLIANCECLIENT.ToString());
+				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.K2Appliance.ToString());
 				nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
 					child.ParentNode.RemoveChild(child);
 				}
-				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.K2SUMMITCLIENT.ToString());
+				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.SummitSCSIClient.ToString());
 				nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
 					child.ParentNode.RemoveChild(child);
 				}
-				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.MACCLIENT.ToString());
+				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.MacClient.ToString());
 				nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
 					child.ParentNode.RemoveChild(child);
 				}
-				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.STRATUS_SERVER.ToString());
+				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.STRATUSServer.ToString());
 				nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
 					child.ParentNode.RemoveChild(child);
 				}
-				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.GV_IO.ToString());
+				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.GVIOClient.ToString());
 				nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
@@ -645,7 +645,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			{
 				//remove items to be replaced
 				//This provides individual control of nearline or windows servers
-				bool isNonLinear = (sanDesc.SANType == SANTypeEnum.K2PROXYSTORAGE.ToString());
+				bool isNonLinear = (sanDesc.SANType == SANTypeEnum.SiteDesign_CustomSAN.ToString());
 				bool isStratus = (sanDesc.SANType == SANTypeEnum.STRATUS_GV_IO.ToString());
 
 				//remove the whole config
@@ -944,14 +944,14 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 		private bool ValidateConfiguration()
 		{
 			// Proxy storage requires STRATUS servers in place of K2 servers.
-			bool proxyStorage = sanDesc.SANType == SANTypeEnum.K2PROXYSTORAGE.ToString();
+			bool proxyStorage = sanDesc.SANType == SANTypeEnum.SiteDesign_CustomSAN.ToString();
 			if(sanDesc.SANType == SANTypeEnum.NPLUSONE.ToString()
 				|| sanDesc.SANType == SANTypeEnum.MDXGVTRINIUM.ToString()
 				|| sanDesc.SANType == SANTypeEnum.MDXOMNEON.ToString()
-				|| sanDesc.SANType == SANTypeEnum.NEARLINE.ToString()
+				|| sanDesc.SANType == SANTypeEnum.IAM.ToString()
 				|| sanDesc.SANType == SANTypeEnum.NEARLINESTRATUS.ToString()
 				|| sanDesc.SANType == SANTypeEnum.FIBRECHANNEL.ToString()
-				|| sanDesc.SANType == SANTypeEnum.K2PROXYSTORAGE.ToString())
+				|| sanDesc.SANType == SANTypeEnum.SiteDesign_CustomSAN.ToString())
 			{
 				// Checks run in order and stop at the first failure, so the user sees one message
 				// at a time.
@@ -1029,7 +1029,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			foreach(ListViewItem item in si)
 			{
 				// On nearline, every row can be removed, including servers and switches.
-				if(sanDesc.SANType == SANTypeEnum.NEARLINE.ToString())
+				if(sanDesc.SANType == SANTypeEnum.IAM.ToString())
 				{
 					this.removeDevice.Enabled = true;
 					break;
@@ -1041,8 +1041,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					if(sanDesc.SANType != SANTypeEnum.MDXGVTRINIUM.ToString()
 						&& sanDesc.SANType != SANTypeEnum.MDXOMNEON.ToString()
 						&& sanDesc.SANType != SANTypeEnum.FIBRECHANNEL.ToString()
-						&& sanDesc.SANType != SANTypeEnum.NEARLINE.ToString()
-						&& sanDesc.SANType != SANTypeEnum.K2PROXYSTORAGE.ToString()
+						&& sanDesc.SANType != SANTypeEnum.IAM.ToString()
+						&& sanDesc.SANType != SANTypeEnum.SiteDesign_CustomSAN.ToString()
 						&& sanDesc.SANType != SANTypeEnum.NEARLINESTRATUS.ToString()
                         && sanDesc.SANType != SANTypeEnum.NPLUSONE.ToString())
 					{
@@ -1070,7 +1070,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					ListViewItem item1 = new ListViewItem();
 					if(item.Text == CreateSANPg2.SANSERVER)
 	 				{
-						item1.Tag = DeviceTypeEnum.K2SERVER.ToString();
+						item1.Tag = DeviceTypeEnum.K2Server.ToString();
 						item1.Text = CreateSANPg2.SANSERVER;
 						item1.ImageIndex = 0;
 						assignedlistView.Items.Add(item1);
@@ -1078,7 +1078,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					}
 				    else if(item.Text == CreateSANPg2.ETHERNETSWITCH)
 				    {
-                        item1.Tag = DeviceTypeEnum.ETHERNETSWITCH.ToString();
+                        item1.Tag = DeviceTypeEnum.EthernetSwitch.ToString();
 						item1.Text = CreateSANPg2.ETHERNETSWITCH;
 						item1.ImageIndex = 1;
 						assignedlistView.Items.Add(item1);
@@ -1086,7 +1086,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			        }	
 				    else if(item.Text == CreateSANPg2.GENERICCLIENT)
 				    {
-						item1.Tag = DeviceTypeEnum.GENERICCLIENT.ToString();
+						item1.Tag = DeviceTypeEnum.GenericClient.ToString();
 						item1.Text = CreateSANPg2.GENERICCLIENT;
 						item1.ImageIndex = 2;
 						assignedlistView.Items.Add(item1);
@@ -1094,7 +1094,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					}	
 				    else if(item.Text == CreateSANPg2.MX)
 				    {
-						item1.Tag = DeviceTypeEnum.MXCLIENT.ToString();
+						item1.Tag = DeviceTypeEnum.MediaClient.ToString();
 						item1.Text = CreateSANPg2.MX;
 						item1.ImageIndex = 3;
 						assignedlistView.Items.Add(item1);
@@ -1102,7 +1102,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					}	
 				    else if(item.Text == CreateSANPg2.FCSWITCH)
 				    {
-						item1.Tag = DeviceTypeEnum.FCSWITCH.ToString();
+						item1.Tag = DeviceTypeEnum.FibreChannelSwitch.ToString();
 						item1.Text = CreateSANPg2.FCSWITCH;
 						item1.ImageIndex = 4;
 						assignedlistView.Items.Add(item1);
@@ -1110,7 +1110,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					}	
 				    else if(item.Text == CreateSANPg2.K2APPLIANCE)
 				    {
-						item1.Tag = DeviceTypeEnum.K2APPLIANCECLIENT.ToString();
+						item1.Tag = DeviceTypeEnum.K2Appliance.ToString();
 						item1.Text = CreateSANPg2.K2APPLIANCE;
 						item1.ImageIndex = 2;
 						assignedlistView.Items.Add(item1);
@@ -1118,7 +1118,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					}	
 				    else if(item.Text == CreateSANPg2.K2SUMMIT)
 				    {
-						item1.Tag = DeviceTypeEnum.K2SUMMITCLIENT.ToString();
+						item1.Tag = DeviceTypeEnum.SummitSCSIClient.ToString();
 						item1.Text = CreateSANPg2.K2SUMMIT;
 						item1.ImageIndex = 3;
 						assignedlistView.Items.Add(item1);
@@ -1126,7 +1126,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					}	
 				    else if(item.Text == CreateSANPg2.MACCLIENT)
 				    {
-						item1.Tag = DeviceTypeEnum.MACCLIENT.ToString();
+						item1.Tag = DeviceTypeEnum.MacClient.ToString();
 						item1.Text = CreateSANPg2.MACCLIENT;
 						item1.ImageIndex = 5;
 						assignedlistView.Items.Add(item1);
@@ -1134,7 +1134,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					}	
 					else if(item.Text == CreateSANPg2.STRATUS_SERVER)
 					{
-						item1.Tag = DeviceTypeEnum.STRATUS_SERVER.ToString();
+						item1.Tag = DeviceTypeEnum.STRATUSServer.ToString();
 						item1.Text = CreateSANPg2.STRATUS_SERVER;
 						item1.ImageIndex = 0;
 						assignedlistView.Items.Add(item1);
@@ -1143,7 +1143,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					else if(item.Text == CreateSANPg2.GVIOCLIENT)
 					{
 						// New GV I/O picks are always tagged GV_IO.
-						item1.Tag = DeviceTypeEnum.GV_IO.ToString();
+						item1.Tag = DeviceTypeEnum.GVIOClient.ToString();
 						item1.Text = CreateSANPg2.GVIOCLIENT;
 						item1.ImageIndex = 2;
 						assignedlistView.Items.Add(item1);

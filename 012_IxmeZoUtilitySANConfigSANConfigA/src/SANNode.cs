@@ -24,8 +24,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
 		public SANNode()
 		{
-			ImageIndex = (int)SANTreeView.SANTreeViewIndex.san;
-			SelectedImageIndex = (int)SANTreeView.SANTreeViewIndex.san;
+			ImageIndex = (int)TreeIconValues.SanIcon;
+			SelectedImageIndex = (int)TreeIconValues.SanIcon;
             log = new Logger();	// create logger
             log.CreateLog("IxmeZo K2 Config");
 		}
@@ -131,22 +131,22 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 
 				SANTreeNodeCommand remove = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate(RemoveSAN), "Remove");
 				list.Add(remove);				
-				remove.ImageIndex = (int)SANTreeView.SANTreeViewIndex.removeIcon;
+				remove.ImageIndex = (int)TreeIconValues.RemoveSanAction;
                 remove.ToolBarBtnText = "Remove";
 
 				SANTreeNodeCommand addDevice = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate(AddDevice), "Add Device");
 				list.Add(addDevice);				
-				addDevice.ImageIndex = (int)SANTreeView.SANTreeViewIndex.adddevice;
+				addDevice.ImageIndex = (int)TreeIconValues.AddDeviceAction;
                 addDevice.ToolBarBtnText = "Add Device";
 
                 SANTreeNodeCommand launchStorageMgr = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate(LaunchStorageMgr), "Storage Utility");
 				list.Add(launchStorageMgr);
-                launchStorageMgr.ImageIndex = (int)SANTreeView.SANTreeViewIndex.StorageMgr;
+                launchStorageMgr.ImageIndex = (int)TreeIconValues.LaunchSMAction;
                 launchStorageMgr.ToolBarBtnText = "Storage Utility";
 
                 SANTreeNodeCommand renameSan = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate(RenameSAN), "Rename");
                 list.Add(renameSan);
-                renameSan.ImageIndex = (int)SANTreeView.SANTreeViewIndex.Rename;
+                renameSan.ImageIndex = (int)TreeIconValues.RenameSanAction;
                 renameSan.ToolBarBtnText = "Rename";
 
                 // The Server Control Panel command appears only when at least one database server
@@ -156,13 +156,13 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 {
                     SANTreeNodeCommand launchDbServerDisplay = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate(LaunchDbServerDisplay), "Server Control Panel");
                     list.Add(launchDbServerDisplay);
-                    launchDbServerDisplay.ImageIndex = (int)SANTreeView.SANTreeViewIndex.ControlPanel;
+                    launchDbServerDisplay.ImageIndex = (int)TreeIconValues.LaunchSvrDAction;
                     launchDbServerDisplay.ToolBarBtnText = "Server Control Panel";
                 }
 
                 SANTreeNodeCommand portAssignments = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate(PortAssignments), "iSCSI Assignments");
                 list.Add(portAssignments);
-                portAssignments.ImageIndex = (int)SANTreeView.SANTreeViewIndex.Report;
+                portAssignments.ImageIndex = (int)TreeIconValues.iSCSIPortAssignmentsIcon;
                 portAssignments.ToolBarBtnText = "iSCSI Assignments";
 
 
@@ -352,8 +352,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			XmlTextWriter xtw = null;
 			// Requires PortAssignments.xsl in the current directory and writes the HTML report
 			// there, so the result depends on the process working directory.
-			string strXsl = Environment.CurrentDirectory + @"\PortAssignments.xsl";
-			string strHtml = Environment.CurrentDirectory + @"\PortAssignments.html";
+			string strXsl = Path.Combine(Environment.CurrentDirectory, "PortAssignments.xsl");
+			string strHtml = Path.Combine(Environment.CurrentDirectory, "PortAssignments.html");
 
             if (!File.Exists(strXsl))
             {
@@ -603,8 +603,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             bool okToAdd = true;
             if (deviceTypeToAdd == DeviceTypeEnum.K2Server)
             {
-                if (sanDesc.SANType == SANTypeEnum.StandaloneGigE.ToString() || 
-                    sanDesc.SANType == SANTypeEnum.StandaloneFibreChannel.ToString())
+                if (sanDesc.SANType == SANTypeEnum.SNFS.ToString() || 
+                    sanDesc.SANType == SANTypeEnum.IFS.ToString())
                 {
 			        if (!sanDesc.Redundant)
                     {
@@ -628,7 +628,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			
             if (deviceTypeToAdd == DeviceTypeEnum.K2Server)
             {
-                if (sanDesc.SANType == SANTypeEnum.Level3.ToString())
+                if (sanDesc.SANType == SANTypeEnum.LAN.ToString())
                 {
 			        if (!sanDesc.Redundant)
                     {

@@ -255,12 +255,12 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 if (Configured)
                 {
                     SANTreeNodeCommand shutdownCmd = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate(this.ShutdownDevice), "Shutdown");
-                    shutdownCmd.ImageIndex = (int)TreeNodeImageListIndex.ShutDown;
+                    shutdownCmd.ImageIndex = (int)TreeIconValues.ShutdownAction;
                     shutdownCmd.ToolBarBtnText = "Shutdown";
                     nodeCommands.Add(shutdownCmd);
 
                     SANTreeNodeCommand rebootCmd = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate(this.RebootDevice), "Reboot");
-                    rebootCmd.ImageIndex = (int)TreeNodeImageListIndex.Reboot;
+                    rebootCmd.ImageIndex = (int)TreeIconValues.RebootAction;
                     rebootCmd.ToolBarBtnText = "Reboot";
                     nodeCommands.Add(rebootCmd);
                 }

@@ -337,19 +337,19 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				// The shown label is one level lower than the enum name: LEVEL2 displays "Level
 				// 1", LEVEL3 "Level 2", and so on. A type not listed leaves typeStr empty, so only
 				// the suffix is shown.
-				if (sanDesc.SANType == SANTypeEnum.SANTYPE_LEVEL2.ToString())
+				if (sanDesc.SANType == SANTypeEnum.SNFS.ToString())
 				{
 					typeStr = "Level 1 ";
 				}
-				else if (sanDesc.SANType == SANTypeEnum.SANTYPE_LEVEL3.ToString())
+				else if (sanDesc.SANType == SANTypeEnum.IFS.ToString())
 				{
 					typeStr = "Level 2 ";
 				}
-				else if (sanDesc.SANType == SANTypeEnum.SANTYPE_LEVEL4.ToString())
+				else if (sanDesc.SANType == SANTypeEnum.LAN.ToString())
 				{
 					typeStr = "Level 3 ";
 				}
-				else if (sanDesc.SANType == SANTypeEnum.SANTYPE_NEARLINE.ToString())
+				else if (sanDesc.SANType == SANTypeEnum.IAM.ToString())
 				{
 					typeStr = "Nearline ";
 				}
@@ -357,11 +357,11 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				{
 					typeStr = "Custom Fault Tolerant ";
 				}
-				else if (sanDesc.SANType == SANTypeEnum.SANTYPE_ISOMETADATA.ToString())
+				else if (sanDesc.SANType == SANTypeEnum.SiteDesign_SNFSiS.ToString())
 				{
 					typeStr = "Custom Isolated Metadata ";
 				}
-				else if (sanDesc.SANType == SANTypeEnum.SANTYPE_ONLINE.ToString())
+				else if (sanDesc.SANType == SANTypeEnum.CustomSAN.ToString())
 				{
 					// Online SANs are split further by CustomSANType, compared against the
 					// CreateSANPg1 constants.
@@ -390,7 +390,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				{
 					typeStr = "Workgroup Storage ";
 				}
-				else if (sanDesc.SANType == SANTypeEnum.SANTYPE_PROXYSTORAGE.ToString())
+				else if (sanDesc.SANType == SANTypeEnum.SiteDesign_CustomSAN.ToString())
 				{
 					typeStr = "Proxy Storage ";
 				}
@@ -401,9 +401,9 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
 				// These four types get the plain "K2 System" suffix, whatever Redundant says.
 				if (sanDesc.SANType != SANTypeEnum.SANTYPE_PRODUCTION.ToString() &&
-					sanDesc.SANType != SANTypeEnum.SANTYPE_ISOMETADATA.ToString() &&
-					sanDesc.SANType != SANTypeEnum.SANTYPE_NEARLINE.ToString() &&
-					sanDesc.SANType != SANTypeEnum.SANTYPE_PROXYSTORAGE.ToString())
+					sanDesc.SANType != SANTypeEnum.SiteDesign_SNFSiS.ToString() &&
+					sanDesc.SANType != SANTypeEnum.IAM.ToString() &&
+					sanDesc.SANType != SANTypeEnum.SiteDesign_CustomSAN.ToString())
 				{
 					if (sanDesc.Redundant)
 					{
@@ -431,7 +431,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
                 // Only online SANs expose the multicast base controls. The button is hidden in the
                 // designer, so baseButton_Click can only run after this branch.
-                if (sanDesc.SANType == SANTypeEnum.SANTYPE_ONLINE.ToString())
+                if (sanDesc.SANType == SANTypeEnum.CustomSAN.ToString())
                 {
                     this.ipBaseBox.Visible = true;
                     this.ipBaseLabel.Visible = true;
@@ -514,7 +514,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                         string ip = devNode.GetAttribute("Hostname");
                         string deviceType = devNode.GetAttribute("DeviceType");
 
-                        if (DeviceTypeEnum.DEVTYPE_MACINTOSHCLIENT.ToString() == deviceType)
+                        if (DeviceTypeEnum.MacClient.ToString() == deviceType)
                         {
                             // WriteFilterEnabled returns false on any failure. A device whose
                             // query throws therefore goes on to the proxy read below.

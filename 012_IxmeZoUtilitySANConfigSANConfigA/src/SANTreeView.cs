@@ -393,7 +393,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 string sanName = node.GetAttribute( "Name" );
                 string sanGuid = node.GetAttribute( "UniqueId" );
                 // The local copy of each system is expected at <sanConfigFileDir>\<Name>.xml.
-                string sanFile = string.Format( "{0}\\{1}.xml", utils.sanConfigFileDir, sanName );
+                string sanFile = System.IO.Path.Combine( utils.sanConfigFileDir, sanName + ".xml" );
                 string server = node.GetAttribute( "Server" );
 
                 SANNode sanNode = new SANNode();
@@ -616,7 +616,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
                         // if the san type is SNSFiS. It uses IsolatedMetadataFileSystemServerConfiguration for the isolated metadata server.
                         // KDS uses a mds metadata server.
-                        if ( sanType.Equals ( SANTypeEnum.SNFSiS.ToString() ) || sanType.Equals ( SANTypeEnum.KDS.ToString() ) )
+                        if ( sanType.Equals ( SANTypeEnum.SiteDesign_SNFSiS.ToString() ) || sanType.Equals ( SANTypeEnum.SiteDesign_KDS.ToString() ) )
                         {
                             searchPath = string.Format ( "/SAN/Device[DeviceConfiguration/IsolatedMetadataFileSystemServerConfiguration/@FSServerPriority='0']" );
                         }
@@ -808,7 +808,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                         // A new Guid is generated because the site file supplies no id for the
                         // proxy system; it is non-redundant and not live production.
                         SANDescriptor newSANDesc = CreateNewSAN ( "ProxyStorage_" + devHostname, Guid.NewGuid().ToString(), false, CreateSANPg1.TYPE11, false );
-                        AddDevice ( ref newSANDesc, devHostname, DeviceTypeEnum.SiteDesign_CustomSANServer, roleList );
+                        AddDevice ( ref newSANDesc, devHostname, DeviceTypeEnum.STRATUSServer, roleList );
 
                         newSANDesc.SaveSanConfig( false );
                         SANNode node = new SANNode();
@@ -873,7 +873,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                                 string manualClientXPath = string.Format( "Device:RoleContainers/Device:RoleContainer/PluginDataContainer:TypeReference[@Id='{0}']", "NonK2iSCSIClient" );
                                 if ( deviceNode.SelectSingleNode( manualClientXPath, xmlnsManager ) != null )
                                 {
-                                    devType = DeviceTypeEnum.EditStation;
+                                    devType = DeviceTypeEnum.GenericClient;
                                     isValidDevice = true;
                                 }
                             }
@@ -894,7 +894,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                             {
                                 // Roles are only gathered for media and custom SAN servers; every
                                 // other device type is added with an empty role list.
-                                if ( devType == DeviceTypeEnum.K2Media || devType == DeviceTypeEnum.SiteDesign_CustomSANServer )
+                                if ( devType == DeviceTypeEnum.K2Server || devType == DeviceTypeEnum.STRATUSServer )
                                 {
                                     // Only look for valid roles for K2 media servers and k2 app servers
                                     XmlNodeList roleNodes = deviceNode.SelectNodes( "Device:RoleContainers/Device:RoleContainer/PluginDataContainer:TypeReference", xmlnsManager );
@@ -908,7 +908,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                                             // A custom SAN server carrying StratusCommonServices
                                             // marks the device as a core services server, which
                                             // later excludes it from the imported system.
-                                            if(devType == DeviceTypeEnum.SiteDesign_CustomSANServer && roleId.Equals ( "StratusCommonServices", StringComparison.InvariantCultureIgnoreCase ) )
+                                            if(devType == DeviceTypeEnum.STRATUSServer && roleId.Equals ( "StratusCommonServices", StringComparison.InvariantCultureIgnoreCase ) )
                                             {
                                                 // StratusCommonServices role indicates a core services (proxy storage device) which there no longer should be any of
                                                 isCommonServicesServer = true;
@@ -923,7 +923,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                                             // acceptable even when the system is not
                                             // SiteDesign_KDS, unless one of the exclusions above
                                             // also applies.
-                                            if ( devType == DeviceTypeEnum.SiteDesign_CustomSANServer && roleId.Equals ( "SNFSClient", StringComparison.InvariantCultureIgnoreCase ) )
+                                            if ( devType == DeviceTypeEnum.STRATUSServer && roleId.Equals ( "SNFSClient", StringComparison.InvariantCultureIgnoreCase ) )
                                             {
                                                 // Special case for FIS server that is a client of a Proxy Storage (CustomSAN) installation as opposed to being part of
                                                 // the custom SAN. Don't add it as part of the SAN in this case since it is an SNFS system being converted and
@@ -944,7 +944,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
                             bool badDesign = false;
                             bool serverIsClientOfCoreServices = false;
-                            if (isValidDevice && devType == DeviceTypeEnum.SiteDesign_CustomSANServer)
+                            if (isValidDevice && devType == DeviceTypeEnum.STRATUSServer)
                             {
                                 // check that core services is listed before the client in the site config doc, otherwise, this is a bad app server 
                                 foreach ( string csName in coreServerNodes )
@@ -1108,10 +1108,10 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             bool retVal = true;
             // devType defaults to K2Media so the out parameter is always assigned; callers should
             // only use it when the method returns true.
-            devType = DeviceTypeEnum.K2Media;
+            devType = DeviceTypeEnum.K2Server;
             if ( deviceTypeId == SiteConfigDeviceTypeIds.K2Server.ToString() )
             {
-                devType = DeviceTypeEnum.K2Media;
+                devType = DeviceTypeEnum.K2Server;
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.GigESwitch.ToString() || deviceTypeId == SiteConfigDeviceTypeIds.CiscoGigESwitch.ToString() || deviceTypeId == SiteConfigDeviceTypeIds.HPEthernetSwitch.ToString() )
             {
@@ -1119,15 +1119,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.K2Client.ToString() )
             {
-                devType = DeviceTypeEnum.K2Client;
+                devType = DeviceTypeEnum.MediaClient;
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.FCSwitch.ToString() )
             {
-                devType = DeviceTypeEnum.FCSwitch;
+                devType = DeviceTypeEnum.FibreChannelSwitch;
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.AuroraEdit.ToString() || deviceTypeId == SiteConfigDeviceTypeIds.GenericDevice.ToString() || deviceTypeId == SiteConfigDeviceTypeIds.EdiusEditStation.ToString() )
             {
-                devType = DeviceTypeEnum.EditStation;
+                devType = DeviceTypeEnum.GenericClient;
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.K2Appliance.ToString() )
             {
@@ -1135,7 +1135,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.K2SummitSanClient.ToString() )
             {
-                devType = DeviceTypeEnum.K2SummitSanClient;
+                devType = DeviceTypeEnum.SummitSCSIClient;
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.MacClient.ToString() )
             {
@@ -1143,15 +1143,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.StratusCoreServicesServer.ToString() )
             {
-                devType = DeviceTypeEnum.SiteDesign_CustomSANServer;
+                devType = DeviceTypeEnum.STRATUSServer;
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.StratusIOAppliance.ToString() )
             {
-                devType = DeviceTypeEnum.GVIOAppliance;
+                devType = DeviceTypeEnum.GVIOClient;
             }
             else if ( deviceTypeId == SiteConfigDeviceTypeIds.GVIOSharedStorageClient.ToString() )
             {
-                devType = DeviceTypeEnum.GVIOAppliance;
+                devType = DeviceTypeEnum.GVIOClient;
             }
             else
             {

@@ -231,8 +231,8 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
                 if (xdevConfig != null)
                 {
                     xfsnodevConfig = null;
-                    if ((san_type.Equals(CommonLib.SANTypeEnum.ISILON_SAN.ToString())) ||
-                   (san_type.Equals(CommonLib.SANTypeEnum.ETHERNET_SAN.ToString())))
+                    if ((san_type.Equals(CommonLib.SANTypeEnum.SiteDesign_SNFSiS.ToString())) ||
+                   (san_type.Equals(CommonLib.SANTypeEnum.SiteDesign_KDS.ToString())))
                     {
                         xfsnodevConfig = xdeviceNode.SelectSingleNode("IsolatedMetadataFileSystemServerConfiguration");
                     }
