@@ -120,8 +120,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         }
 
         /// <summary>
-        /// Moves the system's file and known-systems entry to the new name; false when either
-        /// cannot be written or the new name is taken.
+        /// Moves the system's file (with its new Label) and known-systems entry to the new name;
+        /// false when either cannot be written or the new name is taken.
         /// </summary>
         public bool RenameSAN(string oldName, string newName)
         {
@@ -136,8 +136,9 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                     system.SetAttribute("Name", newName);
                     known.Save(utils.sanConfigFile);
                 }
-                if (File.Exists(ConfigFile(oldName)))
-                    File.Move(ConfigFile(oldName), ConfigFile(newName));
+                SANConfigXmlDoc.DocumentElement.SetAttribute("Label", newName);
+                SANConfigXmlDoc.Save(ConfigFile(newName));
+                File.Delete(ConfigFile(oldName));
                 return true;
             }
             catch (Exception ex)

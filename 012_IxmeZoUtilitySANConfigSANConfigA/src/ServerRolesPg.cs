@@ -62,6 +62,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             for (int i = 0; i < roleBoxes.Length; i++)
             {
                 roleBoxes[i].Text = IsStratus ? StratusRoles[i] : K2Roles[i];
+                roleBoxes[i].Checked = !IsStratus && K2RoleTypes[i] != null && sanDesc.SANConfigXmlDoc.SelectSingleNode(
+                    string.Format("/SAN/Device[@Hostname='{0}']/Roles/Role[@RoleType='{1}']", server.Hostname, K2RoleTypes[i])) != null;
             }
             return true;
         }
