@@ -6,6 +6,7 @@ namespace IxmeZo.Tests
 	using System.IO;
 	using System.Linq;
 	using System.Net.NetworkInformation;
+	using System.Net.Sockets;
 	using System.Text.RegularExpressions;
 	using System.Threading;
 	using IxmeZo.NetConfig.NetworkDevice;
@@ -33,7 +34,7 @@ namespace IxmeZo.Tests
 					psi.EnvironmentVariables[e.Key] = e.Value;
 				using (Process p = Process.Start(psi))
 				{
-					Assert.True(Wait(() => EventLog(state).Contains("New address 127.0.0.1")), EventLog(state));
+					Assert.True(Wait(() => EventLog(state).Contains("New address 127.0.0.1") && Registered(state.Log("soapreceivers.log"))), EventLog(state));
 					Process.Start("kill", "-TERM " + p.Id).WaitForExit();
 					Assert.True(p.WaitForExit(30000));
 				}
@@ -249,9 +250,9 @@ namespace IxmeZo.Tests
 		/// Runs the agent in a new application domain over a copy of its folder (with the given settings
 		/// replaced in its config): the agent is the domain's program, as under mono-service, so its
 		/// settings come from its config. Starts the service's worker, runs body once the worker has set
-		/// the web service's statics, then stops the service.
+		/// the web service's statics and registered the web service on every address, then stops the service.
 		/// </summary>
-		static void WithAgent(StateDir state, Action body, params string[] settings)
+		internal static void WithAgent(StateDir state, Action body, params string[] settings)
 		{
 			string dir = state.File("agent"), config = Path.Combine(dir, "PFDiscoveryAgent.exe.config"), text = File.ReadAllText(Path.Combine(StateDir.Out, "PFDiscoveryAgent.exe.config"));
 			Directory.CreateDirectory(dir);
@@ -295,7 +296,7 @@ namespace IxmeZo.Tests
 				{
 					Service1 service = new Service1();
 					StateDir.Call(service, "OnStart", (object)new string[0]);
-					Assert.True(Wait(() => PFConfigWebService.EventLogger != null), "worker");
+					Assert.True(Wait(() => PFConfigWebService.EventLogger != null && Registered(StateLog("soapreceivers.log"))), "worker");
 					Body();
 					StateDir.Call(service, "OnStop");
 				}
@@ -321,7 +322,7 @@ namespace IxmeZo.Tests
 			return xml;
 		}
 
-		static string StateLog(string name)
+		internal static string StateLog(string name)
 		{
 			string file = Path.Combine(Environment.GetEnvironmentVariable("STUBS_STATE_DIR"), name);
 			return File.Exists(file) ? File.ReadAllText(file) : "";
@@ -334,7 +335,14 @@ namespace IxmeZo.Tests
 				.OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f))).Select(File.ReadAllText));
 		}
 
-		static bool Wait(Func<bool> condition)
+		/// <summary>Whether the web service is registered on each of this machine's IPv4 addresses, as the poller finds them.</summary>
+		static bool Registered(string receivers)
+		{
+			return NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(u => u.Address)
+				.Where(a => a.AddressFamily == AddressFamily.InterNetwork).All(a => receivers.Contains("Add soap.tcp://" + a + ":"));
+		}
+
+		internal static bool Wait(Func<bool> condition)
 		{
 			for (int i = 0; i < 300 && !condition(); i++)
 				Thread.Sleep(100);

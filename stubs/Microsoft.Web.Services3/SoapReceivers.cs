@@ -1,6 +1,9 @@
 // Stand-in for WSE 3.0 (Microsoft.Web.Services3), which has no build off Windows: only the members
-// the discovery agent calls. SoapReceivers keeps the registered endpoints and their service types,
-// and records each Add, Remove and Clear in $STUBS_STATE_DIR/soapreceivers.log; it serves nothing.
+// the discovery agent calls. SoapReceivers records each Add, Remove and Clear in
+// $STUBS_STATE_DIR/soapreceivers.log and serves each registered endpoint's WebService type over HTTP
+// at the endpoint's host, port and path (soap.tcp://127.0.0.1:18262/PFConfigWebService is served at
+// http://127.0.0.1:18262/PFConfigWebService) in this process, answering SOAP 1.1 requests to its
+// [WebMethod]s (see SoapHttpReceiver.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,14 +30,20 @@ namespace Microsoft.Web.Services3.Messaging
 
     public static class SoapReceivers
     {
-        static readonly Dictionary<Uri, Type> receivers = new Dictionary<Uri, Type>();
+        static readonly Dictionary<Uri, SoapHttpReceiver> receivers = new Dictionary<Uri, SoapHttpReceiver>();
 
         public static void Add(EndpointReference endpoint, Type receiverType)
         {
             lock (receivers)
             {
-                receivers[endpoint.Address] = receiverType;
                 Record("Add " + endpoint.Address + " " + receiverType.FullName);
+                SoapHttpReceiver receiver;
+                if (receivers.TryGetValue(endpoint.Address, out receiver))
+                {
+                    receivers.Remove(endpoint.Address);
+                    receiver.Close();
+                }
+                receivers[endpoint.Address] = new SoapHttpReceiver(endpoint.Address, receiverType);
             }
         }
 
@@ -42,8 +51,13 @@ namespace Microsoft.Web.Services3.Messaging
         {
             lock (receivers)
             {
-                receivers.Remove(endpoint.Address);
                 Record("Remove " + endpoint.Address);
+                SoapHttpReceiver receiver;
+                if (receivers.TryGetValue(endpoint.Address, out receiver))
+                {
+                    receivers.Remove(endpoint.Address);
+                    receiver.Close();
+                }
             }
         }
 
@@ -51,8 +65,10 @@ namespace Microsoft.Web.Services3.Messaging
         {
             lock (receivers)
             {
-                receivers.Clear();
                 Record("Clear");
+                foreach (SoapHttpReceiver receiver in receivers.Values)
+                    receiver.Close();
+                receivers.Clear();
             }
         }
 

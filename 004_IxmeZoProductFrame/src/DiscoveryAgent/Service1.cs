@@ -70,6 +70,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
         protected override void OnStart(string[] args)
         {
             s_EventLogger.LogInfo("Service OnStart - about to create thread.");
+            PFConfigWebService.OnShuttingDown = new EventHandler<EventArgs>(OnShuttingDown);
             //
             // Create the worker thread so that OnStart returns promptly to the Service Control Manager
             //

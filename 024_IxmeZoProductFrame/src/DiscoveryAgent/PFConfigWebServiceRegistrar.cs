@@ -8,7 +8,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 {
     public class PFConfigWebServiceRegistrar
     {
-        const int GVPFWebServicePort = 18262;
+        static readonly int GVPFWebServicePort = new Properties.Settings().WebServicePort;
 
         public static string WebServiceURL(string ipAddress)
         {

@@ -27,6 +27,9 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent.Properties
         public uint NetConfigClassID { get { return (uint)this["NetConfigClassID"]; } }
 
         [ApplicationScopedSetting]
+        public int WebServicePort { get { return (int)this["WebServicePort"]; } }
+
+        [ApplicationScopedSetting]
         public StringCollection SupportedEthernetTeamHardwareIds { get { return (StringCollection)this["SupportedEthernetTeamHardwareIds"]; } }
 
         [ApplicationScopedSetting]
