@@ -1,6 +1,6 @@
 using System;
 
-using PropertySets;
+using IxmeZo.ProductFrame.PropertySets;
 
 namespace IxmeZo.ProductFrame.Common {
     /// <summary>

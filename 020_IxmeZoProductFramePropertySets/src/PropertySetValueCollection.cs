@@ -131,5 +131,10 @@ namespace IxmeZo.ProductFrame.PropertySets
             }
         }
         #endregion
+
+        #region Private Fields
+        private string m_PropertySetId;
+        private NameValueCollection m_PropertyNameValueCollection;
+        #endregion
     }
 }
