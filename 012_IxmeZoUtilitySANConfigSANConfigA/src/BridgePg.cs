@@ -17,6 +17,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         public BridgePg()
         {
             Button applyBtn = new Button();
+            this.Size = new Size(556, 376);
             this.portsBox = new TextBox();
             this.portsBox.Multiline = true;
             this.portsBox.ReadOnly = true;
@@ -30,7 +31,6 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             applyBtn.Click += new EventHandler(this.applyBtn_Click);
             this.Controls.AddRange(new Control[] { this.portsBox, applyBtn });
             this.Name = "BridgePg";
-            this.Size = new Size(556, 376);
         }
 
         protected internal override bool OnSetActive()

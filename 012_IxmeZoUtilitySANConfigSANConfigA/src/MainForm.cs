@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.Configuration;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
 using System.Windows.Forms;
 
 namespace IxmeZo.Utility.SANConfig.SANConfigApp
@@ -13,6 +16,19 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
     public class MainForm : Form
     {
         public static int sanConfigPort = Int32.Parse(ConfigurationManager.AppSettings["sanConfigPort"] ?? "8090");
+
+        /// <summary>
+        /// The K2 nodes are called over HTTP with the binary formatter, with no proxy between.
+        /// </summary>
+        static MainForm()
+        {
+            IDictionary properties = new Hashtable();
+            properties["proxyName"] = null;
+            properties["proxyPort"] = -1;
+            BinaryClientFormatterSinkProvider formatter = new BinaryClientFormatterSinkProvider();
+            formatter.Next = new IxmeZo.Utility.SANConfig.CommonLib.ResponseBufferSinkProvider();
+            ChannelServices.RegisterChannel(new HttpClientChannel(properties, formatter), false);
+        }
 
         private SANTreeView sanTreeView;
         private ToolBar appToolBar;

@@ -81,6 +81,16 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         }
 
         /// <summary>
+        /// A property page is left when the tree selects another node and its host is closed.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            if (!isNavigable && current != -1)
+                pages[current].OnKillActive();
+            base.OnClosed(e);
+        }
+
+        /// <summary>
         /// Shows the page at index, or the next one in direction step when a page refuses to be
         /// active.
         /// </summary>
@@ -157,11 +167,19 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             deviceConfig = device;
         }
 
+        /// <summary>
+        /// Next on the last page finishes the wizard.
+        /// </summary>
         private void nextBtn_Click(object sender, EventArgs e)
         {
             string next = pages[current].OnWizardNext();
             if (next != null && pages[current].OnKillActive())
-                Activate(IndexOf(next, current + 1), 1);
+            {
+                if (IndexOf(next, current + 1) < pages.Length)
+                    Activate(IndexOf(next, current + 1), 1);
+                else
+                    DialogResult = DialogResult.OK;
+            }
         }
 
         private void backBtn_Click(object sender, EventArgs e)
