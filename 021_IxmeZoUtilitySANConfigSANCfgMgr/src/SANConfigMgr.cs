@@ -41,6 +41,7 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
 			System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider serverSinkProvider = new System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider();
 			serverSinkProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 			System.Runtime.Remoting.Channels.BinaryClientFormatterSinkProvider clientSinkProvider = new System.Runtime.Remoting.Channels.BinaryClientFormatterSinkProvider();
+			clientSinkProvider.Next = new CommonLib.ResponseBufferSinkProvider();
 			System.Runtime.Remoting.Channels.Http.HttpChannel channel =	new System.Runtime.Remoting.Channels.Http.HttpChannel(properties, clientSinkProvider, serverSinkProvider);
 			System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(channel);
 		}
@@ -159,7 +160,7 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
                 if (k2Server == "" || !GetConfigurationFromServer(k2Server))
                 {
 					string sanName = node.GetAttribute("Name");
-					string sanConfig = CommonLib.Utils.sanConfigFileDir + "\\" + sanName;
+					string sanConfig = CommonLib.Utils.sanConfigFileDir + "\\" + sanName + ".xml";
 					if (File.Exists(sanConfig))
 					{
 						try { xdocFromK2.Load(sanConfig); }
@@ -234,11 +235,11 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
                     if ((san_type.Equals(CommonLib.SANTypeEnum.SiteDesign_SNFSiS.ToString())) ||
                    (san_type.Equals(CommonLib.SANTypeEnum.SiteDesign_KDS.ToString())))
                     {
-                        xfsnodevConfig = xdeviceNode.SelectSingleNode("IsolatedMetadataFileSystemServerConfiguration");
+                        xfsnodevConfig = xdevConfig.SelectSingleNode("IsolatedMetadataFileSystemServerConfiguration");
                     }
                     else
                     {
-                        xfsnodevConfig = xdeviceNode.SelectSingleNode("FileSystemServerConfiguration");
+                        xfsnodevConfig = xdevConfig.SelectSingleNode("FileSystemServerConfiguration");
                     }
 
 

@@ -2,12 +2,15 @@
 // SANConfigApp (012) calls at http://<node>:<sanConfigPort>/<endpoint> (binary formatter over HTTP).
 // One process is one node. It publishes them at a loopback address (127.0.0.1, or the one given)
 // and at the port given as its first argument, else at its setting sanConfigPort; a device of a
-// system reaches it when its hostname is that address. The node's state is kept in
+// system reaches it when its hostname is that address. Its storage manager (/StorageMgr, which
+// SANCfgMgr (021) calls) is served over TCP at the same address and the StorageUtilityPort of
+// IxmeZo.Utility.ServerUtil.ChannelSettings. The node's state is kept in
 // $STUBS_STATE_DIR/K2Node/<address>:
 //   SANConfig.xml  the system XML the node holds (GetSANConfigurationFile)
 //   node.xml       the administrators' accounts, the software, network adapters and iSCSI and LAN
 //                  gateway ports of the node, the configuration lock (Gateway) and one element per
-//                  endpoint holding what its calls set (Purge removes that element)
+//                  endpoint holding what its calls set (Purge removes that element), the
+//                  storage manager's RAID controllers
 //   power.log      the shutdown and reboot requests; the machine's power is left alone
 // Usage: K2Node.exe [port [address]]
 using System;
@@ -18,9 +21,11 @@ using System.Net;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Http;
+using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using System.Xml;
+using IxmeZo.Utility.ServerUtil;
 
 namespace K2Node
 {
@@ -42,9 +47,20 @@ namespace K2Node
 			BinaryServerFormatterSinkProvider formatter = new BinaryServerFormatterSinkProvider();
 			formatter.TypeFilterLevel = TypeFilterLevel.Low;
 			ChannelServices.RegisterChannel(new HttpServerChannel(properties, formatter), false);
+			int storagePort;
+			ChannelSettings.GetStorageUtilityChannelSettings("IxmeZo K2 Config", out storagePort);
+			properties["port"] = storagePort;
+			try
+			{
+				ChannelServices.RegisterChannel(new TcpServerChannel(properties, null), false);
+			}
+			catch (System.Net.Sockets.SocketException e)
+			{
+				Console.Error.WriteLine("No storage manager at port {0}: {1}", storagePort, e.Message);
+			}
 
 			Service[] services = { new SANServer(), new Gateway(), new SANDevice(), new FileSystemServer(), new FSClient(), new Bridge(),
-				new LANGateway(), new DbServer(), new FtpServer(), new FailoverMonitor(), new WriteFilterMgr(), new MxServer(), new NASClient() };
+				new LANGateway(), new DbServer(), new FtpServer(), new FailoverMonitor(), new WriteFilterMgr(), new MxServer(), new NASClient(), new StorageMgr() };
 			foreach (Service service in services)
 				RemotingServices.Marshal(service, service.GetType().Name);
 			Console.WriteLine("K2 node at http://{0}:{1}/, state in {2}", address, port, Node.Dir);

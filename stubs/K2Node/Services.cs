@@ -14,6 +14,7 @@ using IxmeZo.Utility.SANConfig.CommonLib;
 using IxmeZo.Utility.SANConfig.MxClientInterface;
 using IxmeZo.Utility.SANConfig.SANCfgCommonInterface;
 using IxmeZo.Utility.SANConfig.SANServerInterface;
+using IxmeZo.Utility.StorageUtility.StorageUtilSrvInterfaces;
 
 namespace K2Node
 {
@@ -423,5 +424,21 @@ namespace K2Node
 
 	public class NASClient : Service
 	{
+	}
+
+	/// <summary>
+	/// The node's storage manager, at /StorageMgr over TCP: its RAID controllers are the Controller
+	/// elements (namespace x-schema:#Schema1) of node.xml's StorageMgr; none when it has none.
+	/// </summary>
+	public class StorageMgr : Service, IStorageMgr
+	{
+		public void Initialize()
+		{
+		}
+
+		public string PopulateStorageTree()
+		{
+			return Node.Xml(Name) ?? string.Empty;
+		}
 	}
 }
