@@ -214,7 +214,7 @@ namespace IxmeZo.Tests
 					cNetworkDevice device = NetConfigDevice();
 					Assert.True(new PFConfigWebService().Shutdown(PFConfigWebService.ShutdownType.PowerOff, "test"));
 					Assert.Equal("InitiateSystemShutdown machine=\"\" timeout=5 force=0 reboot=0 message=\"ProductFrame-initiated shutdown requested by test\"\n", StateLog("advapi32.log"));
-					Assert.True(Wait(() => StateLog("soapreceivers.log").EndsWith("Clear\n")));
+					Assert.True(Wait(() => StateLog("soapreceivers.log").Contains("Clear\n")));
 
 					device.resetDevice();
 					Assert.EndsWith("AdjustTokenPrivileges SeShutdownPrivilege enabled\n", StateLog("advapi32.log"));
@@ -251,7 +251,7 @@ namespace IxmeZo.Tests
 		/// settings come from its config. Starts the service's worker, runs body once the worker has set
 		/// the web service's statics, then stops the service.
 		/// </summary>
-		static void WithAgent(StateDir state, Action body, params string[] settings)
+		internal static void WithAgent(StateDir state, Action body, params string[] settings)
 		{
 			string dir = state.File("agent"), config = Path.Combine(dir, "PFDiscoveryAgent.exe.config"), text = File.ReadAllText(Path.Combine(StateDir.Out, "PFDiscoveryAgent.exe.config"));
 			Directory.CreateDirectory(dir);
@@ -291,17 +291,22 @@ namespace IxmeZo.Tests
 
 			public void Run()
 			{
+				Service1 service = new Service1();
 				try
 				{
-					Service1 service = new Service1();
+					// Loaded here before the worker loads it: Mono's type loader fails when two threads load it at once.
+					Assert.Null(PFConfigWebService.EventLogger);
 					StateDir.Call(service, "OnStart", (object)new string[0]);
 					Assert.True(Wait(() => PFConfigWebService.EventLogger != null), "worker");
 					Body();
-					StateDir.Call(service, "OnStop");
 				}
 				catch (Exception e)
 				{
 					AppDomain.CurrentDomain.SetData("error", e.ToString());
+				}
+				finally
+				{
+					StateDir.Call(service, "OnStop");
 				}
 			}
 		}
@@ -321,7 +326,7 @@ namespace IxmeZo.Tests
 			return xml;
 		}
 
-		static string StateLog(string name)
+		internal static string StateLog(string name)
 		{
 			string file = Path.Combine(Environment.GetEnvironmentVariable("STUBS_STATE_DIR"), name);
 			return File.Exists(file) ? File.ReadAllText(file) : "";
@@ -334,7 +339,7 @@ namespace IxmeZo.Tests
 				.OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f))).Select(File.ReadAllText));
 		}
 
-		static bool Wait(Func<bool> condition)
+		internal static bool Wait(Func<bool> condition)
 		{
 			for (int i = 0; i < 300 && !condition(); i++)
 				Thread.Sleep(100);

@@ -38,7 +38,7 @@ namespace IxmeZo.NetConfig
 
 
         private EndPoint mCurrentRxIpAddress;
-        private IPPacketInformation mCurrentRxIPPacketInfo;
+        private int mCurrentRxInterfaceIndex;
         private uint mCurrentDeviceIndex = 0;
 
         // cached from receipt of complete config...
@@ -110,7 +110,7 @@ namespace IxmeZo.NetConfig
               SocketType.Dgram, ProtocolType.Udp);
             IPEndPoint ipep = new IPEndPoint(IPAddress.Any, 18263);
             /* incoming messages on 18263 to any address */
-            IPEndPoint iepBroadcast = new IPEndPoint(IPAddress.Broadcast, 18264);                 /* outgoing messages on 18264 to broadcast address */
+            IPEndPoint iepBroadcast = new IPEndPoint(Constants.BROADCAST_ADDRESS, 18264);                 /* outgoing messages on 18264 to broadcast address */
             m_sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
             m_sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
@@ -142,14 +142,15 @@ namespace IxmeZo.NetConfig
                 {
                     if (pendingRead == null)
                     {
-                        pendingRead = m_sock.BeginReceiveMessageFrom(buf, 0, buf.Length, flags, ref ep, null, null);
+                        pendingRead = m_sock.BeginReceiveFrom(buf, 0, buf.Length, flags, ref ep, null, null);
                     }
 
                     int signaledItem = WaitHandle.WaitAny(new WaitHandle[] { stopEvent, pendingRead.AsyncWaitHandle, m_EventAddedToQueue });
 
                     if (signaledItem == 1)
                     {
-                        size = m_sock.EndReceiveMessageFrom(pendingRead, ref flags, ref ep, out mCurrentRxIPPacketInfo);
+                        size = m_sock.EndReceiveFrom(pendingRead, ref ep);
+                        mCurrentRxInterfaceIndex = GetNetworkInterfaceIndexForAddress(((IPEndPoint)ep).Address);
                         pendingRead = null;
                     }
                     else if (signaledItem == 2)
@@ -250,7 +251,7 @@ namespace IxmeZo.NetConfig
                         }
                         try
                         {
-                            routeNetAdd(address.ToString(), tDeviceInfo.GetIPAddressString(mpDi.net[0].ipAddr), mCurrentRxIPPacketInfo.Interface);
+                            routeNetAdd(address.ToString(), tDeviceInfo.GetIPAddressString(mpDi.net[0].ipAddr), mCurrentRxInterfaceIndex);
 
                             m_sock.SendTo(txMsg.Data, epDest);
                         }
@@ -258,7 +259,7 @@ namespace IxmeZo.NetConfig
                         {
                             if (exc.SocketErrorCode == System.Net.Sockets.SocketError.HostUnreachable)
                             {
-                                routeNetAdd(address.ToString(), tDeviceInfo.GetIPAddressString(mpDi.net[0].ipAddr), mCurrentRxIPPacketInfo.Interface);
+                                routeNetAdd(address.ToString(), tDeviceInfo.GetIPAddressString(mpDi.net[0].ipAddr), mCurrentRxInterfaceIndex);
                                 try
                                 {
                                     m_sock.SendTo(txMsg.Data, epDest);
@@ -552,6 +553,31 @@ namespace IxmeZo.NetConfig
             return rc;
         }
 
+        /// <summary>
+        /// Mono gives no packet information with a datagram (ReceiveMessageFrom is unimplemented), so
+        /// the arrival interface is taken as the one whose IPv4 subnet holds the sender's address.
+        /// </summary>
+        private int GetNetworkInterfaceIndexForAddress(IPAddress remoteAddress)
+        {
+            byte[] remote = remoteAddress.GetAddressBytes();
+            foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                foreach (UnicastIPAddressInformation unicast in ni.GetIPProperties().UnicastAddresses)
+                {
+                    if (unicast.Address.AddressFamily != AddressFamily.InterNetwork || unicast.IPv4Mask == null)
+                        continue;
+                    byte[] local = unicast.Address.GetAddressBytes();
+                    byte[] mask = unicast.IPv4Mask.GetAddressBytes();
+                    bool sameSubnet = true;
+                    for (int i = 0; i < 4; i++)
+                        sameSubnet &= (local[i] & mask[i]) == (remote[i] & mask[i]);
+                    if (sameSubnet)
+                        return ni.GetIPProperties().GetIPv4Properties().Index;
+                }
+            }
+            return 0;
+        }
+
         public struct MIB_IPFORWARDROW
         {
             public uint dwForwardDest;
@@ -804,7 +830,7 @@ namespace IxmeZo.NetConfig
 
         private void SetPrimaryNicBasedOnCurrentMessageSourceAddress()
         {
-            NetworkInterface currentInterface = GetNetworkInterfaceByIndex(mCurrentRxIPPacketInfo.Interface);
+            NetworkInterface currentInterface = GetNetworkInterfaceByIndex(mCurrentRxInterfaceIndex);
             if (currentInterface != null)
             {
                 PhysicalAddress currentAddress = currentInterface.GetPhysicalAddress();

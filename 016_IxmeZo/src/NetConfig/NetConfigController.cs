@@ -853,7 +853,7 @@ namespace IxmeZo.NetConfig
                 ProtocolType.Udp);
             // Every request goes to port 18263. The Broadcast option set next is required before
             // SendTo may target the broadcast address.
-            IPEndPoint broadcastEndPoint = new IPEndPoint(IPAddress.Broadcast, 18263);
+            IPEndPoint broadcastEndPoint = new IPEndPoint(Constants.BROADCAST_ADDRESS, 18263);
             s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
             
             WaitHandle[] waitHandles = new WaitHandle[] { m_EventStopTransmitThread, m_EventTransmitPacketReady};
@@ -1260,10 +1260,10 @@ namespace IxmeZo.NetConfig
             public IAsyncResult BeginReceive()
             {
                 // The remote endpoint must be reset to an IPv4 wildcard before each receive,
-                // because BeginReceiveMessageFrom takes it by reference and overwrites it with the
+                // because BeginReceiveFrom takes it by reference and overwrites it with the
                 // sender.
                 this.m_RemoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
-                this.m_CurrAsyncResult = this.m_Socket.BeginReceiveMessageFrom(this.m_Buffer, 0, this.m_Buffer.Length,
+                this.m_CurrAsyncResult = this.m_Socket.BeginReceiveFrom(this.m_Buffer, 0, this.m_Buffer.Length,
                     SocketFlags.None,
                                                            ref this.m_RemoteEndPoint, 
                                                            this.asyncCallback, this);
@@ -1273,19 +1273,9 @@ namespace IxmeZo.NetConfig
             // returns a buffer cut exactly to the received datagram size.
             public byte[] EndReceive()
             {
-                SocketFlags socketFlags = SocketFlags.None;
-                IPPacketInformation packetInfo;	    	
-                Int32 byteCount = this.m_Socket.EndReceiveMessageFrom(this.m_CurrAsyncResult, 
-                                                       ref socketFlags, 
-                                                       ref this.m_RemoteEndPoint, 
-                                                       out packetInfo);
-                // A datagram counts as broadcast only when its destination address, taken from the
-                // packet information, is the limited broadcast address. Replies sent to a
-                // subnet-directed broadcast or to our unicast address leave the flag false.
-                if (packetInfo.Address.ToString() == "255.255.255.255")
-                {
-                    this.m_bIsBroadcast = true;
-                }
+                // Mono gives no packet information (ReceiveMessageFrom is unimplemented): the
+                // datagram's destination address is not known, so IsBroadcast stays false.
+                Int32 byteCount = this.m_Socket.EndReceiveFrom(this.m_CurrAsyncResult, ref this.m_RemoteEndPoint);
 
                 // The buffer is always 1500 bytes, so the datagram is copied into an array of
                 // exactly byteCount bytes. Downstream parsing uses the array length as the packet

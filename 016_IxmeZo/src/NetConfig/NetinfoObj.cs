@@ -338,6 +338,12 @@ namespace IxmeZo.NetConfig
         public const int UDP_NETCONFIG_CLIENT_LISTEN_PORT = 18263;
         public const int UDP_NETCONFIG_SERVER_LISTEN_PORT = 18264;
 
+        /// <summary>
+        /// Where both sides broadcast: the appSettings value NetConfigBroadcastAddress of the program's
+        /// config, else the limited broadcast address.
+        /// </summary>
+        public static readonly IPAddress BROADCAST_ADDRESS = IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["NetConfigBroadcastAddress"] ?? "255.255.255.255");
+
         public const int NUM_BYTECOUNT_BYTES = 4;
 
         public const int NUM_MAC_BYTES = 6;

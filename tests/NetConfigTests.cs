@@ -1,0 +1,229 @@
+namespace IxmeZo.Tests
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Diagnostics;
+	using System.IO;
+	using System.Linq;
+	using System.Net;
+	using System.Net.NetworkInformation;
+	using System.Text;
+	using Xunit;
+	using static DiscoveryAgentTests;
+
+	/// <summary>
+	/// NetConfig between the discovery agent's device (UDP 18263) and the example control point
+	/// (examples/NetConfigControlPoint, run as a process; replies on 18264), both broadcasting to the
+	/// loopback broadcast their configs name. The sample machine's first adapter is given the loopback
+	/// address, so the agent's poller finds it and the device joins NetConfig on it.
+	/// </summary>
+	public class NetConfigTests
+	{
+		const string Mac = "00:15:5D:0A:00:01", Adapter1 = "{5C1B3B2A-7A4E-4F0B-9C1D-2E8F6A0B1C01}";
+
+		[Fact]
+		public void Agent_SaysHelloOnStart_AndByeOnStop()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				StringBuilder heard = new StringBuilder();
+				Process listener = Start("mono", "\"" + ControlPointExe + "\" discover 120", state, heard), agent = null;
+				try
+				{
+					Assert.True(Wait(() => File.ReadAllText("/proc/net/udp").Contains(":4758 ")), "control point bound");
+					agent = Start("mono-service", "--no-daemon -d:\"" + StateDir.Out + "\" -l:\"" + state.File("agent.lock") + "\" PFDiscoveryAgent.exe", state, new StringBuilder());
+					Assert.True(Wait(() => Text(heard).Contains("  net0 address=127.0.0.1 mask=255.255.255.0 gateway=192.168.10.1\n")), Text(heard));
+					Assert.StartsWith("Added " + Mac + "\nDiscovery " + Mac + "\n", Text(heard));
+					Process.Start("kill", "-TERM " + agent.Id).WaitForExit();
+					Assert.True(agent.WaitForExit(30000));
+					Assert.True(Wait(() => Text(heard).EndsWith("Bye " + Mac + "\n")), Text(heard));
+				}
+				finally
+				{
+					foreach (Process p in new[] { listener, agent })
+						if (p != null && !p.HasExited)
+							p.Kill();
+				}
+			}
+		}
+
+		[Fact]
+		public void Discovery_AnsweredWithTheKeysAsked()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				File.WriteAllText(state.File("dnsdomain"), "corp.local\n");
+				WithAgent(state, () =>
+				{
+					string output = Request("discover 1");
+					Assert.Contains("Added " + Mac + "\nDiscovery " + Mac + "\n  name=\"" + IPGlobalProperties.GetIPGlobalProperties().HostName + ".corp.local\" description=\"Default\" system=\"\" class=1 app=\"\" version=\"\" date=\"", output);
+					Assert.Contains("\" part=\"\" serial=\"Unspecified\" hw=\"\" asset=\"\" location=\"\" capability=1\n  nic=\"Local Area Connection\" ordinal=0 type=ETHERNET dhcp=False rebooting=False\n"
+						+ "  net0 address=127.0.0.1 mask=255.255.255.0 gateway=192.168.10.1\n  net1 address=10.1.0.15 mask=255.255.0.0 gateway=10.1.0.1\n", output);
+				});
+			}
+		}
+
+		[Fact]
+		public void Identify_RunsTheDeviceIdentification()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				WithAgent(state, () =>
+				{
+					Assert.Contains("Sent identify to " + Mac, Request("identify " + Mac + " 1"));
+					Assert.True(Wait(() => StateLog("winmm.log") == "set CDAudio door open\nset CDAudio door close\n"), StateLog("winmm.log"));
+				});
+			}
+		}
+
+		[Fact]
+		public void Config_StaticAddress_RefusedWhenTaken_ElseApplied_AndEchoed()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				File.WriteAllText(state.File("arp.txt"), "127.0.0.3 00-11-22-33-44-55\n");
+				WithAgent(state, () =>
+				{
+					Request("config " + Mac + " 127.0.0.3 255.0.0.0");
+					Assert.True(Wait(() => AgentLog().Contains("NetConfig:  Failure setting IP Addresses for Nic ETHERNET0 :  IP Address 127.0.0.3 is already assigned")));
+					Assert.Equal("", StateLog("wmi.log"));
+
+					string output = Request("config " + Mac + " 127.0.0.2 255.0.0.0 127.0.0.254");
+					Assert.Contains("Config " + Mac + "\n", output);
+					Assert.Contains("  nic=\"Local Area Connection\" ordinal=0 type=ETHERNET dhcp=False rebooting=False\n  net0 address=127.0.0.2 mask=255.0.0.0 gateway=127.0.0.254\n", output);
+					string wmi = StateLog("wmi.xml");
+					Assert.Contains("<value>127.0.0.2</value></property>\n      <property name=\"IPSubnet\" type=\"string[]\"><value>255.0.0.0</value></property>\n      <property name=\"DefaultIPGateway\" type=\"string[]\"><value>127.0.0.254</value>", wmi);
+
+					// Each reply first routes the control point's address through the device's primary address, on the arrival interface (the loopback).
+					int lo = NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback).GetIPProperties().GetIPv4Properties().Index;
+					bool ownAddress = Dns.GetHostByName(Dns.GetHostName()).AddressList.Contains(IPAddress.Loopback);
+					Assert.StartsWith(ownAddress ? "" : "127.0.0.1 255.255.255.255 127.0.0.1 " + lo + " 3 3\n", StateLog("routes.txt"));
+				});
+			}
+		}
+
+		[Fact]
+		public void Config_Dhcp_OnTheUpInterface()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, NetworkInterface.GetAllNetworkInterfaces().First(n => n.OperationalStatus == OperationalStatus.Up).Id);
+				WithAgent(state, () =>
+				{
+					Assert.Contains(" dhcp=True rebooting=False\n", Request("config " + Mac + " dhcp"));
+					Assert.EndsWith("EnableDHCP() = 0\n", StateLog("wmi.log"));
+					Assert.Contains(">00:15:5D:0A:00:01</property>\n      <property name=\"IPEnabled\" type=\"boolean\">true</property>\n      <property name=\"DHCPEnabled\" type=\"boolean\">true<", StateLog("wmi.xml"));
+				});
+			}
+		}
+
+		[Fact]
+		public void Rename_SetsTheHostName_AndRebootsAfterBye()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				WithAgent(state, () =>
+				{
+					string output = Request("rename " + Mac + " pf-node7");
+					Assert.Equal("pf-node7\n", StateLog("hostname"));
+					Assert.Contains(" rebooting=True\n", output);
+					Assert.EndsWith("Bye " + Mac + "\n", output);
+					Assert.True(Wait(() => StateLog("wmi.log").EndsWith(" Win32Shutdown(Flags=2, Reserved=0) = 0\n")), StateLog("wmi.log"));
+				});
+			}
+		}
+
+		[Fact]
+		public void Reboot_ByeThenTheShutdownRecorded()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				WithAgent(state, () =>
+				{
+					string output = Request("reboot " + Mac);
+					Assert.Contains("Config " + Mac + "\n", output);
+					Assert.Contains(" rebooting=True\n", output);
+					Assert.EndsWith("Bye " + Mac + "\n", output);
+					Assert.Equal("AdjustTokenPrivileges SeShutdownPrivilege enabled\n", StateLog("advapi32.log"));
+					Assert.True(Wait(() => StateLog("wmi.log") == "Win32_OperatingSystem.Name=\"Windows|C:\\Windows|\\Device\\Harddisk0\\Partition1\" Win32Shutdown(Flags=2, Reserved=0) = 0\n"), StateLog("wmi.log"));
+				});
+			}
+		}
+
+		[Fact]
+		public void NicInfoList_TheDevicesNics()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				WithAgent(state, () =>
+				{
+					Assert.Contains("NicInfoList " + Mac + "\n"
+						+ "  NIC 0 ETHERNET \"Local Area Connection\" \"Ethernet Adapter\" Unknown mac=00:15:5D:0A:00:01 dhcp=False address=127.0.0.1 mask=255.255.255.0 gateway=192.168.10.1 dns=192.168.10.1,0.0.0.0 suffix=\"\"\n"
+						+ "  NIC 1 ETHERNET \"Local Area Connection 2\" \"Ethernet Adapter #2\" Unknown mac=00:15:5D:0A:00:02 dhcp=True address=10.1.0.15 mask=255.255.0.0 gateway=10.1.0.1 dns=10.1.0.1,0.0.0.0 suffix=\"example.local\"\n",
+						Request("nics " + Mac));
+				});
+			}
+		}
+
+		/// <summary>
+		/// Gives the sample machine's first adapter the loopback address (in the WMI repository and its TCP/IP
+		/// parameters) and, when id is given, that interface id of this machine.
+		/// </summary>
+		static void Loopback(StateDir state, string id)
+		{
+			string reg = state.File("registry", "LocalMachine", "system", "currentcontrolset"), a = Adapter1.ToLowerInvariant();
+			foreach (string file in new[] { state.File("wmi.xml"), Path.Combine(reg, "services/tcpip/parameters/interfaces", a, "values.xml") })
+				File.WriteAllText(file, File.ReadAllText(file).Replace("192.168.10.20", "127.0.0.1").Replace(Adapter1, id ?? Adapter1));
+			foreach (string key in id == null ? new string[0] : new[] { "services/tcpip/parameters/interfaces", "control/network/{4d36e972-e325-11ce-bfc1-08002be10318}" })
+				Directory.Move(Path.Combine(reg, key, a), Path.Combine(reg, key, id.ToLowerInvariant()));
+		}
+
+		/// <summary>The example beside this test assembly (out/tests, or the agent's folder in its domain).</summary>
+		static string ControlPointExe
+		{
+			get { return Path.Combine(Path.GetDirectoryName(typeof(NetConfigTests).Assembly.Location), "NetConfigControlPoint.exe"); }
+		}
+
+		/// <summary>Runs the control point once the agent's device has said hello (so it listens); returns its output.</summary>
+		static string Request(string args)
+		{
+			Assert.True(Wait(() => AgentLog().Contains("NetConfig Device:  Successfully updated Primary NIC info")), AgentLog());
+			using (Process p = Process.Start(new ProcessStartInfo("mono", "\"" + ControlPointExe + "\" " + args) { UseShellExecute = false, RedirectStandardOutput = true }))
+			{
+				string output = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return output;
+			}
+		}
+
+		static string AgentLog()
+		{
+			string dir = Path.Combine(Environment.GetEnvironmentVariable("STUBS_STATE_DIR"), "eventlog");
+			return !Directory.Exists(dir) ? "" : string.Concat(Directory.GetFiles(dir, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+		}
+
+		static Process Start(string file, string args, StateDir state, StringBuilder output)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true };
+			foreach (KeyValuePair<string, string> e in state.Env)
+				psi.EnvironmentVariables[e.Key] = e.Value;
+			Process p = Process.Start(psi);
+			p.OutputDataReceived += (s, e) => { lock (output) output.Append(e.Data).Append('\n'); };
+			p.BeginOutputReadLine();
+			return p;
+		}
+
+		static string Text(StringBuilder output)
+		{
+			lock (output)
+				return output.ToString();
+		}
+	}
+}
