@@ -68,9 +68,9 @@ namespace IxmeZo.Tests
 					cNetworkDevice device = NetConfigDevice();
 					Assert.Equal(2, device.getNumNics());
 					Assert.Equal("Default", device.getDeviceDescription());
-					Assert.Equal("Unspecified", device.getSerialNumber());
+					Assert.Equal("NotImplementedYet", device.getSerialNumber());
 					device.identifyYourself(0);
-					Assert.True(Wait(() => StateLog("winmm.log") == "set CDAudio door open\nset CDAudio door close\n"));
+					Assert.True(Wait(() => StateLog("omconfig.log") == "chassis leds led=identify flash=on timeout=0\n" && StateLog("sysled.log") == "none off\n"));
 				});
 			}
 		}

@@ -29,7 +29,7 @@ namespace K2ClientDeviceIdentificationPlugin
     /// <summary>
     /// The GUID must match the status server's interface so the cast from the COM object succeeds.
     /// </summary>
-    [Guid("94959548-CD59-4861-9175-192D2B44BE6A"),
+    [ComImport, Guid("94959548-CD59-4861-9175-192D2B44BE6A"),
      InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface ISysLed
     {

@@ -1,7 +1,5 @@
 using System.Diagnostics;
 using IxmeZo.ProductFrame.Common;
-using IxmeZo.ProductFrame.Common.CommonService;
-using IxmeZo.ProductFrame.Common.ServicesData;
 
 namespace IxmeZo.ProductFrame.DiscoveryAgent.Dell
 {

@@ -1,0 +1,96 @@
+namespace IxmeZo.Tests
+{
+	using System.IO;
+	using System.Linq;
+	using IxmeZo.NetConfig.NetworkDevice;
+	using IxmeZo.ProductFrame.Common;
+	using IxmeZo.ProductFrame.DiscoveryAgent;
+	using IxmeZo.ProductFrame.Networking;
+	using Microsoft.Win32;
+	using Xunit;
+
+	/// <summary>
+	/// The K2 client (011) and Dell (002) device identification plug-ins as the agent loads them from its
+	/// config, asked through the web service and the NetConfig device.
+	/// </summary>
+	public class DeviceIdentificationTests
+	{
+		const string Port = "18367", Blink = "green on\nyellow on\nred on\n";
+
+		[Fact]
+		public void Identify_NoPluginIdentifies_TrayOpensAndCloses()
+		{
+			using (StateDir state = new StateDir())
+			{
+				state.Env["PATH"] = "/usr/bin:/bin";
+				Directory.Delete(state.File("registry", "LocalMachine", "software", "classes", "clsid", "{39d0005a-b8da-4871-96e3-2d76dfef2e3c}"), true);
+				WithAgent(state, () =>
+				{
+					string error;
+					Assert.True(new PFConfigWebService().IdentifyDevice(1, "test", out error));
+					Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("winmm.log") == "set CDAudio door open\nset CDAudio door close\n"));
+				});
+				string log = string.Concat(Directory.GetFiles(state.File("eventlog"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+				Assert.Contains("Unable to instaniate IxmeZo System Status Server COM Object.  Error Code:  80040154", log);
+				Assert.Contains("Error starting omconfig.exe process", log);
+				Assert.Equal("", state.Log("sysled.log"));
+			}
+		}
+
+		[Fact]
+		public void Identify_AgainDuringABlink_LedNotRestarted()
+		{
+			using (StateDir state = new StateDir())
+			{
+				WithAgent(state, () =>
+				{
+					string error;
+					PFConfigWebService ws = new PFConfigWebService();
+					Assert.True(ws.IdentifyDevice(1, "test", out error) && ws.IdentifyDevice(5, "test", out error));
+					Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("sysled.log").EndsWith("none off\n")));
+					Assert.Equal(Blink + Blink + "none off\n", DiscoveryAgentTests.StateLog("sysled.log"));
+					Assert.Equal("chassis leds led=identify flash=on timeout=1\nchassis leds led=identify flash=on timeout=5\n", DiscoveryAgentTests.StateLog("omconfig.log"));
+				});
+			}
+		}
+
+		[Fact]
+		public void SerialNumber_FromK2RegistryKey_EmptyFallsToDell()
+		{
+			using (StateDir state = new StateDir())
+			{
+				state.SetValues("SOFTWARE\\141144115411", "serialnumber", "K2C-0042");
+				WithAgent(state, () =>
+				{
+					cNetworkDevice device = new cNetworkDevice(0, PFConfigWebService.NetworkInterfaceManager, PFConfigWebService.DeviceIdentification, PFConfigWebService.EventLogger, 1);
+					Assert.Equal("K2C-0042", device.getSerialNumber());
+					using (RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\141144115411", true))
+						key.SetValue("serialnumber", "");
+					Assert.Equal("NotImplementedYet", device.getSerialNumber());
+				});
+			}
+		}
+
+		[Fact]
+		public void DeviceType_FirstPluginAnswerElseSetting_InInterfaceInfoList()
+		{
+			using (StateDir state = new StateDir())
+				WithAgent(state, () => Assert.Equal("K2SummitClient", DeviceType()), "ProductFrameDeviceType", "K2SummitClient");
+			using (StateDir state = new StateDir())
+				WithAgent(state, () => Assert.Equal("K2Client", DeviceType()), "ProductFrameDeviceType", "K2SummitClient",
+					"DeviceIdentificationPlugins", "<ArrayOfString><string>K2ClientDeviceIdentificationPlugin.dll</string><string>IxmeZo.Tests.dll</string><string>DellServerDeviceIdentificationPlugin.dll</string></ArrayOfString>");
+		}
+
+		static string DeviceType()
+		{
+			string xml, error;
+			Assert.True(new PFConfigWebService().GetNetworkInterfaceInfoList(out xml, out error));
+			return ((NetworkInterfaceInfoList)XmlSerialization.DeserializeFromString(xml, typeof(NetworkInterfaceInfoList))).DeviceType;
+		}
+
+		static void WithAgent(StateDir state, System.Action body, params string[] settings)
+		{
+			DiscoveryAgentTests.WithAgent(state, body, settings.Concat(new[] { "WebServicePort", Port }).ToArray());
+		}
+	}
+}
