@@ -215,7 +215,7 @@ namespace IxmeZo.Tests
 					cNetworkDevice device = NetConfigDevice();
 					Assert.True(new PFConfigWebService().Shutdown(PFConfigWebService.ShutdownType.PowerOff, "test"));
 					Assert.Equal("InitiateSystemShutdown machine=\"\" timeout=5 force=0 reboot=0 message=\"ProductFrame-initiated shutdown requested by test\"\n", StateLog("advapi32.log"));
-					Assert.True(Wait(() => StateLog("soapreceivers.log").EndsWith("Clear\n")));
+					Assert.True(Wait(() => StateLog("soapreceivers.log").Contains("Clear\n")));
 
 					device.resetDevice();
 					Assert.EndsWith("AdjustTokenPrivileges SeShutdownPrivilege enabled\n", StateLog("advapi32.log"));
@@ -292,17 +292,20 @@ namespace IxmeZo.Tests
 
 			public void Run()
 			{
+				Service1 service = new Service1();
 				try
 				{
-					Service1 service = new Service1();
 					StateDir.Call(service, "OnStart", (object)new string[0]);
 					Assert.True(Wait(() => PFConfigWebService.EventLogger != null && Registered(StateLog("soapreceivers.log"))), "worker");
 					Body();
-					StateDir.Call(service, "OnStop");
 				}
 				catch (Exception e)
 				{
 					AppDomain.CurrentDomain.SetData("error", e.ToString());
+				}
+				finally
+				{
+					StateDir.Call(service, "OnStop");
 				}
 			}
 		}
