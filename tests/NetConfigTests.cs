@@ -55,11 +55,12 @@ namespace IxmeZo.Tests
 			{
 				Loopback(state, null);
 				File.WriteAllText(state.File("dnsdomain"), "corp.local\n");
+				state.SetValues("SOFTWARE\\141144115411", "serialnumber", "K2C-0042");
 				WithAgent(state, () =>
 				{
 					string output = Request("discover 1");
 					Assert.Contains("Added " + Mac + "\nDiscovery " + Mac + "\n  name=\"" + IPGlobalProperties.GetIPGlobalProperties().HostName + ".corp.local\" description=\"Default\" system=\"\" class=1 app=\"\" version=\"\" date=\"", output);
-					Assert.Contains("\" part=\"\" serial=\"Unspecified\" hw=\"\" asset=\"\" location=\"\" capability=1\n  nic=\"Local Area Connection\" ordinal=0 type=ETHERNET dhcp=False rebooting=False\n"
+					Assert.Contains("\" part=\"\" serial=\"K2C-0042\" hw=\"\" asset=\"\" location=\"\" capability=1\n  nic=\"Local Area Connection\" ordinal=0 type=ETHERNET dhcp=False rebooting=False\n"
 						+ "  net0 address=127.0.0.1 mask=255.255.255.0 gateway=192.168.10.1\n  net1 address=10.1.0.15 mask=255.255.0.0 gateway=10.1.0.1\n", output);
 				});
 			}
@@ -74,7 +75,8 @@ namespace IxmeZo.Tests
 				WithAgent(state, () =>
 				{
 					Assert.Contains("Sent identify to " + Mac, Request("identify " + Mac + " 1"));
-					Assert.True(Wait(() => StateLog("winmm.log") == "set CDAudio door open\nset CDAudio door close\n"), StateLog("winmm.log"));
+					Assert.True(Wait(() => StateLog("sysled.log") == "green on\nyellow on\nred on\ngreen on\nyellow on\nred on\nnone off\n"), StateLog("sysled.log"));
+					Assert.Equal("chassis leds led=identify flash=on timeout=1\n", StateLog("omconfig.log"));
 				});
 			}
 		}
