@@ -49,7 +49,11 @@ namespace IxmeZo.Tests
 					Assert.True(ws.IdentifyDevice(1, "test", out error) && ws.IdentifyDevice(5, "test", out error));
 					Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("sysled.log").EndsWith("none off\n")));
 					Assert.Equal(Blink + Blink + "none off\n", DiscoveryAgentTests.StateLog("sysled.log"));
-					Assert.Equal("chassis leds led=identify flash=on timeout=1\nchassis leds led=identify flash=on timeout=5\n", DiscoveryAgentTests.StateLog("omconfig.log"));
+					// Each request starts omconfig.exe on its own, so their records may land in either order.
+					Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("omconfig.log").Split('\n').Length == 3));
+					string omconfig = DiscoveryAgentTests.StateLog("omconfig.log");
+					Assert.Contains("chassis leds led=identify flash=on timeout=1\n", omconfig);
+					Assert.Contains("chassis leds led=identify flash=on timeout=5\n", omconfig);
 				});
 			}
 		}

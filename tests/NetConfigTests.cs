@@ -76,7 +76,7 @@ namespace IxmeZo.Tests
 				{
 					Assert.Contains("Sent identify to " + Mac, Request("identify " + Mac + " 1"));
 					Assert.True(Wait(() => StateLog("sysled.log") == "green on\nyellow on\nred on\ngreen on\nyellow on\nred on\nnone off\n"), StateLog("sysled.log"));
-					Assert.Equal("chassis leds led=identify flash=on timeout=1\n", StateLog("omconfig.log"));
+					Assert.True(Wait(() => StateLog("omconfig.log") == "chassis leds led=identify flash=on timeout=1\n"), StateLog("omconfig.log"));
 				});
 			}
 		}

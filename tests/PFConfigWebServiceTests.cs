@@ -38,7 +38,7 @@ namespace IxmeZo.Tests
 
 				Assert.Equal(new[] { "true", "No Error" }, Values(Call("IdentifyDevice", "durationInSeconds", 1, "requestor", "test"), "IdentifyDeviceResult", "errorMessage"));
 				Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("sysled.log") == "green on\nyellow on\nred on\ngreen on\nyellow on\nred on\nnone off\n"));
-				Assert.Equal("chassis leds led=identify flash=on timeout=1\n", DiscoveryAgentTests.StateLog("omconfig.log"));
+				Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("omconfig.log") == "chassis leds led=identify flash=on timeout=1\n"));
 				Assert.Equal(new[] { "true", "" }, Values(Call("PingRemoteIPAddress", "ipAddress", "127.0.0.1", "requestor", "test"), "PingRemoteIPAddressResult", "details"));
 			}, "example.local");
 		}
