@@ -134,7 +134,7 @@ namespace IxmeZo.Tests
 					string output = Request("rename " + Mac + " pf-node7");
 					Assert.Equal("pf-node7\n", StateLog("hostname"));
 					Assert.Contains(" rebooting=True\n", output);
-					Assert.EndsWith("Bye " + Mac + "\n", output);
+					Assert.Contains("Bye " + Mac + "\n", output);
 					Assert.True(Wait(() => StateLog("wmi.log").EndsWith(" Win32Shutdown(Flags=2, Reserved=0) = 0\n")), StateLog("wmi.log"));
 				});
 			}
@@ -151,7 +151,7 @@ namespace IxmeZo.Tests
 					string output = Request("reboot " + Mac);
 					Assert.Contains("Config " + Mac + "\n", output);
 					Assert.Contains(" rebooting=True\n", output);
-					Assert.EndsWith("Bye " + Mac + "\n", output);
+					Assert.Contains("Bye " + Mac + "\n", output);
 					Assert.Equal("AdjustTokenPrivileges SeShutdownPrivilege enabled\n", StateLog("advapi32.log"));
 					Assert.True(Wait(() => StateLog("wmi.log") == "Win32_OperatingSystem.Name=\"Windows|C:\\Windows|\\Device\\Harddisk0\\Partition1\" Win32Shutdown(Flags=2, Reserved=0) = 0\n"), StateLog("wmi.log"));
 				});

@@ -79,6 +79,9 @@ namespace NetConfigControlPoint
             finally
             {
                 controller.StopCommunications();
+                // Closing the receive socket completes its pending receives on pool threads; Mono
+                // aborts the runtime if the process exits while they still run.
+                Thread.Sleep(500);
             }
         }
 
