@@ -74,5 +74,29 @@ namespace IxmeZo.Tests
 				Assert.Equal(new[] { "12", "0" }, Calculate(custom));
 			}
 		}
+
+		[Fact]
+		public void TypedSingleDigits_AreCounted()
+		{
+			using (Form aurora = Select("Aurora Edit Client"))
+			{
+				aurora.Show();
+				// As a user does: focus the box, select its text, type the number, Tab away.
+				foreach (string entry in new[] { "bitRateBox 50", "videoBox 1", "audioBox 4", "streamBox 2" })
+				{
+					NumericUpDown box = StateDir.Field<NumericUpDown>(aurora, entry.Split(' ')[0]);
+					box.Focus();
+					box.Select(0, box.Text.Length);
+					Control text = box.Controls[1];
+					// The keys go to the box's window procedure as the message loop hands them on.
+					foreach (char digit in entry.Split(' ')[1])
+						StateDir.Call(text, "WndProc", Message.Create(text.Handle, 0x102 /* WM_CHAR */, (IntPtr)digit, IntPtr.Zero));
+					Message tab = Message.Create(text.Handle, 0x100 /* WM_KEYDOWN */, (IntPtr)Keys.Tab, IntPtr.Zero);
+					text.PreProcessMessage(ref tab);
+				}
+				StateDir.Field<Button>(aurora, "calculateButton").PerformClick();
+				Assert.Equal(new[] { "13", "33" }, new[] { StateDir.Field<TextBox>(aurora, "bandwidthBox").Text, StateDir.Field<TextBox>(aurora, "rvioBox").Text });
+			}
+		}
 	}
 }

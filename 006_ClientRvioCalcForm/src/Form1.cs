@@ -149,6 +149,15 @@ namespace ClientRvioCalcForm
 			Int64 bandwidth = 0;
 			Int64 recommendedRvio = 0;
 
+			//	Mono's NumericUpDown can leave a single typed digit out of
+			//	Value, so each box first takes the number it shows
+			foreach (NumericUpDown box in new NumericUpDown[] { bitRateBox, videoBox, audioBox, streamBox, videoIOBox, audioIOBox })
+			{
+				Decimal shown;
+				if (Decimal.TryParse(box.Text, out shown))
+					box.Value = Math.Min(box.Maximum, Math.Max(box.Minimum, shown));
+			}
+
 			//	The IO sizes are entered in kilobytes and converted
 			//	to bytes here, so that the math in unit of bytes
 			//	provides more accurate results
