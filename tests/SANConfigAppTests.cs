@@ -13,14 +13,26 @@ namespace IxmeZo.Tests
 	/// Answers the program's modal dialogs in turn, each step on the top one, from the message loop
 	/// that ShowDialog runs.
 	/// </summary>
-	sealed class Dialogs : IDisposable
+	sealed class Dialogs : IDisposable, IMessageFilter
 	{
 		readonly Queue<Action<Form>> steps;
+		// A dialog's loop ends only after a message that follows its answer: each step waits for one,
+		// and posts one through this control.
+		readonly Control wake = new Control();
+		bool waiting;
 
 		public Dialogs(params Action<Form>[] steps)
 		{
 			this.steps = new Queue<Action<Form>>(steps);
+			wake.CreateControl();
+			Application.AddMessageFilter(this);
 			Application.Idle += Idle;
+		}
+
+		public bool PreFilterMessage(ref Message m)
+		{
+			waiting = false;
+			return false;
 		}
 
 		void Idle(object sender, EventArgs e)
@@ -29,8 +41,10 @@ namespace IxmeZo.Tests
 			foreach (Form f in Application.OpenForms)
 				if (f.Modal && f.Visible)
 					top = f;
-			if (top == null || steps.Count == 0)
+			if (top == null || steps.Count == 0 || waiting)
 				return;
+			waiting = true;
+			wake.BeginInvoke(new MethodInvoker(delegate { }));
 			try
 			{
 				steps.Dequeue()(top);
@@ -53,6 +67,8 @@ namespace IxmeZo.Tests
 		public void Dispose()
 		{
 			Application.Idle -= Idle;
+			Application.RemoveMessageFilter(this);
+			wake.Dispose();
 			if (error != null)
 				throw new Exception("dialog step failed", error);
 			Assert.Empty(steps);
@@ -209,6 +225,8 @@ namespace IxmeZo.Tests
 				Environment.SetEnvironmentVariable("STUBS_STATE_DIR", state.Path_);
 				Environment.SetEnvironmentVariable("PATH", state.Env["PATH"]);
 				san.PortAssignments();
+				san.LaunchStorageMgr();
+				san.LaunchDbServerDisplay();
 			}
 			finally
 			{
@@ -219,6 +237,10 @@ namespace IxmeZo.Tests
 			for (int i = 0; i < 50 && state.Log("IExplore.log") == string.Empty; i++)
 				System.Threading.Thread.Sleep(100);
 			Assert.Equal(state.File("PortAssignments.html") + "\n", state.Log("IExplore.log"));
+			// The primary file system server and the database server, k2-a1 both.
+			for (int i = 0; i < 50 && state.Log("ServerControlPanel.log") == string.Empty; i++)
+				System.Threading.Thread.Sleep(100);
+			Assert.Equal(new[] { "k2-a1\n", "k2-a1\n" }, new[] { state.Log("StorageUtility.log"), state.Log("ServerControlPanel.log") });
 
 			// Saved on a configured server (k2-a1 is primary), so removal asks once.
 			using (new Dialogs(f => Dialogs.Answer(f, DialogResult.Yes)))
@@ -265,6 +287,29 @@ namespace IxmeZo.Tests
 			Assert.Equal(3, doc.SelectNodes("/SAN/Device").Count);
 			Assert.NotNull(doc.SelectSingleNode("/SAN/Device[@Hostname='k2-p1']/Roles/Role[@RoleType='K2Db']"));
 			Assert.Equal(3, Sys("Plant").Nodes.Count);
+		}
+
+		[Fact]
+		public void Rename_RefusesNamesThatCannotBeSavedAndAFailedWriteChangesNothing()
+		{
+			Open();
+			SANNode san = Sys("Studio A");
+			string known = File.ReadAllText(Utils.sanConfigFile);
+			// Empty and unusable names are refused in the dialog, which stays open until Cancel.
+			using (new Dialogs(
+				f => { StateDir.Field<TextBox>(f, "nameBox").Text = " "; Dialogs.Answer(f, DialogResult.OK); },
+				f => Dialogs.Answer(f, DialogResult.OK),
+				f => { StateDir.Field<TextBox>(f, "nameBox").Text = "Quay/West"; Dialogs.Answer(f, DialogResult.OK); },
+				f => Dialogs.Answer(f, DialogResult.OK),
+				f => Dialogs.Answer(f, DialogResult.Cancel)))
+				san.RenameSAN();
+			// A name whose file cannot be written fails before the known-systems entry changes.
+			Directory.CreateDirectory(state.File("SANConfig", "Studio B.xml"));
+			using (new Dialogs(f => { StateDir.Field<TextBox>(f, "nameBox").Text = "Studio B"; Dialogs.Answer(f, DialogResult.OK); }, f => Dialogs.Answer(f, DialogResult.OK)))
+				san.RenameSAN();
+			Assert.Equal("Studio A", san.Text);
+			Assert.Equal(known, File.ReadAllText(Utils.sanConfigFile));
+			Assert.Equal("Studio A", Saved("Studio A").DocumentElement.GetAttribute("Label"));
 		}
 	}
 }

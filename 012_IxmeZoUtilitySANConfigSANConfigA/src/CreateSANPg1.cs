@@ -89,11 +89,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         protected internal override string OnWizardNext()
         {
             string name = nameBox.Text.Trim();
-            if (name == string.Empty || name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) != -1)
-            {
-                MessageBox.Show("Enter a K2 system name that can also name a file.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            if (!SANDescriptor.CheckSANName(name))
                 return null;
-            }
 
             SANDescriptor desc = new SANDescriptor();
             desc.SANName = name;

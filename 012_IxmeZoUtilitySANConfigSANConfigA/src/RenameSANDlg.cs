@@ -37,6 +37,16 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             this.Text = "Rename";
         }
 
+        /// <summary>
+        /// OK closes the dialog only with a name the system's file can take.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (DialogResult == DialogResult.OK && !SANDescriptor.CheckSANName(SANName))
+                e.Cancel = true;
+            base.OnFormClosing(e);
+        }
+
         public string SANName
         {
             get { return nameBox.Text.Trim(); }

@@ -53,6 +53,20 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         }
 
         /// <summary>
+        /// A system's name also names its file: false, after telling the user, when it is empty or
+        /// cannot name a file.
+        /// </summary>
+        public static bool CheckSANName(string sanName)
+        {
+            if (sanName == string.Empty || sanName.IndexOfAny(Path.GetInvalidFileNameChars()) != -1)
+            {
+                MessageBox.Show("Enter a K2 system name that can also name a file.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Writes the system XML and its known-systems entry (Name, UniqueId and, once a primary
         /// file system server is named, Server).
         /// </summary>
@@ -121,7 +135,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
         /// <summary>
         /// Moves the system's file (with its new Label) and known-systems entry to the new name;
-        /// false when either cannot be written or the new name is taken.
+        /// false, with both as they were, when either cannot be written or the new name is taken.
         /// </summary>
         public bool RenameSAN(string oldName, string newName)
         {
@@ -130,14 +144,16 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 XmlDocument known = LoadKnownSystems();
                 if (FindKnownSystem(known, newName) != null || File.Exists(ConfigFile(newName)))
                     return false;
+                // The new file is written first: the entry is changed only once it stands.
+                XmlDocument renamed = (XmlDocument)SANConfigXmlDoc.Clone();
+                renamed.DocumentElement.SetAttribute("Label", newName);
+                renamed.Save(ConfigFile(newName));
                 XmlElement system = FindKnownSystem(known, oldName);
                 if (system != null)
                 {
                     system.SetAttribute("Name", newName);
                     known.Save(utils.sanConfigFile);
                 }
-                SANConfigXmlDoc.DocumentElement.SetAttribute("Label", newName);
-                SANConfigXmlDoc.Save(ConfigFile(newName));
                 File.Delete(ConfigFile(oldName));
                 return true;
             }
