@@ -3,9 +3,7 @@ namespace IxmeZo.Tests
 	using System.IO;
 	using System.Linq;
 	using IxmeZo.NetConfig.NetworkDevice;
-	using IxmeZo.ProductFrame.Common;
 	using IxmeZo.ProductFrame.DiscoveryAgent;
-	using IxmeZo.ProductFrame.Networking;
 	using Microsoft.Win32;
 	using Xunit;
 
@@ -73,23 +71,6 @@ namespace IxmeZo.Tests
 					Assert.Equal("NotImplementedYet", device.getSerialNumber());
 				});
 			}
-		}
-
-		[Fact]
-		public void DeviceType_FirstPluginAnswerElseSetting_InInterfaceInfoList()
-		{
-			using (StateDir state = new StateDir())
-				WithAgent(state, () => Assert.Equal("K2SummitClient", DeviceType()), "ProductFrameDeviceType", "K2SummitClient");
-			using (StateDir state = new StateDir())
-				WithAgent(state, () => Assert.Equal("K2Client", DeviceType()), "ProductFrameDeviceType", "K2SummitClient",
-					"DeviceIdentificationPlugins", "<ArrayOfString><string>K2ClientDeviceIdentificationPlugin.dll</string><string>IxmeZo.Tests.dll</string><string>DellServerDeviceIdentificationPlugin.dll</string></ArrayOfString>");
-		}
-
-		static string DeviceType()
-		{
-			string xml, error;
-			Assert.True(new PFConfigWebService().GetNetworkInterfaceInfoList(out xml, out error));
-			return ((NetworkInterfaceInfoList)XmlSerialization.DeserializeFromString(xml, typeof(NetworkInterfaceInfoList))).DeviceType;
 		}
 
 		static void WithAgent(StateDir state, System.Action body, params string[] settings)

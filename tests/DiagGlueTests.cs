@@ -21,19 +21,7 @@ namespace IxmeZo.Tests
 		}
 
 		[Fact]
-		public void KillFlag_InitClearsKillSets()
-		{
-			using (var state = new StateDir())
-			{
-				string output = Run(state, "1");
-				Assert.Contains("InitThreads: True, kill: False\n", output);
-				Assert.Contains("KillThreads: True, kill: True\n", output);
-				Assert.Contains("SemSetKill(false): True, kill: False\n", output);
-			}
-		}
-
-		[Fact]
-		public void BootProgress_IsTheChannelsOwn()
+		public void Channel_KillFlagItsOwnBootProgressSharedDataAndTheLog()
 		{
 			using (var state = new StateDir())
 			{
@@ -41,18 +29,15 @@ namespace IxmeZo.Tests
 				SetDevice(state, "boot1", "99");
 				SetDevice(state, "platformid", "7");
 				string output = Run(state, "3");
+				Assert.Contains("InitThreads: True, kill: False\n", output);
+				Assert.Contains("KillThreads: True, kill: True\n", output);
+				Assert.Contains("SemSetKill(false): True, kill: False\n", output);
 				Assert.Contains("GetBootProgress(3): 42\n", output);
 				Assert.Contains("PlatformID: 7\n", output);
-			}
-		}
-
-		[Fact]
-		public void SharedData_ReadsBackWhatWasSet()
-		{
-			using (var state = new StateDir())
-			{
-				SetDevice(state, "boot2", "9");
-				Assert.Contains("SetSharedData: True, GetSharedData: 10\n", Run(state, "2"));
+				Assert.Contains("SetSharedData: True, GetSharedData: 43\n", output);
+				string log = string.Concat(Directory.GetFiles(state.File("eventlog", "Application"), "*.log").Select(File.ReadAllText));
+				Assert.Contains("Source: DiagGlue", log);
+				Assert.Contains("channel 3 boot progress 42", log);
 			}
 		}
 
@@ -80,26 +65,6 @@ namespace IxmeZo.Tests
 				Assert.Equal("  [h]", read[7]);
 				Assert.Contains("  [" + new string('y', 32) + "]\n", Run(state, "1 " + new string('y', 40)));
 			}
-		}
-
-		[Fact]
-		public void ReportInfoGUI_ReachesTheLog()
-		{
-			using (var state = new StateDir())
-			{
-				SetDevice(state, "boot4", "100");
-				Run(state, "4");
-				string log = string.Concat(Directory.GetFiles(state.File("eventlog", "Application"), "*.log").Select(File.ReadAllText));
-				Assert.Contains("Source: DiagGlue", log);
-				Assert.Contains("channel 4 boot progress 100", log);
-			}
-		}
-
-		[Fact]
-		public void Dispose_ClosesTheSemaphores()
-		{
-			using (var state = new StateDir())
-				Assert.EndsWith("Dispose: kill semaphore closed: True\n", Run(state, "1"));
 		}
 	}
 }

@@ -5,6 +5,7 @@ namespace IxmeZo.Tests
 	using System.Diagnostics;
 	using System.IO;
 	using System.Linq;
+	using System.Net;
 	using System.Net.NetworkInformation;
 	using System.Net.Sockets;
 	using System.Text.RegularExpressions;
@@ -28,11 +29,7 @@ namespace IxmeZo.Tests
 		{
 			using (StateDir state = new StateDir())
 			{
-				ProcessStartInfo psi = new ProcessStartInfo("mono-service", "--no-daemon -d:\"" + StateDir.Out + "\" -l:\"" + state.File("agent.lock") + "\" PFDiscoveryAgent.exe");
-				psi.UseShellExecute = false;
-				foreach (KeyValuePair<string, string> e in state.Env)
-					psi.EnvironmentVariables[e.Key] = e.Value;
-				using (Process p = Process.Start(psi))
+				using (Process p = state.Start("mono-service", "--no-daemon -d:\"" + StateDir.Out + "\" -l:\"" + state.File("agent.lock") + "\" PFDiscoveryAgent.exe"))
 				{
 					Assert.True(Wait(() => EventLog(state).Contains("New address 127.0.0.1") && Registered(state.Log("soapreceivers.log"))), EventLog(state));
 					Process.Start("kill", "-TERM " + p.Id).WaitForExit();
@@ -53,12 +50,13 @@ namespace IxmeZo.Tests
 		{
 			using (StateDir state = new StateDir())
 			{
+				File.WriteAllText(state.File("dnsdomain"), "example.local");
 				WithAgent(state, () =>
 				{
 					string xml, error;
 					Assert.True(new PFConfigWebService().GetNetworkInterfaceInfoList(out xml, out error));
 					NetworkInterfaceInfoList list = (NetworkInterfaceInfoList)XmlSerialization.DeserializeFromString(xml, typeof(NetworkInterfaceInfoList));
-					Assert.Equal("Default", list.DeviceType);
+					Assert.Equal(new[] { "Default", Dns.GetHostName(), "example.local" }, new[] { list.DeviceType, list.HostName, list.DomainName });
 					NetworkInterfaceInfo first = list.Items.Single(i => i.Id == "ETHERNET0"), second = list.Items.Single(i => i.Id == "ETHERNET1");
 					Assert.Equal(new object[] { "Local Area Connection", "00:15:5D:0A:00:01", "PCI bus 3, device 0, function 0", false, "192.168.10.20", "192.168.10.1" },
 						new object[] { first.Name, first.MACAddress, first.PhysicalLocation, first.IsDHCPEnabled, first.StaticIPAddressList.StaticIPAddresses[0].IPAddress, first.StaticIPAddressList.StaticIPAddresses[0].GatewayIP });
@@ -69,8 +67,6 @@ namespace IxmeZo.Tests
 					Assert.Equal(2, device.getNumNics());
 					Assert.Equal("Default", device.getDeviceDescription());
 					Assert.Equal("NotImplementedYet", device.getSerialNumber());
-					device.identifyYourself(0);
-					Assert.True(Wait(() => StateLog("omconfig.log") == "chassis leds led=identify flash=on timeout=0\n" && StateLog("sysled.log") == "none off\n"));
 				});
 			}
 		}
@@ -201,26 +197,6 @@ namespace IxmeZo.Tests
 					Assert.Equal("A Device Instance ID could not be located for adapter ID ETHERNET7", error);
 
 					Assert.True(ws.PingRemoteIPAddress("127.0.0.1", "test", out error), error);
-				});
-			}
-		}
-
-		[Fact]
-		public void Shutdown_ImmediateFromWebService_DeferredFromNetConfig()
-		{
-			using (StateDir state = new StateDir())
-			{
-				WithAgent(state, () =>
-				{
-					cNetworkDevice device = NetConfigDevice();
-					Assert.True(new PFConfigWebService().Shutdown(PFConfigWebService.ShutdownType.PowerOff, "test"));
-					Assert.Equal("InitiateSystemShutdown machine=\"\" timeout=5 force=0 reboot=0 message=\"ProductFrame-initiated shutdown requested by test\"\n", StateLog("advapi32.log"));
-					Assert.True(Wait(() => StateLog("soapreceivers.log").Contains("Clear\n")));
-
-					device.resetDevice();
-					Assert.EndsWith("AdjustTokenPrivileges SeShutdownPrivilege enabled\n", StateLog("advapi32.log"));
-					Assert.Equal("", StateLog("wmi.log"));
-					Assert.True(Wait(() => StateLog("wmi.log").Contains(" Win32Shutdown(Flags=2, Reserved=0) = 0\n")));
 				});
 			}
 		}

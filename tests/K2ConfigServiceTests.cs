@@ -5,7 +5,6 @@ namespace IxmeZo.Tests
 	using System.IO;
 	using System.Linq;
 	using System.Net;
-	using System.Net.Sockets;
 	using System.Threading;
 	using System.Xml.Linq;
 	using Xunit;
@@ -23,18 +22,9 @@ namespace IxmeZo.Tests
 
 			public Host()
 			{
-				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-				free.Start();
-				address = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/K2ConfigService/";
-				free.Stop();
+				address = "http://127.0.0.1:" + StateDir.FreePorts(1)[0] + "/K2ConfigService/";
 				State.Env["K2CONFIG_ADDRESS"] = address;
-				ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(StateDir.Out, "K2ConfigHost.exe") + "\"");
-				psi.UseShellExecute = false;
-				psi.RedirectStandardOutput = true;
-				psi.WorkingDirectory = StateDir.Repo;
-				foreach (var e in State.Env)
-					psi.EnvironmentVariables[e.Key] = e.Value;
-				process = Process.Start(psi);
+				process = State.Start("mono", "\"" + Path.Combine(StateDir.Out, "K2ConfigHost.exe") + "\"");
 				var line = process.StandardOutput.ReadLineAsync();
 				Assert.True(line.Wait(30000) && line.Result != null && line.Result.Contains("listening"), "K2ConfigHost did not start");
 			}

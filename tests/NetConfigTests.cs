@@ -1,7 +1,6 @@
 namespace IxmeZo.Tests
 {
 	using System;
-	using System.Collections.Generic;
 	using System.Diagnostics;
 	using System.IO;
 	using System.Linq;
@@ -213,10 +212,7 @@ namespace IxmeZo.Tests
 
 		static Process Start(string file, string args, StateDir state, StringBuilder output)
 		{
-			ProcessStartInfo psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true };
-			foreach (KeyValuePair<string, string> e in state.Env)
-				psi.EnvironmentVariables[e.Key] = e.Value;
-			Process p = Process.Start(psi);
+			Process p = state.Start(file, args);
 			p.OutputDataReceived += (s, e) => { lock (output) output.Append(e.Data).Append('\n'); };
 			p.BeginOutputReadLine();
 			return p;

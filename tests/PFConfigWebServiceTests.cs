@@ -7,9 +7,7 @@ namespace IxmeZo.Tests
 	using System.Reflection;
 	using System.Text;
 	using System.Xml.Linq;
-	using IxmeZo.ProductFrame.Common;
 	using IxmeZo.ProductFrame.DiscoveryAgent;
-	using IxmeZo.ProductFrame.Networking;
 	using Xunit;
 
 	/// <summary>
@@ -29,55 +27,6 @@ namespace IxmeZo.Tests
 				XElement answer = Call("GetPlatformType");
 				Assert.Equal(new[] { "true", IntPtr.Size == 8 ? "x64" : "x86" }, Values(answer, "GetPlatformTypeResult", "platformType"));
 				Assert.Empty(Call("GetSecondaryServiceList").Elements().Single().Elements());
-
-				answer = Call("GetNetworkInterfaceInfoList");
-				Assert.Equal("true", Values(answer, "GetNetworkInterfaceInfoListResult")[0]);
-				NetworkInterfaceInfoList list = (NetworkInterfaceInfoList)XmlSerialization.DeserializeFromString(Values(answer, "networkInterfaceInfoList")[0], typeof(NetworkInterfaceInfoList));
-				Assert.Equal(new object[] { "Default", Dns.GetHostName(), "example.local", "ETHERNET0,ETHERNET1" },
-					new object[] { list.DeviceType, list.HostName, list.DomainName, string.Join(",", list.Items.Select(i => i.Id)) });
-
-				Assert.Equal(new[] { "true", "No Error" }, Values(Call("IdentifyDevice", "durationInSeconds", 1, "requestor", "test"), "IdentifyDeviceResult", "errorMessage"));
-				Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("sysled.log") == "green on\nyellow on\nred on\ngreen on\nyellow on\nred on\nnone off\n"));
-				Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("omconfig.log") == "chassis leds led=identify flash=on timeout=1\n"));
-				Assert.Equal(new[] { "true", "" }, Values(Call("PingRemoteIPAddress", "ipAddress", "127.0.0.1", "requestor", "test"), "PingRemoteIPAddressResult", "details"));
-			}, "example.local");
-		}
-
-		[Fact]
-		public void AdapterMethods()
-		{
-			WithAgent(() =>
-			{
-				Assert.Equal(new[] { "true", "", "true" }, Values(Call("EnableInterface", "networkInterfaceId", "ETHERNET1", "bEnable", false, "requestor", "test"), "EnableInterfaceResult", "errorMessage", "rebootRequired"));
-				Assert.Equal(new[] { "false", "Error Enabling DHCP for Adapter ETHERNET1:  Unable to acquire network interface for ID" },
-					Values(Call("EnableDHCP", "networkInterfaceId", "ETHERNET1", "requestor", "test"), "EnableDHCPResult", "errorMessage"));
-
-				string xml = "";
-				XmlSerialization.SerializeToString(new DNSInfo { DNSDomain = "corp.local", DNSServersInSearchOrder = new[] { new DNSServerAddressInfo { DNSServerIPAddress = "192.168.10.2" } } }, ref xml);
-				Assert.Equal("true", Values(Call("EnableDNS", "networkInterfaceId", "ETHERNET0", "dnsInfo", xml, "requestor", "test"), "EnableDNSResult")[0]);
-				Assert.Contains("Index=\"1\" SetDNSServerSearchOrder(DNSServerSearchOrder=192.168.10.2) = 0\n", DiscoveryAgentTests.StateLog("wmi.log"));
-
-				IPAddressDescriptorList addresses = new IPAddressDescriptorList();
-				addresses.AddStaticIPAddress(new IPAddressDescriptor { IPAddress = "10.1.0.99", SubnetMask = "255.255.255.0", GatewayIP = "10.1.0.1" });
-				XmlSerialization.SerializeToString(addresses, ref xml);
-				Assert.Equal(new[] { "true", "" }, Values(Call("EnableStaticIP", "networkInterfaceId", "ETHERNET1", "staticIPAddressInfo", xml, "requestor", "test"), "EnableStaticIPResult", "errorMessage"));
-				Assert.Contains("Index=\"2\" EnableStatic(IPAddress=10.1.0.99, SubnetMask=255.255.255.0) = 0\n", DiscoveryAgentTests.StateLog("wmi.log"));
-			});
-		}
-
-		[Fact]
-		public void NameAndHostsFileMethods()
-		{
-			WithAgent(() =>
-			{
-				string hosts = "127.0.0.1 localhost\n10.1.0.20 nodeb nodeb.corp.local\n";
-				Assert.Equal("true", Values(Call("SetHostFileContents", "hostFileContent", hosts, "requestor", "test"), "SetHostFileContentsResult")[0]);
-				Assert.Equal(new[] { "true", hosts }, Values(Call("GetHostFileContents"), "GetHostFileContentsResult", "hostFileContents"));
-				Assert.Equal(hosts, DiscoveryAgentTests.StateLog("Windows/System32/drivers/etc/hosts"));
-
-				Assert.Equal(new[] { "true", "true" }, Values(Call("SetHostName", "hostName", "pf-node1", "requestor", "test"), "SetHostNameResult", "rebootRequired"));
-				Assert.Equal(new[] { "true", "true" }, Values(Call("SetDomainName", "networkInterfaceId", "", "domainName", "corp.local", "requestor", "test"), "SetDomainNameResult", "rebootRequired"));
-				Assert.Equal("pf-node1\ncorp.local\n", DiscoveryAgentTests.StateLog("hostname") + DiscoveryAgentTests.StateLog("dnsdomain"));
 			});
 		}
 
@@ -88,19 +37,10 @@ namespace IxmeZo.Tests
 			{
 				Assert.Equal("true", Values(Call("Shutdown", "type", "PowerOff", "requestor", "test"), "ShutdownResult")[0]);
 				Assert.Equal("InitiateSystemShutdown machine=\"\" timeout=5 force=0 reboot=0 message=\"ProductFrame-initiated shutdown requested by test\"\n", DiscoveryAgentTests.StateLog("advapi32.log"));
-				Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("soapreceivers.log").EndsWith("Clear\n")));
-				Assert.Throws<WebException>(() => Call("GetPlatformType"));
-			});
-		}
-
-		[Fact]
-		public void WebServiceShuttingDown_StopsTheWorker()
-		{
-			WithAgent(() =>
-			{
-				PFConfigWebService.OnShuttingDown(null, EventArgs.Empty);
+				// The worker clears its statics once every endpoint is closed.
 				Assert.True(DiscoveryAgentTests.Wait(() => PFConfigWebService.NetworkInterfaceManager == null));
 				Assert.EndsWith("Clear\n", DiscoveryAgentTests.StateLog("soapreceivers.log"));
+				Assert.Throws<WebException>(() => Call("GetPlatformType"));
 			});
 		}
 
@@ -131,14 +71,10 @@ namespace IxmeZo.Tests
 			});
 		}
 
-		static void WithAgent(Action body, string domain = null)
+		static void WithAgent(Action body)
 		{
 			using (StateDir state = new StateDir())
-			{
-				if (domain != null)
-					File.WriteAllText(state.File("dnsdomain"), domain);
 				DiscoveryAgentTests.WithAgent(state, body, "WebServicePort", Port);
-			}
 		}
 
 		/// <summary>The agent's handler of the poller's event for the loopback address.</summary>

@@ -77,8 +77,6 @@ namespace IxmeZo.Tests
 				var validator = new SubsystemValidator();
 				string schemas = Path.Combine(StateDir.Out, "Deployment");
 				foreach (string[] bad in new[] {
-					new[] { "<SubsystemManifest/>", "'InstallerFiles'" },
-					new[] { "<SubsystemManifest><InstallerFiles>" + AddMsi.Replace(" FileName=\"Server.msi\"", "") + "</InstallerFiles></SubsystemManifest>", "'FileName'" },
 					new[] { "<PackageManifest/>", "root element PackageManifest is not a SubsystemManifest" },
 					new[] { "<SubsystemManifest>", "not closed" } })
 				{

@@ -4,8 +4,6 @@ namespace IxmeZo.Tests
 	using System.Diagnostics;
 	using System.IO;
 	using System.Linq;
-	using System.Net;
-	using System.Net.Sockets;
 	using Xunit;
 
 	/// <summary>
@@ -20,24 +18,14 @@ namespace IxmeZo.Tests
 
 		public SANCfgMgrTests()
 		{
-			TcpListener[] free = Enumerable.Range(0, 3).Select(i => new TcpListener(IPAddress.Loopback, 0)).ToArray();
-			foreach (TcpListener l in free)
-				l.Start();
-			string[] ports = free.Select(l => ((IPEndPoint)l.LocalEndpoint).Port.ToString()).ToArray();
-			foreach (TcpListener l in free)
-				l.Stop();
+			string[] ports = StateDir.FreePorts(3).Select(p => p.ToString()).ToArray();
 			state.SetValues(@"SOFTWARE\IxmeZo Group\IxmeZo K2 Config", "HttpPort", ports[0], "TcpPort", ports[1], "StorageUtilityPort", ports[2]);
 			Directory.CreateDirectory(state.File("SANConfig"));
 			Directory.CreateDirectory(state.File("K2Node", "127.0.0.1"));
 			foreach (string f in Directory.GetFiles(Path.Combine(StateDir.Repo, "stubs", "K2Node", "sample")))
 				File.Copy(f, state.File("K2Node", "127.0.0.1", Path.GetFileName(f)));
 
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(StateDir.Out, "K2Node.exe") + "\" " + ports[0]);
-			psi.UseShellExecute = false;
-			psi.RedirectStandardOutput = true;
-			foreach (var e in state.Env)
-				psi.EnvironmentVariables[e.Key] = e.Value;
-			node = Process.Start(psi);
+			node = state.Start("mono", "\"" + Path.Combine(StateDir.Out, "K2Node.exe") + "\" " + ports[0]);
 			Assert.StartsWith("K2 node at", node.StandardOutput.ReadLine());
 		}
 

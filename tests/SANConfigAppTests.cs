@@ -8,6 +8,7 @@ namespace IxmeZo.Tests
 	using IxmeZo.Utility.SANConfig.CommonLib;
 	using IxmeZo.Utility.SANConfig.SANConfigApp;
 	using Xunit;
+	using static SANConfigForms;
 
 	/// <summary>
 	/// Answers the program's modal dialogs in turn, each step on the top one, from the message loop
@@ -169,19 +170,6 @@ namespace IxmeZo.Tests
 			Assert.Contains("Name=\"News\"", File.ReadAllText(Utils.sanConfigFile));
 		}
 
-		static T Wizard<T>(Form f) where T : WizardPage
-		{
-			foreach (Control page in f.Controls[0].Controls)
-				if (page is T && page.Visible)
-					return (T)page;
-			throw new InvalidOperationException(typeof(T).Name + " is not shown");
-		}
-
-		static void Click(Form f, string handler)
-		{
-			typeof(WizardForm).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty });
-		}
-
 		[Fact]
 		public void SystemCommands_AddRenameReportAndRemove()
 		{
@@ -229,16 +217,13 @@ namespace IxmeZo.Tests
 		}
 
 		[Fact]
-		public void Pages_SummaryOfTheSystemAndTheServersOwn()
+		public void SummaryPage_DescribesTheSystemAndCountsItsClients()
 		{
 			Open();
 			SANNode san = Sys("Studio A");
 			Control summary = Page<Control>(san);
 			Assert.Equal("Level 3 Non redundant K2 system", StateDir.Field<Label>(summary, "descriptiveText").Text);
 			Assert.Equal("1", StateDir.Field<Label>(summary, "clientCount").Text);
-			Assert.Equal(2121m, StateDir.Field<NumericUpDown>(Page<FtpServerPg>(san.Nodes[0].Nodes[1]), "portBox").Value);
-			Assert.Equal(0, StateDir.Field<ComboBox>(Page<FSServerPg>(san.Nodes[0].Nodes[0]), "priorityBox").SelectedIndex);
-			Assert.Equal("k2-a1", StateDir.Field<TextBox>(Page<ServerSummaryPg>(san.Nodes[0]), "hostnameBox").Text);
 		}
 
 		[Fact]

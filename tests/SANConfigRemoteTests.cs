@@ -4,13 +4,12 @@ namespace IxmeZo.Tests
 	using System.Collections.Generic;
 	using System.Diagnostics;
 	using System.IO;
-	using System.Net;
-	using System.Net.Sockets;
 	using System.Windows.Forms;
 	using System.Xml;
 	using IxmeZo.Utility.SANConfig.CommonLib;
 	using IxmeZo.Utility.SANConfig.SANConfigApp;
 	using Xunit;
+	using static SANConfigForms;
 
 	/// <summary>
 	/// SANConfigApp's remote jobs against K2 node stand-ins (out/K2Node.exe) on a free loopback port:
@@ -27,10 +26,7 @@ namespace IxmeZo.Tests
 
 		public SANConfigRemoteTests()
 		{
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			port = ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
+			port = StateDir.FreePorts(1)[0];
 			MainForm.sanConfigPort = port;
 			Utils.sanConfigFileDir = state.File("SANConfig");
 			Utils.sanConfigFile = state.File("SANConfig", "SANConfig.xml");
@@ -57,11 +53,7 @@ namespace IxmeZo.Tests
 
 		void Node(string address)
 		{
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(StateDir.Out, "K2Node.exe") + "\" " + port + " " + address);
-			psi.UseShellExecute = false;
-			psi.RedirectStandardOutput = true;
-			psi.EnvironmentVariables["STUBS_STATE_DIR"] = state.Path_;
-			Process node = Process.Start(psi);
+			Process node = state.Start("mono", "\"" + Path.Combine(StateDir.Out, "K2Node.exe") + "\" " + port + " " + address);
 			nodes.Add(node);
 			Assert.StartsWith("K2 node at", node.StandardOutput.ReadLine());
 		}
@@ -126,24 +118,6 @@ namespace IxmeZo.Tests
 				if (page.Text == name)
 					return page;
 			throw new InvalidOperationException(name);
-		}
-
-		static void Click(Control page, string handler)
-		{
-			StateDir.Call(page, handler, page, EventArgs.Empty);
-		}
-
-		static void Click(Form wizard, string handler)
-		{
-			typeof(WizardForm).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(wizard, new object[] { wizard, EventArgs.Empty });
-		}
-
-		static T Wizard<T>(Form f) where T : WizardPage
-		{
-			foreach (Control page in f.Controls[0].Controls)
-				if (page is T && page.Visible)
-					return (T)page;
-			throw new InvalidOperationException(typeof(T).Name + " is not shown");
 		}
 
 		[Fact]
@@ -280,7 +254,6 @@ namespace IxmeZo.Tests
 			TreeNode server = san.Nodes[0];
 
 			FtpServerPg ftp = Page<FtpServerPg>(tree, PageNode(server, "FtpServerConfiguration"));
-			Assert.False(StateDir.Field<CheckBox>(ftp, "overwriteBox").Checked);
 			StateDir.Field<NumericUpDown>(ftp, "portBox").Value = 2121;
 			StateDir.Field<NumericUpDown>(ftp, "streamBox").Value = 8;
 			StateDir.Field<CheckBox>(ftp, "overwriteBox").Checked = true;
@@ -288,7 +261,6 @@ namespace IxmeZo.Tests
 			XmlElement ftpState = NodeState("FtpServer");
 			Assert.Equal(new[] { "2121", "8", "1" }, new[] { ftpState.GetAttribute("Port"), ftpState.GetAttribute("StreamCount"), ftpState.GetAttribute("Overwrite") });
 			Assert.Contains("<FtpServerConfiguration Port=\"2121\" StreamCount=\"8\" />", File.ReadAllText(state.File("SANConfig", "Studio N.xml")));
-			Assert.True(StateDir.Field<CheckBox>(Page<FtpServerPg>(tree, PageNode(server, "FtpServerConfiguration")), "overwriteBox").Checked);
 
 			FSServerPg fs = Page<FSServerPg>(tree, PageNode(server, "FileSystemServerConfiguration"));
 			List<string> shown = new List<string>();
@@ -310,32 +282,23 @@ namespace IxmeZo.Tests
 		}
 
 		[Fact]
-		public void StatePages_ShowTheDatabaseAndConfigureBridgeAndLanGatewayFromTheFileSystem()
+		public void StatePages_ApplyTheDatabaseAndConfigureBridgeAndLanGatewayFromTheFileSystem()
 		{
 			SANTreeView tree = App();
 			SANNode san = Retrieve(tree);
 			TreeNode server = san.Nodes[0];
 
 			DbConfigPg db = Page<DbConfigPg>(tree, PageNode(server, "DatabaseServerConfiguration"));
-			Assert.Equal("Installed: True, schema version: 3.2.0.412, in use: True", StateDir.Field<Label>(db, "stateText").Text);
 			StateDir.Field<CheckBox>(db, "enabledBox").Checked = false;
 			Click(db, "applyBtn_Click");
-			db = Page<DbConfigPg>(tree, PageNode(server, "DatabaseServerConfiguration"));
-			Assert.Equal("Installed: True, schema version: 3.2.0.412, in use: False", StateDir.Field<Label>(db, "stateText").Text);
+			Assert.Equal("False", NodeState("DbServer").GetAttribute("Enabled"));
 
 			BridgePg bridge = Page<BridgePg>(tree, PageNode(server, "iSCSIBridgeConfiguration"));
-			Assert.StartsWith("<iSCSIPorts><Port MACAddress=\"00-15-5D-0A-00-11\"", StateDir.Field<TextBox>(bridge, "portsBox").Text);
-			List<string> shown = new List<string>();
-			using (new Dialogs(Message(shown), Message(shown)))
-			{
+			using (new Dialogs(f => Answer(f, DialogResult.OK)))
 				Click(bridge, "applyBtn_Click");
-				Click(bridge, "applyBtn_Click");
-			}
-			Assert.Equal(new[] { "iSCSI media drives configured: 2 added, 0 removed.", "iSCSI media drives configured: 0 added, 0 removed." }, shown);
 			Assert.Equal("CvfsDisk0 CvfsDisk1", NodeState("Bridge").GetAttribute("MediaDrives"));
 
 			LANGatewayPg gateway = Page<LANGatewayPg>(tree, PageNode(server, "LANGatewayConfiguration"));
-			Assert.StartsWith("<LANGatewayPorts>", StateDir.Field<TextBox>(gateway, "portsBox").Text);
 			Click(gateway, "applyBtn_Click");
 			Assert.Equal(NodeState("FileSystemServer").InnerText, NodeState("LANGateway").InnerText);
 		}

@@ -4,7 +4,11 @@ namespace IxmeZo.Tests
 	using System.Collections.Generic;
 	using System.Diagnostics;
 	using System.IO;
+	using System.Net;
+	using System.Net.Sockets;
 	using System.Reflection;
+	using System.Windows.Forms;
+	using IxmeZo.Utility.SANConfig.SANConfigApp;
 
 	/// <summary>
 	/// A temp state folder of one test: its own Mono registry (seeded from stubs/registry), event
@@ -61,12 +65,8 @@ namespace IxmeZo.Tests
 		/// <summary>Runs out/exe under Mono with this state's environment; returns exit code and output.</summary>
 		public int Run(string exe, string args, out string output, string input = null, int timeoutMs = 60000)
 		{
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Out, exe) + "\" " + args);
-			psi.UseShellExecute = false;
-			psi.RedirectStandardOutput = psi.RedirectStandardError = psi.RedirectStandardInput = true;
-			psi.WorkingDirectory = Repo;
-			foreach (KeyValuePair<string, string> e in Env)
-				psi.EnvironmentVariables[e.Key] = e.Value;
+			ProcessStartInfo psi = StartInfo("mono", "\"" + Path.Combine(Out, exe) + "\" " + args);
+			psi.RedirectStandardError = psi.RedirectStandardInput = true;
 			using (Process p = Process.Start(psi))
 			{
 				var err = p.StandardError.ReadToEndAsync();
@@ -84,6 +84,37 @@ namespace IxmeZo.Tests
 			}
 		}
 
+		/// <summary>Starts a program with this state's environment in the repository's folder; its output, and its input when asked, are the test's.</summary>
+		public Process Start(string file, string args, bool input = false)
+		{
+			ProcessStartInfo psi = StartInfo(file, args);
+			psi.RedirectStandardInput = input;
+			return Process.Start(psi);
+		}
+
+		ProcessStartInfo StartInfo(string file, string args)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Repo };
+			foreach (KeyValuePair<string, string> e in Env)
+				psi.EnvironmentVariables[e.Key] = e.Value;
+			return psi;
+		}
+
+		/// <summary>Loopback ports free at the call, as many as asked and all different.</summary>
+		public static int[] FreePorts(int count)
+		{
+			TcpListener[] free = new TcpListener[count];
+			for (int i = 0; i < count; i++)
+			{
+				free[i] = new TcpListener(IPAddress.Loopback, 0);
+				free[i].Start();
+			}
+			int[] ports = Array.ConvertAll(free, l => ((IPEndPoint)l.LocalEndpoint).Port);
+			foreach (TcpListener l in free)
+				l.Stop();
+			return ports;
+		}
+
 		public void Dispose()
 		{
 			try { Directory.Delete(Path_, true); } catch { }
@@ -98,6 +129,31 @@ namespace IxmeZo.Tests
 		public static T Field<T>(object target, string name)
 		{
 			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+		}
+	}
+
+	/// <summary>The SAN configuration app's wizards and pages, driven as their buttons are.</summary>
+	static class SANConfigForms
+	{
+		/// <summary>The wizard's page of type T, which must be the one shown.</summary>
+		internal static T Wizard<T>(Form f) where T : WizardPage
+		{
+			foreach (Control page in f.Controls[0].Controls)
+				if (page is T && page.Visible)
+					return (T)page;
+			throw new InvalidOperationException(typeof(T).Name + " is not shown");
+		}
+
+		/// <summary>A wizard's button (nextBtn_Click, finishBtn_Click, ...).</summary>
+		internal static void Click(Form wizard, string handler)
+		{
+			typeof(WizardForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(wizard, new object[] { wizard, EventArgs.Empty });
+		}
+
+		/// <summary>A page's button (applyBtn_Click, ...).</summary>
+		internal static void Click(Control page, string handler)
+		{
+			StateDir.Call(page, handler, page, EventArgs.Empty);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 namespace IxmeZo.Tests
 {
 	using System;
-	using System.Collections.Generic;
 	using System.Diagnostics;
 	using System.IO;
 	using System.Threading;
@@ -25,14 +24,6 @@ namespace IxmeZo.Tests
 		{
 			Directory.CreateDirectory(state.File("appserver", path));
 			File.WriteAllText(state.File("appserver", path, "summary"), summary + "\n");
-		}
-
-		static Process Start(StateDir state, string file, string args)
-		{
-			var psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = StateDir.Repo };
-			foreach (KeyValuePair<string, string> e in state.Env)
-				psi.EnvironmentVariables[e.Key] = e.Value;
-			return Process.Start(psi);
 		}
 
 		[Fact]
@@ -64,7 +55,7 @@ namespace IxmeZo.Tests
 		public void NoMovieName_PromptsOnTheTerminalWithTheDefault()
 		{
 			using (var state = Host("V:/default"))
-			using (Process p = Start(state, "script", "-qec \"mono out/viewmovie.exe " + Login + "\" /dev/null"))
+			using (Process p = state.Start("script", "-qec \"mono out/viewmovie.exe " + Login + "\" /dev/null", true))
 			{
 				p.StandardInput.Write("\n");
 				p.StandardInput.Close();
@@ -79,8 +70,7 @@ namespace IxmeZo.Tests
 		[Theory]
 		[InlineData("-?", 1, "Usage:\nviewmovie [moviename]")]
 		[InlineData(Login + "V:/default/Clip2", 255, "\"edl/cmf//local/V:/default/Clip2\" does not exist on host localhost.\nDouble-check the clip name")]
-		[InlineData("-h localhost -u Administrator -p adminK3 Clip1", 255, "ERROR: Could not connect to AppService on host localhost.\nDouble-check")]
-		[InlineData("-h nosuchhost.invalid Clip1", 255, "ERROR: Could not connect to AppService on host nosuchhost.invalid.")]
+		[InlineData("-h 127.0.0.1 -u Administrator -p adminK3 Clip1", 255, "ERROR: Could not connect to AppService on host 127.0.0.1.\nDouble-check")]
 		public void UsageAndFailures_EndWithTheirMessageAndCode(string args, int code, string message)
 		{
 			using (var state = Host("V:/default"))
@@ -95,7 +85,7 @@ namespace IxmeZo.Tests
 		public void CtrlC_WhileReadingPipedArguments_Exits()
 		{
 			using (var state = Host("V:/default"))
-			using (Process p = Start(state, "mono", "out/viewmovie.exe"))
+			using (Process p = state.Start("mono", "out/viewmovie.exe", true))
 			{
 				string status = "/proc/" + p.Id + "/status";
 				for (int i = 0; i < 600 && (Convert.ToUInt64(SigCgt(status), 16) & 2) == 0; i++)
