@@ -9,9 +9,10 @@
 : "${SystemRoot:=$STUBS_STATE_DIR/Windows}"
 export STUBS_STATE_DIR MONO_REGISTRY_PATH MONO_EVENTLOG_TYPE MONO_IOMAP=all WMI_REPOSITORY SystemRoot
 case ":$PATH:" in *":$PWD/stubs/bin:"*) ;; *) export PATH="$PWD/stubs/bin:$PATH" ;; esac
-mkdir -p "$STUBS_STATE_DIR" "$MONO_REGISTRY_PATH" "$SystemRoot"
-# The keys a Windows machine has, copied once; later runs keep what the programs wrote.
-cp -rn stubs/registry/. "$MONO_REGISTRY_PATH/"
+mkdir -p "$STUBS_STATE_DIR" "$SystemRoot"
+# The keys a Windows machine has, copied when the registry folder is new; later runs keep what the
+# programs and the user wrote or deleted.
+[ -e "$MONO_REGISTRY_PATH" ] || { mkdir -p "$MONO_REGISTRY_PATH" && cp -r stubs/registry/. "$MONO_REGISTRY_PATH/"; }
 # The WMI repository of the System.Management stand-in: the sample machine, also copied once.
 [ -e "$WMI_REPOSITORY" ] || cp stubs/wmi.xml "$WMI_REPOSITORY"
 # %SystemRoot% (the Windows folder: System32\drivers\etc\hosts), copied once.

@@ -1142,7 +1142,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 					}	
 					else if(item.Text == CreateSANPg2.GVIOCLIENT)
 					{
-						// New GV I/O picks are always tagged GV_IO.
+						// New GV I/O picks are always tagged GVIOClient.
 						item1.Tag = DeviceTypeEnum.GVIOClient.ToString();
 						item1.Text = CreateSANPg2.GVIOCLIENT;
 						item1.ImageIndex = 2;

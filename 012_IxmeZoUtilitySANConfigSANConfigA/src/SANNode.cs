@@ -595,7 +595,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
         /// <summary>
         /// Limits the number of servers by system type and redundancy: standalone types allow 1, or
-        /// 2 when redundant, and Level3 allows 2, or 4 when redundant. Other system types have no
+        /// 2 when redundant, and LAN (Level 3) allows 2, or 4 when redundant. Other system types have no
         /// limit here.
         /// </summary>
         private bool CanAddDevice(DeviceTypeEnum deviceTypeToAdd)

@@ -334,8 +334,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 sanName.Text = sanDesc.SANName;
 
 				string typeStr = "";
-				// The shown label is one level lower than the enum name: LEVEL2 displays "Level
-				// 1", LEVEL3 "Level 2", and so on. A type not listed leaves typeStr empty, so only
+				// The shown label is not the enum name: SNFS displays "Level 1", IFS "Level 2",
+				// LAN "Level 3", and so on. A type not listed leaves typeStr empty, so only
 				// the suffix is shown.
 				if (sanDesc.SANType == SANTypeEnum.SNFS.ToString())
 				{

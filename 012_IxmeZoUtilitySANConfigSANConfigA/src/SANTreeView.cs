@@ -865,7 +865,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                             bool isValidDevice = false;
 
                             // Device types with no mapping are accepted only when they carry the
-                            // NonK2iSCSIClient role, and then they are added as EditStation;
+                            // NonK2iSCSIClient role, and then they are added as GenericClient;
                             // otherwise the device is skipped.
                             if ( GetDeviceTypeFromSiteConfigType ( typeId, out devType ) == false )
                             {
@@ -1106,7 +1106,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         private bool GetDeviceTypeFromSiteConfigType (string deviceTypeId, out DeviceTypeEnum devType)
         {
             bool retVal = true;
-            // devType defaults to K2Media so the out parameter is always assigned; callers should
+            // devType defaults to K2Server so the out parameter is always assigned; callers should
             // only use it when the method returns true.
             devType = DeviceTypeEnum.K2Server;
             if ( deviceTypeId == SiteConfigDeviceTypeIds.K2Server.ToString() )

@@ -270,8 +270,8 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
         }
 
         /// <summary>
-        /// Raised by s_nim; reuses the stop event so shutdown follows the same path as a service
-        /// stop.
+        /// Raised by s_nim and by the web service's shutdown; reuses the stop event so shutdown
+        /// follows the same path as a service stop.
         /// </summary>
         private void OnShuttingDown(object sender, EventArgs eventArgs)
         {

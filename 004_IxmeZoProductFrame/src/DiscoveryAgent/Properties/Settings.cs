@@ -15,15 +15,12 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent.Properties
         public StringCollection NetworkConfigurationPlugins { get { return (StringCollection)this["NetworkConfigurationPlugins"]; } }
 
         [ApplicationScopedSetting]
-       
         public string ProductFrameDeviceType { get { return (string)this["ProductFrameDeviceType"]; } }
 
         [ApplicationScopedSetting]
-       
         public bool EnableNetConfig { get { return (bool)this["EnableNetConfig"]; } }
 
         [ApplicationScopedSetting]
-       
         public uint NetConfigClassID { get { return (uint)this["NetConfigClassID"]; } }
 
         [ApplicationScopedSetting]
