@@ -65,6 +65,8 @@ class viewmovie
 	static int Main(string[] args)
 	{
 		AppServerMgrProxy appServerMgrProxy = null;
+		IAppServer appServer = null;
+		IMediaMgr mediaMgr = null;
 		string programName = System.Environment.GetCommandLineArgs()[0];
 		// The "N" format gives 32 hex digits with no hyphens, so each run gets its own application
 		// id.
@@ -102,13 +104,14 @@ class viewmovie
 			appServerMgrProxy.SetHost(host);
 			appServerMgrProxy.SetUserCredentials(username, password, domain, false);
 			bool bConnectedToAppServer = false;
+			Exception connectException = null;
 			try
 			{
-				// Connection exceptions are swallowed, so every failure shows the same message and
+				// A connection exception is kept, so its cause is shown with the failure message, which
 				// exits with -1.
 				bConnectedToAppServer = appServerMgrProxy.Connect();
 			}
-			catch { }
+			catch (Exception ex) { connectException = ex; }
 			if (!bConnectedToAppServer)
 			{
 				appServerMgrProxy = null;
@@ -120,6 +123,8 @@ class viewmovie
 				Console.Write(host);
 				SetConsoleTextAttribute(hConsole, (int)(ConsoleColor.Red | ConsoleColor.Green | ConsoleColor.Blue));
 				Console.WriteLine(".");
+				if (connectException != null)
+					Console.WriteLine(connectException.Message);
 				Console.WriteLine("Double-check the host name.");
 
 
@@ -127,15 +132,16 @@ class viewmovie
 			}
 			Console.WriteLine("Successfully connected to AppService on {0}.", host);
 			bool error = false;
-			IAppServer appServer = appServerMgrProxy.CreateAppServer(sAppId, programName, out error);
+			appServer = appServerMgrProxy.CreateAppServer(sAppId, programName, out error);
 
-			IMediaMgr mediaMgr = appServer.CreateMediaMgr(programName);
+			mediaMgr = appServer.CreateMediaMgr(programName);
 
 			if (movieName.Length == 0) // No movie name provided
 			{
 				Console.Write("Which asset do you want to view? [V:/default/Clip]: ");
 				movieName = Console.ReadLine();
-				if (movieName.Length == 0)
+				// Input that has ended (null) takes the default too.
+				if (string.IsNullOrEmpty(movieName))
 					movieName = "V:/default/Clip";
 			}
 
@@ -174,9 +180,6 @@ class viewmovie
 			}
 			string sSummary = (string)mediaMgr.GetProperty(movieName, "summary");
 			Console.WriteLine(sSummary);
-			((IDisposable)mediaMgr).Dispose();
-			// The media manager is disposed before the connection that created it is closed.
-			appServer.CloseConnection();
 		}
 		catch (System.SystemException ex)
 		{
@@ -188,9 +191,19 @@ class viewmovie
 			SetConsoleTextAttribute(hConsole, (int)(ConsoleColor.Red | ConsoleColor.Green | ConsoleColor.Blue));
 			Console.WriteLine();
 			Console.WriteLine(ex);
+			return -1;
+		}
+		finally
+		{
+			// On every path the media manager is disposed before the connection that created it is
+			// closed.
+			if (mediaMgr != null)
+				((IDisposable)mediaMgr).Dispose();
+			if (appServer != null)
+				appServer.CloseConnection();
 		}
 
-		// Success and the exception handler both reach this and return 0.
+		// Only success reaches this and returns 0.
 		return 0;
 	}
 
