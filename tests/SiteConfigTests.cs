@@ -34,6 +34,19 @@ namespace IxmeZo.Tests
 		}
 
 		[Fact]
+		public void AStepThatFails_IsReportedInsteadOfCompletion()
+		{
+			using (var state = new StateDir())
+			{
+				state.SetValues(@"SYSTEM\CurrentControlSet\Services\LanmanServer\Parameters", "AutoShareServer", "1");
+				string output;
+				state.Run("SiteConfigSystemConfiguration.exe", "-n", out output);
+				Assert.Contains("An exception occurred:", output);
+				Assert.DoesNotContain("You must restart system", output);
+			}
+		}
+
+		[Fact]
 		public void Restart_OnlyOnASingleY()
 		{
 			using (var state = new StateDir())

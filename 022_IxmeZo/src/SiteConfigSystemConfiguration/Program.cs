@@ -108,8 +108,8 @@ namespace SiteConfigSystemConfiguration
                     string sChoice = Console.ReadLine();
 
                     // Only a single 'y' or 'Y' triggers the restart. Input such as "yes", an empty
-                    // line or anything else gets the reminder instead.
-                    if (sChoice.Length == 1)
+                    // line, ended input or anything else gets the reminder instead.
+                    if (sChoice != null && sChoice.Length == 1)
                     {
                         if ((sChoice[0] == 'y') || (sChoice[0] == 'Y'))
                         {
@@ -153,9 +153,9 @@ namespace SiteConfigSystemConfiguration
         }
 
         /// <summary>
-        /// The steps run in a fixed order and all share one empty catch. The first step that throws
-        /// therefore silently skips every step after it, and EnableNetConfigProtocol runs last.
-        /// Main still reports completion in that case.
+        /// The steps run in a fixed order, and EnableNetConfigProtocol runs last. The first step that
+        /// throws skips every step after it, and its exception reaches Main, which reports it instead
+        /// of completion.
         /// </summary>
         private static void ConfigureForConnection()
         {
@@ -181,6 +181,7 @@ namespace SiteConfigSystemConfiguration
             }
             catch
             {
+                throw;
             }
         }
 
@@ -390,21 +391,24 @@ namespace SiteConfigSystemConfiguration
                 Console.WriteLine("Disabling user authentication associated with Remote Desktop.");
                 // This path names ControlSet001 directly rather than CurrentControlSet. Setting
                 // UserAuthentication to 0 means connections no longer require authentication
-                // before the session is created.
+                // before the session is created. The key is left untouched when it does not exist.
                 using (RegistryKey termServerKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\ControlSet001\Control\Terminal Server\WinStations\RDP-Tcp", true))
                 {
-                    object oValue = termServerKey.GetValue("UserAuthentication");
-
-                    if (oValue != null)
+                    if (termServerKey != null)
                     {
-                        if ((Int32)oValue != 0)
+                        object oValue = termServerKey.GetValue("UserAuthentication");
+
+                        if (oValue != null)
+                        {
+                            if ((Int32)oValue != 0)
+                            {
+                                termServerKey.SetValue("UserAuthentication", 0, RegistryValueKind.DWord);
+                            }
+                        }
+                        else
                         {
                             termServerKey.SetValue("UserAuthentication", 0, RegistryValueKind.DWord);
                         }
-                    }
-                    else
-                    {
-                        termServerKey.SetValue("UserAuthentication", 0, RegistryValueKind.DWord);
                     }
                 }
 
@@ -454,6 +458,7 @@ namespace SiteConfigSystemConfiguration
 
             Process process = Process.Start(processStartInfo);
             process.WaitForExit();
+            process.Dispose();
         }
     }
 }
