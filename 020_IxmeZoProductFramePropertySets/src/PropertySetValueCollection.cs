@@ -61,14 +61,14 @@ namespace IxmeZo.ProductFrame.PropertySets
             set { m_PropertyNameValueCollection = value; }
         }
         /// <summary>
-        /// Throws when the key is already present, so each property holds a single value and
-        /// NameValueCollection never joins two values under one key.
+        /// Throws when the key is already present in any letter case, so each property holds a single
+        /// value and NameValueCollection, which ignores case, never joins two values under one key.
         /// </summary>
         public void AddPropertyValue(string strPropertyId, string strPropertyValue)
         {
             foreach (string strKey in m_PropertyNameValueCollection.Keys)
             {
-                if (strKey == strPropertyId)
+                if (string.Equals(strKey, strPropertyId, StringComparison.InvariantCultureIgnoreCase))
                 {
                     throw new Exception("Error during AddPropertyValue:  " + strPropertyId + " is already in the collection.");
                 }
