@@ -21,6 +21,7 @@ namespace SystemConfigurationCustomAction
             // Blocks setup until the tool exits; its exit code is never checked, so installation
             // continues even if configuration failed.
             process.WaitForExit();
+            process.Dispose();
 
             base.Install(stateSaver);
         }
