@@ -103,12 +103,13 @@ namespace NetworkAdapterManager
 
             uint result = uint.MaxValue;
 
-            EventLog eventLog = new EventLog();
+            EventLog eventLog = null;
 
-            // The log source is only set when it already exists. Otherwise Source stays unset and
-            // WriteEntry throws.
+            // The log is only written when its source already exists. Otherwise nothing is
+            // logged.
             if (EventLog.SourceExists("NetworkConfigSource"))
             {
+                eventLog = new EventLog();
                 eventLog.Source = "NetworkConfigSource";
                 eventLog.Log = "NetworkConfigLog";
             }
@@ -137,7 +138,7 @@ namespace NetworkAdapterManager
 
                     if (ipChanged)
                     {
-                        eventLog.WriteEntry("EnableStatic: " + newIPAddress + " : " + newSubnetMask);
+                        eventLog?.WriteEntry("EnableStatic: " + newIPAddress + " : " + newSubnetMask);
                         ManagementBaseObject setIP = adapterConfig.GetMethodParameters("EnableStatic");
                         setIP["IPAddress"] = new String[] { newIPAddress };
                         setIP["SubnetMask"] = new String[] { newSubnetMask };
@@ -163,12 +164,12 @@ namespace NetworkAdapterManager
                         // Set DefaultGateway
                         if (string.IsNullOrEmpty(newGateway))
                         {
-                            eventLog.WriteEntry("SetGateways (blank): " + newIPAddress);
+                            eventLog?.WriteEntry("SetGateways (blank): " + newIPAddress);
                             setGateways["DefaultIPGateway"] = new String[] { newIPAddress };
                         }
                         else
                         {
-                            eventLog.WriteEntry("SetGateways: " + newGateway);
+                            eventLog?.WriteEntry("SetGateways: " + newGateway);
                             setGateways["DefaultIPGateway"] = new String[] { newGateway };
                         }
 
@@ -183,21 +184,23 @@ namespace NetworkAdapterManager
             }
             catch (Exception ex)
             {
-                // Any exception ends up here, so result keeps the returnValue of the last
-                // completed call. If EnableStatic succeeded but SetGateways failed, the caller
-                // sees EnableStatic's code.
-                eventLog.WriteEntry("SetInterfaceIP exception: " + ex.Message);
+                // Any exception ends up here, so a failed SetGateways after a successful
+                // EnableStatic does not report EnableStatic's code.
+                result = uint.MaxValue;
+                eventLog?.WriteEntry("SetInterfaceIP exception: " + ex.Message);
             }
 
+            eventLog?.Dispose();
             return result;
         }
 
         public uint SetInterfaceName(uint interfaceIndex, string newName)
         {
-            EventLog eventLog = new EventLog();
+            EventLog eventLog = null;
 
             if (EventLog.SourceExists("NetworkConfigSource"))
             {
+                eventLog = new EventLog();
                 eventLog.Source = "NetworkConfigSource";
                 eventLog.Log = "NetworkConfigLog";
             }
@@ -212,6 +215,7 @@ namespace NetworkAdapterManager
                 if ((uint)adapter["InterfaceIndex"] == interfaceIndex)
                 {
                     //nothing more to do
+                    eventLog?.Dispose();
                     return 0;
                 }
 
@@ -234,7 +238,7 @@ namespace NetworkAdapterManager
                     newName = newName.Substring(0, newName.Length - endingText.Length) + incrementedText;
                 }
 
-                eventLog.WriteEntry("SetInterfaceName: Name conflict. Trying " + newName);
+                eventLog?.WriteEntry("SetInterfaceName: Name conflict. Trying " + newName);
 
                 adapter = FindAdapterByName(newName);
             }
@@ -252,6 +256,7 @@ namespace NetworkAdapterManager
 
             }
 
+            eventLog?.Dispose();
             return 0;
         }
 
