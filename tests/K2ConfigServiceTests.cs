@@ -5,6 +5,7 @@ namespace IxmeZo.Tests
 	using System.IO;
 	using System.Linq;
 	using System.Net;
+	using System.Reflection;
 	using System.Threading;
 	using System.Xml.Linq;
 	using Xunit;
@@ -130,8 +131,26 @@ namespace IxmeZo.Tests
 					new[] { "10.1.0.20 nodeb nodeb.example.local", "10.1.0.21 nodec nodec.example.local", "10.9.9.9 " + Dns.GetHostName() + " self", "10.1.0.22 nodee" }
 						.Select(l => new XElement(arrays + "string", l)));
 				Assert.Equal("true", host.Post("SetHostTable", entries).Value);
-				Assert.Equal(new[] { "# hosts", "127.0.0.1 localhost", "10.1.0.20 nodeb nodeb.example.local", "", "10.0.0.7 noded", "10.1.0.21 nodec nodec.example.local", "" },
+				Assert.Equal(new[] { "# hosts", "127.0.0.1 localhost", "10.1.0.20 nodeb nodeb.example.local", "", "10.0.0.7 noded", "10.1.0.21 nodec nodec.example.local", "10.1.0.22 nodee", "" },
 					File.ReadAllLines(hosts));
+			}
+		}
+
+		[Fact]
+		public void SetHostTable_FailsAndKeepsTheHostsFileWhileItCannotBeRead()
+		{
+			// In this process: Mono keeps file sharing within a process. Another program holds
+			// the hosts file open for reading and lets others write it only.
+			using (StateDir state = new StateDir())
+			{
+				Environment.SetEnvironmentVariable("SystemRoot", state.Env["SystemRoot"]);
+				Environment.SetEnvironmentVariable("WMI_REPOSITORY", state.Env["WMI_REPOSITORY"]);
+				object service = Assembly.LoadFrom(Path.Combine(StateDir.Out, "K2ConfigWCFService.dll")).CreateInstance("K2ConfigWCFService.K2ConfigService");
+				string hosts = state.File("Windows", "System32", "drivers", "etc", "hosts");
+				File.WriteAllLines(hosts, new[] { "127.0.0.1 localhost", "10.0.0.7 noded" });
+				using (new FileStream(hosts, FileMode.Open, FileAccess.Read, FileShare.Write))
+					Assert.False((bool)StateDir.Call(service, "SetHostTable", new object[] { new[] { "10.1.0.20 nodeb nodeb.example.local" } }));
+				Assert.Equal(new[] { "127.0.0.1 localhost", "10.0.0.7 noded" }, File.ReadAllLines(hosts));
 			}
 		}
 
@@ -191,6 +210,25 @@ namespace IxmeZo.Tests
 				Until(() => host.Adapter(11)[1] == "192.168.20.5" && host.Adapter(12)[1] == "10.1.0.60");
 				Assert.Equal(new[] { "Local Area Connection 3", "192.168.20.5", "255.255.255.0", "192.168.20.1" }, host.Adapter(11));
 				Assert.Equal(new[] { "Cluster", "10.1.0.60", "255.255.0.0", "10.1.0.1" }, host.Adapter(12));
+			}
+		}
+
+		[Fact]
+		public void SetDeviceInfoAndSetInterfaceIP_WorkWithoutTheEventSource()
+		{
+			using (Host host = new Host())
+			{
+				// The source as an installer that never ran leaves it: not registered.
+				Directory.Delete(host.State.File("eventlog", "NetworkConfigLog", "NetworkConfigSource"));
+				XElement doc = XElement.Parse("<DeviceInfo>" +
+					"<AdapterInfo interfaceIndex='11' name='Local Area Connection 2' ipAddress='192.168.20.5' subnetMask='255.255.255.0' gateway='192.168.20.1'/></DeviceInfo>");
+				Assert.Equal("0", host.Post("SetDeviceInfo", doc).Value);
+				Until(() => host.Adapter(11)[1] == "192.168.20.5");
+				Assert.Equal(new[] { "Local Area Connection 3", "192.168.20.5", "255.255.255.0", "192.168.20.1" }, host.Adapter(11));
+
+				SetInterfaceIP(host, 12, "10.1.0.50", "255.255.255.0", "10.1.0.254");
+				Until(() => host.Adapter(12)[3] == "10.1.0.254");
+				Assert.Equal(new[] { "Local Area Connection 2", "10.1.0.50", "255.255.255.0", "10.1.0.254" }, host.Adapter(12));
 			}
 		}
 	}

@@ -24,9 +24,10 @@ namespace K2ConfigWCFService
 
         public XElement GetDeviceInfo()
         {
-            EventLog eventLog = new EventLog();
+            EventLog eventLog = null;
             if (EventLog.SourceExists("NetworkConfigSource"))
             {
+                eventLog = new EventLog();
                 eventLog.Source = "NetworkConfigSource";
                 eventLog.Log = "NetworkConfigLog";
             }
@@ -113,7 +114,7 @@ namespace K2ConfigWCFService
             }
             catch (Exception e)
             {
-                eventLog.WriteEntry("GetDeviceInfo Exception: " + e.Message);
+                eventLog?.WriteEntry("GetDeviceInfo Exception: " + e.Message);
             }
 
             return result;
@@ -150,7 +151,7 @@ namespace K2ConfigWCFService
         {
             try
             {
-                string[] hostTableLines = GetHostTable();
+                string[] hostTableLines = File.ReadAllLines(hostPath);
                 string[] output = new string[hostTableLines.Length + newHostEntries.Length];
                 int outputIdx = -1;
 
@@ -199,7 +200,7 @@ namespace K2ConfigWCFService
                 foreach (string line in newHostEntries)
                 {
                     string[] lineParts = line.Trim().Split((char[])null, 10, StringSplitOptions.RemoveEmptyEntries);
-                    if (lineParts.Length <= 2)
+                    if (lineParts.Length < 2)
                         continue;
 
                     string name = string.Empty;
@@ -278,39 +279,44 @@ namespace K2ConfigWCFService
 
         public UInt32 SetDeviceInfo(XElement infoDoc)
         {
-            EventLog eventLog = new EventLog();
+            EventLog eventLog = null;
             if (EventLog.SourceExists("NetworkConfigSource"))
             {
+                eventLog = new EventLog();
                 eventLog.Source = "NetworkConfigSource";
                 eventLog.Log = "NetworkConfigLog";
             }
 
             try
             {
-                eventLog.WriteEntry("Starting SetDeviceInfo");
+                eventLog?.WriteEntry("Starting SetDeviceInfo");
                 foreach (XElement info in infoDoc.Nodes())
                 {
                     UInt32 interfaceIndex = Convert.ToUInt32(info.Attribute("interfaceIndex").Value);
 
                     string interfaceName = info.Attribute("name").Value;
-                    eventLog.WriteEntry("SetInterfaceName " + interfaceIndex.ToString() + " " + interfaceName);
-                    netDLL.SetInterfaceName(interfaceIndex, interfaceName);
+                    eventLog?.WriteEntry("SetInterfaceName " + interfaceIndex.ToString() + " " + interfaceName);
+                    lock (netDLLLock)
+                    {
+                        netDLL.SetInterfaceName(interfaceIndex, interfaceName);
+                    }
 
                     string ipAddress = info.Attribute("ipAddress").Value;
                     string subnetMask = info.Attribute("subnetMask").Value;
                     string gateway = info.Attribute("gateway").Value;
                     bool isDHCP = false;
 
-                    eventLog.WriteEntry("SetInterfaceIP " + ipAddress + " " + subnetMask + " " + gateway + " " + isDHCP.ToString());
+                    eventLog?.WriteEntry("SetInterfaceIP " + ipAddress + " " + subnetMask + " " + gateway + " " + isDHCP.ToString());
                     SetInterfaceIP(interfaceIndex, ipAddress, subnetMask, gateway, isDHCP);
                 }
             }
             catch(Exception ke)
             {
-                eventLog.WriteEntry("SetDeviceInfo exception: " + ke.Message);
+                eventLog?.WriteEntry("SetDeviceInfo exception: " + ke.Message);
+                return UInt32.MaxValue;
             }
 
-            eventLog.WriteEntry("Finished with SetDeviceInfo");
+            eventLog?.WriteEntry("Finished with SetDeviceInfo");
             return 0;
         }
     }
