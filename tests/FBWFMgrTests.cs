@@ -323,5 +323,29 @@ namespace IxmeZo.Tests
 				Assert.Contains(@"monitored key [2] [HKLM\SOFTWARE\Key2] in registry filter.", log);
 			}
 		}
+
+		[Fact]
+		public void MonitoredKeys_AddedPastTheHighestIndex()
+		{
+			using (var s = new StateDir())
+			{
+				// Keys 0 to 10, read in name order: 9 last.
+				Keys(Enumerable.Range(2, 9).ToArray());
+				using (FBWFMgrForm form = Open(s))
+				{
+					using (new Answers(DialogResult.OK, dialog =>
+					{
+						F<TextBox>(dialog, "textBoxRelativeKey").Text = @"SYSTEM\CurrentControlSet\Services\RegFilter";
+						F<TextBox>(dialog, "textBoxFileName").Text = "RegFilter";
+					}))
+						StateDir.Call(form, "btnAdd_Click", form, EventArgs.Empty);
+					Ok(form);
+				}
+				using (RegistryKey k = Registry.LocalMachine.OpenSubKey(MonitoredKeys + "\\10"))
+					Assert.Equal(@"SOFTWARE\Key10", k.GetValue("RelativeKeyName"));
+				using (RegistryKey k = Registry.LocalMachine.OpenSubKey(MonitoredKeys + "\\11"))
+					Assert.Equal("RegFilter.rgf", k.GetValue("FileNameForSaving"));
+			}
+		}
 	}
 }

@@ -423,8 +423,9 @@ namespace FBWFMgrUtil
 
                             listViewMonitoredKeys.Items.Add(item);
 
-                            // Find the next available index.
-                            nextKeyIndex = ++index;
+                            // Find the next available index: one past the highest, as the names
+                            // come in text order ("10" before "2").
+                            nextKeyIndex = Math.Max(nextKeyIndex, index + 1);
                         }
                     }
                 }
@@ -603,7 +604,7 @@ namespace FBWFMgrUtil
                     }
                     catch (COMException errCOM)
                     {
-                        string op = (vol.ProtectedNext == true) ? "protect" : "unprotect";
+                        string op = (vol.Protected == true) ? "protect" : "unprotect";
                         string msg = "Failed to " + op + " volume " + vol.DriveLetter +
                             ". Error code = " + errCOM.ErrorCode.ToString("X");
                         errorMsg.AppendLine(msg);
@@ -633,7 +634,7 @@ namespace FBWFMgrUtil
                     }
                     catch (COMException errCOM)
                     {
-                        string op = (exclusion.ExcludesNext == true) ? "add" : "remove";
+                        string op = (exclusion.Excludes == true) ? "add" : "remove";
                         string msg = "Failed to " + op + " exclusion for '" + exclusion.FullPath +
                             "'. Error code = " + errCOM.ErrorCode.ToString("X");
                         errorMsg.AppendLine(msg);
@@ -941,8 +942,17 @@ namespace FBWFMgrUtil
                     // and this loop keeps walking the old list.
                     if (bProtected && !vol.ProtectedNext)
                     {
-                        fbwfMgr.EnableFBWF(true);
-                        fbwfMgr.ProtectVolume(vol.DriveLetter, true);
+                        try
+                        {
+                            fbwfMgr.EnableFBWF(true);
+                            fbwfMgr.ProtectVolume(vol.DriveLetter, true);
+                        }
+                        catch (COMException errCOM)
+                        {
+                            string msg = "Failed to protect volume " + vol.DriveLetter +
+                                ". Error code = " + errCOM.ErrorCode.ToString("X");
+                            MessageBox.Show(msg, "FBWF Manager", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
                         InitializeFBWFPage();
                     }
                     UpdateExclusionList();
@@ -964,8 +974,17 @@ namespace FBWFMgrUtil
                     // the same loss of uncommitted exclusion edits.
                     if (bProtected && !vol.ProtectedNext)
                     {
-                        fbwfMgr.EnableFBWF(true);
-                        fbwfMgr.ProtectVolume(vol.DriveLetter, true);
+                        try
+                        {
+                            fbwfMgr.EnableFBWF(true);
+                            fbwfMgr.ProtectVolume(vol.DriveLetter, true);
+                        }
+                        catch (COMException errCOM)
+                        {
+                            string msg = "Failed to protect volume " + vol.DriveLetter +
+                                ". Error code = " + errCOM.ErrorCode.ToString("X");
+                            MessageBox.Show(msg, "FBWF Manager", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
                         InitializeFBWFPage();
                     }
                     UpdateExclusionList();
@@ -996,6 +1015,7 @@ namespace FBWFMgrUtil
         {
             Graphics g = listViewExclusions.CreateGraphics();
             SizeF textSize = g.MeasureString(text, listViewExclusions.Font);
+            g.Dispose();
             // Adds 16 pixels of padding, e.g. text measuring 290.4 gives 306, wider than the
             // initial 300, so the column grows. It never shrinks.
             int newWidth = (int)(textSize.Width) + 16;
@@ -1276,8 +1296,10 @@ namespace FBWFMgrUtil
                     return false;
             }
 
-            RegistryKey testKey = rootKey.OpenSubKey(relKey);
-            return (testKey != null) ? true : false;
+            using (RegistryKey testKey = rootKey.OpenSubKey(relKey))
+            {
+                return (testKey != null) ? true : false;
+            }
         }
 
         private bool ValidateFileName(string fileName)
