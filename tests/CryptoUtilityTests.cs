@@ -1,6 +1,7 @@
 namespace IxmeZo.Tests
 {
 	using System;
+	using System.Collections.Generic;
 	using System.IO;
 	using System.Linq;
 	using System.Security.Cryptography;
@@ -31,6 +32,16 @@ namespace IxmeZo.Tests
 				StateDir.Field<TextBox>(form, "uxTextBox_EncryptedString").Text = epwd;
 				StateDir.Call(form, "uxButton_Decrypt_Click", form, EventArgs.Empty);
 				Assert.Equal("s3cret!", StateDir.Field<TextBox>(form, "uxTextBox_DecryptedString").Text);
+
+				// Text that is not Base64, or not whole blocks of ciphertext, gets a message, not a crash.
+				var shown = new List<string>();
+				foreach (string pasted in new[] { "not base64!", Convert.ToBase64String(new byte[100]) })
+				{
+					StateDir.Field<TextBox>(form, "uxTextBox_EncryptedString").Text = pasted;
+					using (new Dialogs(f => { shown.Add(StateDir.Field<string>(f, "msgbox_text")); Dialogs.Answer(f, DialogResult.OK); }))
+						StateDir.Call(form, "uxButton_Decrypt_Click", form, EventArgs.Empty);
+				}
+				Assert.Equal(2, shown.Count);
 
 				StateDir.Call(form, "uxButtonCopyUser_Click", form, EventArgs.Empty);
 				Assert.Equal(eusr, Clipboard.GetText());
@@ -103,6 +114,15 @@ namespace IxmeZo.Tests
 				Assert.Throws<ArgumentException>(() => SecurityLib.Crypto.Decrypt(rsa, encrypted, ref small, out n));
 				// Decoded length not a multiple of 128.
 				Assert.Throws<CryptographicException>(() => SecurityLib.Crypto.DecryptData(Convert.ToBase64String(new byte[100])));
+
+				// The most Encrypt takes, 8192 bytes, decrypts whole.
+				byte[] most = new byte[8192];
+				for (int i = 0; i < most.Length; i++)
+					most[i] = (byte)i;
+				encrypted = SecurityLib.Crypto.Encrypt(rsa, most);
+				result = SecurityLib.Crypto.AllocateBufferForDecryptedContents(encrypted);
+				SecurityLib.Crypto.Decrypt(rsa, encrypted, ref result, out n);
+				Assert.Equal(most, result.Take(n).ToArray());
 			}
 		}
 	}

@@ -80,6 +80,8 @@ namespace CryptoUtility
 				// Zeroes each byte of the unmanaged copy right after it is copied.
 				source[i] = 0;
 			}
+			Marshal.ZeroFreeGlobalAllocUnicode(bstr);
+			secure.Dispose();
 			return bytez;
 		}
 

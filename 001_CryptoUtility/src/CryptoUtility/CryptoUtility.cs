@@ -69,6 +69,8 @@ namespace CryptoUtility
 				bytez[i + skip] = source[i];
 				source[i] = 0;
 			}
+			Marshal.ZeroFreeGlobalAllocUnicode(bstr);
+			secure.Dispose();
 			return bytez;
 		}
 
@@ -118,9 +120,16 @@ namespace CryptoUtility
 		private void uxButton_Decrypt_Click(object sender, System.EventArgs e)
 		{
 			// The input must be Base64 whose decoded length is a multiple of 128, encrypted with
-			// this machine's key container; otherwise DecryptData throws.
-			var decStr = SecurityLib.Crypto.DecryptData(uxTextBox_EncryptedString.Text);
-			uxTextBox_DecryptedString.Text = decStr;
+			// this machine's key container; otherwise DecryptData throws and the reason is shown.
+			try
+			{
+				var decStr = SecurityLib.Crypto.DecryptData(uxTextBox_EncryptedString.Text);
+				uxTextBox_DecryptedString.Text = decStr;
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show("Cannot decrypt the string. " + ex.Message);
+			}
 		}
 
 		/// <summary>

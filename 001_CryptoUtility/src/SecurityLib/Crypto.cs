@@ -142,9 +142,9 @@ namespace SecurityLib
 		}
 
 		/// <summary>
-		/// result must be preallocated, at least as long as encrypted and at most 8192 bytes. Only
-		/// its first bytesDecrypted bytes hold plaintext. Null or empty input leaves bytesDecrypted
-		/// at 0.
+		/// result must be preallocated, at least as long as encrypted. encrypted may be at most the
+		/// ciphertext of 8192 bytes, 71 blocks of 128 bytes with a 1024-bit key. Only its first
+		/// bytesDecrypted bytes hold plaintext. Null or empty input leaves bytesDecrypted at 0.
 		/// </summary>
 		static public unsafe void Decrypt( RSACryptoServiceProvider rsa, byte[] encrypted, ref byte[] result, out int bytesDecrypted )
 		{
@@ -155,9 +155,10 @@ namespace SecurityLib
 			if( encrypted == null || encrypted.Length == 0 )
 				return;
 
-			if( result.Length > MaxDataLength )
+			// The ciphertext of the most Encrypt takes: one block per GetMaxEncryptSize bytes begun.
+			if( encrypted.Length > ( MaxDataLength + GetMaxEncryptSize( rsa ) - 1 ) / GetMaxEncryptSize( rsa ) * GetChunkSize( rsa ) )
 			{
-				throw new ArgumentException( string.Format( "Cannot encrypt data longer than {0} bytes.", MaxDataLength ) );
+				throw new ArgumentException( string.Format( "Cannot decrypt data encrypted from more than {0} bytes.", MaxDataLength ) );
 			}
 
 			if( result.Length < encrypted.Length )
