@@ -1,7 +1,11 @@
 namespace IxmeZo.Tests
 {
+	using System;
+	using System.Diagnostics;
 	using System.IO;
 	using System.Linq;
+	using System.Reflection;
+	using System.Threading;
 	using Xunit;
 
 	/// <summary>DiagGlue's calls through examples/DiagGlueExample, over the appliance stand-in's state.</summary>
@@ -18,6 +22,47 @@ namespace IxmeZo.Tests
 		{
 			Directory.CreateDirectory(state.File("appliance"));
 			File.WriteAllText(state.File("appliance", name), value + "\n");
+		}
+
+		/// <summary>A helper of the library's module, called as the library calls it.</summary>
+		static object Module(string method, params object[] args)
+		{
+			Type module = Assembly.LoadFrom(Path.Combine(StateDir.Out, "DiagGlue.dll")).GetType("Module1");
+			return module.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
+		}
+
+		[Fact]
+		public void Utf8Continuation_OnlyBytesWithTheHighBit()
+		{
+			Assert.False((bool)Module("tinyxml2_XMLUtil__IsUTF8Continuation_", (uint)'a'));
+			Assert.True((bool)Module("tinyxml2_XMLUtil__IsUTF8Continuation_", 0xA9u));
+		}
+
+		[Fact]
+		public void ShellCommand_WithMoreErrorTextThanAPipeHolds_Finishes()
+		{
+			using (var state = new StateDir())
+			{
+				File.WriteAllText(state.File("cmd.exe"), "#!/bin/sh\nhead -c 100000 /dev/zero | tr '\\0' e >&2\necho done\n");
+				Process.Start(new ProcessStartInfo("chmod", "+x \"" + state.File("cmd.exe") + "\"") { UseShellExecute = false }).WaitForExit();
+				string path = Environment.GetEnvironmentVariable("PATH");
+				Environment.SetEnvironmentVariable("PATH", state.Path_ + ":" + path);
+				try
+				{
+					foreach (string method in new[] { "RunShellCmd", "RunShellCmd2" })
+					{
+						string output = null;
+						var run = new Thread(() => output = (string)Module(method, "/c build")) { IsBackground = true };
+						run.Start();
+						Assert.True(run.Join(30000), method + " did not finish");
+						Assert.Equal("  done  " + new string('e', 100000), output);
+					}
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("PATH", path);
+				}
+			}
 		}
 
 		[Fact]

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 
 internal partial class Module1
 {
@@ -189,7 +190,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool tinyxml2_XMLUtil__IsUTF8Continuation_(uint value)
 	{
-		return value < uint.MaxValue;
+		return (value & 0x80) != 0;
 	}
 
 	internal static unsafe sbyte* tinyxml2_DynArray_int__PointerType___Push_space_(tinyxml2.bc* array, int count)
@@ -678,8 +679,11 @@ internal partial class Module1
 		startInfo.CreateNoWindow = true;
 		process.StartInfo = startInfo;
 		process.Start();
+		// Errors are read alongside the output, so a command that fills the error pipe first
+		// does not wait on a reader that is still at the output.
+		Task<string> errorRead = process.StandardError.ReadToEndAsync();
 		string standardOutput = process.StandardOutput.ReadToEnd();
-		string standardError = process.StandardError.ReadToEnd();
+		string standardError = errorRead.Result;
 		process.WaitForExit();
 		if (standardOutput != "")
 		{
@@ -716,8 +720,9 @@ internal partial class Module1
 		startInfo.CreateNoWindow = false;
 		process.StartInfo = startInfo;
 		process.Start();
+		Task<string> errorRead = process.StandardError.ReadToEndAsync();
 		string standardOutput = process.StandardOutput.ReadToEnd();
-		string standardError = process.StandardError.ReadToEnd();
+		string standardError = errorRead.Result;
 		process.WaitForExit();
 		if (standardOutput != "")
 		{
