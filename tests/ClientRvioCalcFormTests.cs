@@ -45,6 +45,13 @@ namespace IxmeZo.Tests
 				Assert.Equal(new[] { "100", "341" }, Calculate(generic));
 				StateDir.Field<TextBox>(generic, "avgIOBox").Text = "";
 				Assert.Equal("0", Calculate(generic)[1]);
+				// Pasted text that is no number, or too long for one, gets a message and leaves the results.
+				foreach (string pasted in new[] { "3OO", new string('9', 24) })
+				{
+					StateDir.Field<TextBox>(generic, "avgIOBox").Text = pasted;
+					using (new Dialogs(f => Dialogs.Answer(f, DialogResult.OK)))
+						Assert.Equal(new[] { "100", "0" }, Calculate(generic));
+				}
 			}
 		}
 

@@ -165,7 +165,17 @@ namespace ClientRvioCalcForm
 			Int64 audioIOSize = (Int64)audioIOBox.Value * 1024;
 			// Empty text counts as zero, which later makes the generic result zero instead of
 			// dividing by zero.
-			Int64 avgIOSize = avgIOBox.Text == String.Empty ? 0 : Int64.Parse(avgIOBox.Text) * 1024;
+			Int64 avgIOSize = 0;
+			try
+			{
+				avgIOSize = avgIOBox.Text == String.Empty ? 0 : Int64.Parse(avgIOBox.Text) * 1024;
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show("Invalid input for average IO size. " + ex.ToString());
+				// Returning here leaves both result boxes as they were.
+				return;
+			}
 
 			//	First determine if the generic calculation is being used. 
 			//	Generic calculation does not require compiling audio or 
