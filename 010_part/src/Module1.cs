@@ -1826,7 +1826,7 @@ internal partial class Module1
 
     internal unsafe static std.fe* AssignString(std.fe* self, std.fe* _Right)
     {
-        return ehg(self, _Right, 0uL, ulong.MaxValue);
+        return ens(self, _Right, 0uL, ulong.MaxValue);
     }
 
     internal unsafe static std.fe* AppendString(std.fe* self, std.fe* _Right)
