@@ -781,9 +781,9 @@ namespace IxmeZo.NetConfig.NetworkDevice
         }
 
         /// <summary>
-        /// The first label becomes the host name. For "pc1.corp.local" the host is "pc1" and the
-        /// domain is ".corp.local", because the Substring keeps the leading dot. The domain is set
-        /// only if setting the host name succeeded.
+        /// The first label becomes the host name and the rest, after its dot, the domain: for
+        /// "pc1.corp.local" the host is "pc1" and the domain "corp.local". The domain is set only if
+        /// setting the host name succeeded.
         /// </summary>
         public override bool setDeviceName(string deviceName)
         {
@@ -801,7 +801,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
                     if (m_nim.SetHostName(temp[0], ref errMessage, ref bRebootRequired) && temp.Length > 1)
                     {
-                        string domainName = deviceName.Substring(temp[0].Length);
+                        string domainName = deviceName.Substring(temp[0].Length + 1);
                         m_nim.SetDNSDomainName("", domainName, ref errMessage, ref bRebootRequired);
                     }
                 }
@@ -846,8 +846,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         }
 
         /// <summary>
-        /// Requires exactly 6 bytes. An adapter whose MAC is null or shorter than 6 bytes throws
-        /// during the comparison.
+        /// Requires exactly 6 bytes. Adapters without a MAC are skipped.
         /// </summary>
         public override void setPrimaryNetworkinterface(byte[] macAddress)
         {
@@ -856,6 +855,10 @@ namespace IxmeZo.NetConfig.NetworkDevice
                 string primaryNICid = null;
                 foreach (NICData nicData in m_NicData)
                 {
+                    if (nicData.macAddress == null)
+                    {
+                        continue;
+                    }
                     bool bEqual = true;
                     for (int j = 0; j < 6; ++j)
                     {
@@ -880,7 +883,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
         /// <summary>
         /// Returns the ID of the first adapter whose MAC matches all 6 bytes, or null if none
-        /// matches.
+        /// matches. Adapters without a MAC are skipped.
         /// </summary>
         public override string isMACAddressMatching(byte[] macAddress)
         {
@@ -889,6 +892,10 @@ namespace IxmeZo.NetConfig.NetworkDevice
             {
                 foreach (NICData nicData in m_NicData)
                 {
+                    if (nicData.macAddress == null)
+                    {
+                        continue;
+                    }
                     bool bEqual = true;
                     for (int j = 0; j < 6; ++j)
                     {
