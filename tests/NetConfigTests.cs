@@ -6,7 +6,13 @@ namespace IxmeZo.Tests
 	using System.Linq;
 	using System.Net;
 	using System.Net.NetworkInformation;
+	using System.Net.Sockets;
+	using System.Runtime.CompilerServices;
 	using System.Text;
+	using System.Threading;
+	using IxmeZo.NetConfig;
+	using IxmeZo.NetConfig.NetworkDevice;
+	using IxmeZo.ProductFrame.DiscoveryAgent;
 	using Xunit;
 	using static DiscoveryAgentTests;
 
@@ -123,15 +129,16 @@ namespace IxmeZo.Tests
 		}
 
 		[Fact]
-		public void Rename_SetsTheHostName_AndRebootsAfterBye()
+		public void Rename_SetsTheHostNameAndDomain_AndRebootsAfterBye()
 		{
 			using (StateDir state = new StateDir())
 			{
 				Loopback(state, null);
 				WithAgent(state, () =>
 				{
-					string output = Request("rename " + Mac + " pf-node7");
+					string output = Request("rename " + Mac + " pf-node7.corp.local");
 					Assert.Equal("pf-node7\n", StateLog("hostname"));
+					Assert.Equal("corp.local\n", StateLog("dnsdomain"));
 					Assert.Contains(" rebooting=True\n", output);
 					Assert.Contains("Bye " + Mac + "\n", output);
 					Assert.True(Wait(() => StateLog("wmi.log").EndsWith(" Win32Shutdown(Flags=2, Reserved=0) = 0\n")), StateLog("wmi.log"));
@@ -171,6 +178,122 @@ namespace IxmeZo.Tests
 						Request("nics " + Mac));
 				});
 			}
+		}
+
+		[Fact]
+		public void Config_OfAnotherDevice_IgnoredWhenAnAdapterHasNoMac()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				File.WriteAllText(state.File("wmi.xml"), File.ReadAllText(state.File("wmi.xml")).Replace("\"string\">00:15:5D:0A:00:02</property>", "\"string\" />"));
+				WithAgent(state, () =>
+				{
+					Assert.Contains("Discovery " + Mac + "\n", Request("discover 1"));
+					// Another control point configures another device: the request is broadcast, so this device sees it too.
+					NetConfigController other = new NetConfigController(d => { }, d => { }, r => { });
+					tDeviceInfo device = new tDeviceInfo();
+					device.macAddr = tDeviceInfo.MACAddrStringToByteArray("00:15:5D:0A:00:09");
+					other.SendConfigRequest(device);
+					Thread.Sleep(1000);
+					other.StopCommunications();
+					Assert.Contains("Discovery " + Mac + "\n", Request("discover 1"));
+				});
+			}
+		}
+
+		[Fact]
+		public void Device_ReplacedAtItsIndex_KeepsTheSlotWhenTheOldOneIsCollected()
+		{
+			using (StateDir state = new StateDir())
+			{
+				Loopback(state, null);
+				WithAgent(state, () =>
+				{
+					InstallSubsystem(5);
+					cNetworkDevice current = new cNetworkDevice(5, PFConfigWebService.NetworkInterfaceManager, PFConfigWebService.DeviceIdentification, PFConfigWebService.EventLogger, 1);
+					current.install();
+					GC.Collect();
+					GC.WaitForPendingFinalizers();
+					Assert.Same(current, cUserDevice.getDevice(5));
+					Assert.Equal(0x10u, cUserDevice.getSubSystemBitmask() & 0x10u);
+				});
+			}
+		}
+
+		/// <summary>Installs a device at the index and lets it go.</summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static void InstallSubsystem(int index)
+		{
+			new cNetworkDevice(index, PFConfigWebService.NetworkInterfaceManager, PFConfigWebService.DeviceIdentification, PFConfigWebService.EventLogger, 1).install();
+		}
+
+		/// <summary>
+		/// The library's controller, as a control point holds it, reading a device's replies sent from a loopback address:
+		/// its discovery, a software update's status, a NIC list with a 64K TCP window and an empty NIC list.
+		/// </summary>
+		[Fact]
+		public void Controller_ReadsTheDevicesReplies()
+		{
+			StringBuilder heard = new StringBuilder();
+			NetConfigController controller = new NetConfigController(d => { }, d => { }, r =>
+			{
+				if (r.DeviceInfo.GetMACAddrString() != "00:15:5D:0A:00:09")
+					return;
+				lock (heard)
+				{
+					heard.Append(r.Type).Append(" rebooting=").Append(r.Rebooting);
+					foreach (ipNICInfo nic in r.NicInfoList)
+						heard.Append(" window=").Append(nic.TCPWindowSize).Append(" mtu=").Append(nic.MTU);
+					heard.Append('\n');
+				}
+			});
+			try
+			{
+				Assert.True(Wait(() => File.ReadAllText("/proc/net/udp").Contains(":4758 ")), "controller bound");
+				tDeviceInfo device = new tDeviceInfo();
+				device.macAddr = tDeviceInfo.MACAddrStringToByteArray("00:15:5D:0A:00:09");
+				device.net[0].ipAddr = tDeviceInfo.GetIPAddress("127.0.0.9");
+				device.net[0].ipMask = tDeviceInfo.GetIPAddress("255.0.0.0");
+				using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.9"), 0)))
+				{
+					foreach (Action<NetConfigPacket> reply in new Action<NetConfigPacket>[]
+					{
+						p => Klv(p, NetConfigPacket.eKey.DISCOVERY_RSP, () => { p.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, device); p.generateKLV(NetConfigPacket.eKey.PRIMARY_NET, device); }),
+						p => Klv(p, NetConfigPacket.eKey.SWUPDATE_STATUS_RSP, () => { p.generateKLV(NetConfigPacket.eKey.SUBSYS_IDENTIFIER, 0u); p.generateKLV(NetConfigPacket.eKey.PERCENT_COMPLETE, (byte)50); }),
+						p => Klv(p, NetConfigPacket.eKey.NWIFX_INFOLIST_RSP, () => Klv(p, NetConfigPacket.eKey.NWIFX_INFO, () =>
+						{
+							p.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, device);
+							p.GenerateWord(NetConfigPacket.eKey.NWIFX_TCPPARAMS);
+							p.GenerateWord((short)4);
+							p.GenerateWord(unchecked((short)65535));
+							p.GenerateWord((short)1500);
+						})),
+						p => Klv(p, NetConfigPacket.eKey.NWIFX_INFOLIST_RSP, () => { }),
+					})
+					{
+						NetConfigPacket packet = new NetConfigPacket();
+						packet.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
+						reply(packet);
+						udp.Send(packet.Data, packet.Data.Length, new IPEndPoint(IPAddress.Loopback, 18264));
+						Thread.Sleep(200);
+					}
+				}
+				Assert.True(Wait(() => Text(heard).Split('\n').Length > 4), Text(heard));
+				Assert.Equal("Discovery rebooting=False\nSWUpdateStatus rebooting=False\nNicInfoList rebooting=False window=65535 mtu=1500\nNicInfoList rebooting=False\n", Text(heard));
+			}
+			finally
+			{
+				controller.StopCommunications();
+			}
+		}
+
+		/// <summary>Writes a container key and what items writes inside it, then its length.</summary>
+		static void Klv(NetConfigPacket packet, NetConfigPacket.eKey key, Action items)
+		{
+			int length = packet.generateKLV(key), start = packet.CurrentPosition;
+			items();
+			packet.SetWord((short)(packet.CurrentPosition - start), length);
 		}
 
 		/// <summary>

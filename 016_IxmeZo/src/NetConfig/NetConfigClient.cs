@@ -127,7 +127,10 @@ namespace IxmeZo.NetConfig
                 catch (Exception)
                 {
                     if (stopEvent.WaitOne(5000))
+                    {
+                        m_sock.Close();
                         return;
+                    }
                 }
             }
 
@@ -692,7 +695,7 @@ namespace IxmeZo.NetConfig
                         String temp = rxMsg.ReadString(rxMsg.BytesRemaining);
 
                         mpDev.setSystemwideDescription(temp);
-                        if (temp.Length <= rxMsg.BytesRemaining)
+                        if (temp.Length <= rxMsg.TotalLength)
                         {
                             mpDi.systemwideDescription = temp;
                         }
@@ -709,7 +712,7 @@ namespace IxmeZo.NetConfig
                     {
                         String temp = rxMsg.ReadString(rxMsg.BytesRemaining);
 
-                        if (temp.Length <= rxMsg.BytesRemaining)
+                        if (temp.Length <= rxMsg.TotalLength)
                         {
                             mFilename = temp;
                         }
@@ -895,13 +898,13 @@ namespace IxmeZo.NetConfig
         {
             mRebootWhenComplete = false;        // don't reboot unless the config is valid
 
+            mpDi = cUserDevice.getDeviceInfo(mCurrentDeviceIndex);
+            mpDev = cUserDevice.getDevice(mCurrentDeviceIndex);
+
             if (mCurrentDeviceIndex == 0)
             {
                 SetPrimaryNicBasedOnCurrentMessageSourceAddress();
             }
-
-            mpDi = cUserDevice.getDeviceInfo(mCurrentDeviceIndex);
-            mpDev = cUserDevice.getDevice(mCurrentDeviceIndex);
 
             NetConfigPacket answerPacket = new NetConfigPacket();
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
@@ -919,6 +922,8 @@ namespace IxmeZo.NetConfig
             {
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();          // config data {KLVs)
                 short length = (short)requestPacketValues.ReadWord();
+                if (length < 0 || length > requestPacketValues.BytesRemaining)
+                    break;
                 byte[] data = requestPacketValues.ReadData(length);
                 processValue(key, data, null);
 
@@ -990,6 +995,7 @@ namespace IxmeZo.NetConfig
             mbNewConfigValid = false;
             mDuration = 20;               // default to 20 seconds
 
+            mpDev = cUserDevice.getDevice(mCurrentDeviceIndex);
             SetPrimaryNicBasedOnCurrentMessageSourceAddress();
 
             while (requestPacketValues.BytesRemaining > 0)
@@ -1019,6 +1025,8 @@ namespace IxmeZo.NetConfig
             {
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();          // config data {KLVs)
                 short length = (short)requestPacketValues.ReadWord();
+                if (length < 0 || length > requestPacketValues.BytesRemaining)
+                    break;
                 byte[] data = requestPacketValues.ReadData(length);
                 processValue(key, data, null);
             }

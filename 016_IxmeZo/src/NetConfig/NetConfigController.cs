@@ -304,12 +304,15 @@ namespace IxmeZo.NetConfig
             tDeviceInfo deviceInfo = null;
 
             // Entries are compared by MAC bytes, and the first match wins.
-            foreach (tDeviceInfo currDevice in m_Devices)
+            lock (m_Devices)
             {
-                if (currDevice.IsMACAddressEquals(MACAddress))
+                foreach (tDeviceInfo currDevice in m_Devices)
                 {
-                    deviceInfo = currDevice;
-                    break;
+                    if (currDevice.IsMACAddressEquals(MACAddress))
+                    {
+                        deviceInfo = currDevice;
+                        break;
+                    }
                 }
             }
 
@@ -445,21 +448,21 @@ namespace IxmeZo.NetConfig
                         int numberNICs = 0;
                         if (packetReader.ContainsKey(NetConfigPacket.eKey.PRIMARY_NET))
                         {
-                            numberNICs++;
+                            numberNICs = 1;
                         }
                         if (packetReader.ContainsKey(NetConfigPacket.eKey.SECONDARY_NET))
                         {
-                            numberNICs++;
+                            numberNICs = 2;
                         }
                         if (packetReader.ContainsKey(NetConfigPacket.eKey.TERTIARY_NET))
                         {
-                            numberNICs++;
+                            numberNICs = 3;
                         }
                         ipInfo = new ipNICInfo();
                         info = ipInfo;
-                        // The interface array is sized from the net keys present, from 1 to 3.
-                        // With none present it stays null, and net KLVs for this interface are
-                        // then ignored.
+                        // The interface array is sized to hold the highest net key present, from 1
+                        // to 3. With none present it stays null, and net KLVs for this interface
+                        // are then ignored.
                         if (numberNICs > 0)
                         {
                             ipInfo.IPInterfaces = new netInfo[numberNICs];
@@ -695,8 +698,10 @@ namespace IxmeZo.NetConfig
                 case NetConfigPacket.eKey.SUBSYS_IDENTIFIER:
                 case NetConfigPacket.eKey.FILENAME:
                 case NetConfigPacket.eKey.PERCENT_COMPLETE:
-                case NetConfigPacket.eKey.REBOOT_WHEN_COMPLETE:
                 case NetConfigPacket.eKey.DURATION:
+                  break;
+
+                case NetConfigPacket.eKey.REBOOT_WHEN_COMPLETE:
                   byte rebootStatus = packetReader.ReadByte();
                   currPacketInformation.Rebooting = (rebootStatus != 0)? true :false;
                   break;
@@ -784,11 +789,10 @@ namespace IxmeZo.NetConfig
                     }
                     break;
                 case NetConfigPacket.eKey.NWIFX_TCPPARAMS:
-                    // Convert.ToUInt16 throws OverflowException on a negative short, so a word of
-                    // 0x8000 or more aborts this packet. That exception is caught in the dispatch
-                    // thread.
-                    ipNic.TCPWindowSize = Convert.ToUInt16(packetReader.ReadWord());
-                    ipNic.MTU = Convert.ToUInt16(packetReader.ReadWord());
+                    // The words are unsigned, so 0x8000 or more (such as a 64K window) is cast,
+                    // not converted.
+                    ipNic.TCPWindowSize = (UInt16)packetReader.ReadWord();
+                    ipNic.MTU = (UInt16)packetReader.ReadWord();
                     break;
 
                 case NetConfigPacket.eKey.NWIFX_NAME:

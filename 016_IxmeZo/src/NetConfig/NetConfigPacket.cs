@@ -146,9 +146,10 @@ namespace IxmeZo.NetConfig
 					return false;
 				}
 
-				// Nested values are checked recursively on the same cursor. A successful recursive
-				// call puts the cursor back, so the skip loop below still walks over the value.
-				if (containsSubKeys(key))
+				// Nested values are checked recursively on the same cursor; an empty one has nothing
+				// to check. A successful recursive call puts the cursor back, so the skip loop below
+				// still walks over the value.
+				if (containsSubKeys(key) && klvLength > 0)
 				{
 					if (!validateMessage(this.CurrentPosition, klvLength))
 					{

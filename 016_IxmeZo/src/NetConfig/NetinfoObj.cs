@@ -235,7 +235,7 @@ namespace IxmeZo.NetConfig
 
             IPAddress ipAddr;
 
-            if (ipAddress != null && IPAddress.TryParse(ipAddress, out ipAddr))
+            if (ipAddress != null && IPAddress.TryParse(ipAddress, out ipAddr) && ipAddr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             {
                 byte[] ipBytes = ipAddr.GetAddressBytes();
                 int shiftBy = 0;

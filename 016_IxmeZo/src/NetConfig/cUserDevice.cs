@@ -84,13 +84,16 @@ namespace IxmeZo.NetConfig
         }
 
         /// <summary>
-        /// The finalizer clears this index's slot and bits even when another instance has since
-        /// been installed at the same index.
+        /// The finalizer clears this index's slot and bits only while this instance still holds the
+        /// slot, not when another instance has since been installed at the same index.
         /// </summary>
         ~cUserDevice()
         {
-            this.setOffline();
-            this.remove();
+            if (pLocalDevices[mDeviceIndex] == this)
+            {
+                this.setOffline();
+                this.remove();
+            }
         }
 
         public void install()
