@@ -28,7 +28,7 @@ namespace IxmeZo.Tests
 					Assert.True(new PFConfigWebService().IdentifyDevice(1, "test", out error));
 					Assert.True(DiscoveryAgentTests.Wait(() => DiscoveryAgentTests.StateLog("winmm.log") == "set CDAudio door open\nset CDAudio door close\n"));
 				});
-				string log = string.Concat(Directory.GetFiles(state.File("eventlog"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+				string log = EventLog(state.Path_);
 				Assert.Contains("Unable to instaniate IxmeZo System Status Server COM Object.  Error Code:  80040154", log);
 				Assert.Contains("Error starting omconfig.exe process", log);
 				Assert.Equal("", state.Log("sysled.log"));
@@ -57,6 +57,33 @@ namespace IxmeZo.Tests
 		}
 
 		[Fact]
+		public void Identify_NegativeDuration_K2ThreadLogsTheFailure()
+		{
+			using (StateDir state = new StateDir())
+			{
+				WithAgent(state, () =>
+				{
+					string error;
+					Assert.True(new PFConfigWebService().IdentifyDevice(-1, "test", out error));
+					Assert.True(DiscoveryAgentTests.Wait(() => EventLog(System.Environment.GetEnvironmentVariable("STUBS_STATE_DIR")).Contains("K2ClientIdentifyThread exception:  ")));
+				});
+				Assert.Equal("", state.Log("sysled.log"));
+			}
+		}
+
+		[Fact]
+		public void IdentifyInvestigative_RequestGoesToTheIpmiInstance()
+		{
+			using (StateDir state = new StateDir())
+			{
+				File.WriteAllText(state.File("wmi.xml"), File.ReadAllText(state.File("wmi.xml")).Replace("</wmi>",
+					"<class name=\"Microsoft_IPMI\"><instance><property name=\"InstanceName\" type=\"string\" key=\"true\">Root\\SYSTEM\\0001_0</property></instance></class></wmi>"));
+				WithAgent(state, () => PFConfigWebService.DeviceIdentification.IPMI_Identify_Investigative());
+				Assert.Equal("Microsoft_IPMI.InstanceName=\"Root\\SYSTEM\\0001_0\" RequestResponse(Command=4, Lun=0, NetworkFunction=0, RequestData=10,0, RequestDataSize=2, ResponderAddress=0) = 0\n", state.Log("wmi.log"));
+			}
+		}
+
+		[Fact]
 		public void SerialNumber_FromK2RegistryKey_EmptyFallsToDell()
 		{
 			using (StateDir state = new StateDir())
@@ -71,6 +98,11 @@ namespace IxmeZo.Tests
 					Assert.Equal("NotImplementedYet", device.getSerialNumber());
 				});
 			}
+		}
+
+		static string EventLog(string stateDir)
+		{
+			return string.Concat(Directory.GetFiles(Path.Combine(stateDir, "eventlog"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
 		}
 
 		static void WithAgent(StateDir state, System.Action body, params string[] settings)

@@ -94,6 +94,9 @@ namespace IxmeZo.Tests
 					Assert.Equal(new object[] { "10.1.0.99", "255.255.255.0", "10.1.0.1", false }, new object[] { address.IPAddress, address.SubnetMask, address.GatewayIP, address.DHCP });
 
 					Assert.False(ws.EnableStaticIP("ETHERNET9", StaticAddress("10.1.0.99", "10.1.0.1"), "test", out error, out reboot));
+					// A failure that EnableStatic returns is reported as one.
+					Assert.False(ws.EnableStaticIP("ETHERNET1", StaticAddress("10.1.0.98", "10.1.0.1", ""), "test", out error, out reboot));
+					Assert.Equal("Invalid subnet mask.", error);
 				});
 			}
 		}
@@ -214,9 +217,29 @@ namespace IxmeZo.Tests
 					Assert.Equal("SN-1", device.getSerialNumber());
 					device.identifyYourself(0);
 					Assert.Equal("", StateLog("winmm.log"));
-				}, "ProductFrameDeviceType", "K2SummitSanClient", "DeviceIdentificationPlugins", "<ArrayOfString><string>IxmeZo.Tests.dll</string><string>Missing.dll</string></ArrayOfString>");
+				}, "ProductFrameDeviceType", "K2SummitSanClient", "DeviceIdentificationPlugins", "<ArrayOfString><string>Missing.dll</string><string>IxmeZo.Tests.dll</string></ArrayOfString>",
+					"NetworkConfigurationPlugins", "<ArrayOfString><string>DellServerDeviceIdentificationPlugin.dll</string><string>IxmeZo.Tests.dll</string></ArrayOfString>");
+				// An entry that fails to load fails alone.
+				Assert.Contains("Failed to load IDeviceIdentificationPlugin plugin class from Missing.dll", EventLog(state));
 				Assert.Contains("Loaded IDeviceIdentificationPlugin plugin class IxmeZo.Tests.IdentificationPlugin", EventLog(state));
-				Assert.Contains("Plugin load exception", EventLog(state));
+				Assert.Contains("Failed to load INetworkConfigurationPlugin plugin class from DellServerDeviceIdentificationPlugin.dll", EventLog(state));
+				Assert.Contains("Loaded INetworkConfigurationPlugin plugin class IxmeZo.Tests.ConfigurationPlugin", EventLog(state));
+			}
+		}
+
+		[Fact]
+		public void ShutDown_LogOffLogsOff_ForcedPowerOffForced()
+		{
+			using (StateDir state = new StateDir())
+			{
+				WithAgent(state, () =>
+				{
+					NetworkInterfaceManager nim = PFConfigWebService.NetworkInterfaceManager;
+					Assert.True(nim.InitiateShutDown(NetworkInterfaceManager.ShutDown.LogOff, NetworkInterfaceManager.RebootBehavior.IMMEDIATE, "test"));
+					Assert.EndsWith(" Win32Shutdown(Flags=0, Reserved=0) = 0\n", StateLog("wmi.log"));
+					Assert.True(nim.InitiateShutDown(NetworkInterfaceManager.ShutDown.ForcedPowerOff, NetworkInterfaceManager.RebootBehavior.IMMEDIATE, "test"));
+					Assert.Equal("InitiateSystemShutdown machine=\"\" timeout=5 force=1 reboot=0 message=\"ProductFrame-initiated shutdown requested by test\"\n", StateLog("advapi32.log"));
+				});
 			}
 		}
 
@@ -292,10 +315,10 @@ namespace IxmeZo.Tests
 			return new cNetworkDevice(0, PFConfigWebService.NetworkInterfaceManager, PFConfigWebService.DeviceIdentification, PFConfigWebService.EventLogger, 1);
 		}
 
-		static string StaticAddress(string address, string gateway)
+		static string StaticAddress(string address, string gateway, string mask = "255.255.255.0")
 		{
 			IPAddressDescriptorList list = new IPAddressDescriptorList();
-			list.AddStaticIPAddress(new IPAddressDescriptor { IPAddress = address, SubnetMask = "255.255.255.0", GatewayIP = gateway });
+			list.AddStaticIPAddress(new IPAddressDescriptor { IPAddress = address, SubnetMask = mask, GatewayIP = gateway });
 			string xml = "";
 			XmlSerialization.SerializeToString(list, ref xml);
 			return xml;
@@ -326,6 +349,31 @@ namespace IxmeZo.Tests
 			for (int i = 0; i < 300 && !condition(); i++)
 				Thread.Sleep(100);
 			return condition();
+		}
+	}
+
+	/// <summary>A network configuration plug-in that registers no device.</summary>
+	[ProductFramePlugin(typeof(INetworkConfigurationPlugin))]
+	public class ConfigurationPlugin : INetworkConfigurationPlugin
+	{
+		public string RegisterDevice(PnPNetworkDevice networkDevice)
+		{
+			return null;
+		}
+
+		public bool GetNetworkAdapterInfo(string adapterId, ref NetworkInterfaceInfo naInfo, ref string errorMessage)
+		{
+			return false;
+		}
+
+		public bool SetStaticIPAddresses(string adapterId, IPAddressDescriptorList ipAddressInfo, ref bool bReboot, ref string errorMessage)
+		{
+			return false;
+		}
+
+		public bool GetStaticIPAddressInfo(string adapterId, ref IPAddressDescriptorList ipAddressInfo, ref string errorMessage)
+		{
+			return false;
 		}
 	}
 

@@ -268,6 +268,10 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             {
                 LogError("Error starting omconfig.exe process to request chassis identification led to flash.");
             }
+            finally
+            {
+                proc.Dispose();
+            }
         }
 
         //---------------------------------------------------------------------
@@ -279,12 +283,16 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
         public void IPMI_Identify_Investigative()
         {
             // The chassis identify request is sent directly through the WMI IPMI provider rather
-            // than through an external tool.
-            ManagementObject mobj = new ManagementObject("Microsoft_IPMI");
+            // than through an external tool. The provider's class is in the root\WMI namespace, and
+            // its instance (the BMC) is the one that takes the request.
+            ManagementObject mobj = null;
             ManagementBaseObject ParamsObj = null;
 
             try
             {
+                foreach (ManagementObject instance in new ManagementClass("root\\WMI:Microsoft_IPMI").GetInstances())
+                    mobj = instance;
+
                 if (mobj != null)
                 {
                     // Obtain in-parameters
@@ -302,16 +310,16 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     ParamsObj["ResponderAddress"] = 0;
 
                     // Invoke method "RequestResponse"
-                    object response = mobj.InvokeMethod("RequestResponse", ParamsObj, null);
+                    ManagementBaseObject response = mobj.InvokeMethod("RequestResponse", ParamsObj, null);
 
                     // Obtain return values
-                    byte completionCode = (byte)ParamsObj["CompletionCode"];
+                    byte completionCode = (byte)response["CompletionCode"];
                     string errMessage;
                     bool boolValue = ProcessMicrosoft_IPMI_CompletionCode(completionCode, out errMessage);
                     if (boolValue)
                     {
-                        uint responseDataSize = (uint)ParamsObj["ResponseDataSize"];
-                        byte[] responseData = (byte[])ParamsObj["ResponseData"];
+                        uint responseDataSize = (uint)response["ResponseDataSize"];
+                        byte[] responseData = (byte[])response["ResponseData"];
                     }
                 }
 
@@ -321,9 +329,10 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     ParamsObj.Dispose();
             }
 
-            catch
+            catch (Exception e)
             {
-                // Any failure ends here without being logged. Both objects are still released.
+                // Any failure is logged here. Both objects are still released.
+                LogError("IPMI_Identify_Investigative exception:  " + e.Message);
                 if (mobj != null)
                     mobj.Dispose();
                 if (ParamsObj != null)

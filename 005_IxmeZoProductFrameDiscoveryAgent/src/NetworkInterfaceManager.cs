@@ -908,10 +908,12 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     OnShuttingDown(this, new EventArgs());
                 }
 
-                // Only the four shutdown/reboot types go through WMI Win32Shutdown. LogOff and the
-                // PowerOff variants take the InitiateSystemShutdown branch.
+                // The log-off and shutdown/reboot types go through WMI Win32Shutdown. The PowerOff
+                // variants take the InitiateSystemShutdown branch.
                 switch (type)
                 {
+                    case ShutDown.LogOff:
+                    case ShutDown.ForcedLogOff:
                     case ShutDown.Shutdown:
                     case ShutDown.Reboot:
                     case ShutDown.ForcedShutdown:
@@ -965,7 +967,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     default:
 
                         // Alternative shutdown mechanism.  Seems to work as "shutdown.exe" works.
-                        bool bForced = (type == ShutDown.ForcedReboot || type == ShutDown.ForcedShutdown);
+                        bool bForced = (type == ShutDown.ForcedPowerOff);
                         bool bReboot = (type == ShutDown.Reboot || type == ShutDown.ForcedReboot);
                         string strMachineName = "";
 
@@ -989,7 +991,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
         
 
         [DllImport("advapi32.dll", SetLastError = true)]
-        public static extern bool InitiateSystemShutdown(string Machinename, string Message, long Timeout, int ForceAppsClosed, int RebootAfterShutdown);
+        public static extern bool InitiateSystemShutdown(string Machinename, string Message, uint Timeout, int ForceAppsClosed, int RebootAfterShutdown);
 
         public bool EnableDHCP(string adapterId, ref string errorMessage, ref bool rebootRequired)
         {
@@ -2199,8 +2201,6 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                                 {
                                     LogInfo("Returned management base object has not properties");
                                 }
-
-                                mgmtBaseObj.Dispose();
                             }
                             else
                             {
@@ -2344,6 +2344,10 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             catch (Exception ex)
             {
                 details = "Error pinging at " + ipAddress + ":  " + ex.Message;
+            }
+            finally
+            {
+                pingSender.Dispose();
             }
             return bSuccess;
         }

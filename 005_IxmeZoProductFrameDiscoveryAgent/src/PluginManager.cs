@@ -37,10 +37,10 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
   
             if (settings != null)
             {
-                // One try covers both loaders, and device identification plugins load first. An
-                // exception escaping a loader therefore stops the rest of that list and, if it
-                // comes from the device loader, all network configuration loading. Plugins already
-                // added are kept.
+                // One try covers both loaders, and device identification plugins load first. Each
+                // loader catches the failure of one entry itself; an exception escaping a loader
+                // still stops the rest of that list and, if it comes from the device loader, all
+                // network configuration loading. Plugins already added are kept.
                 try
                 {
                     // Obtain the array of network configuration plugin class names.
@@ -113,19 +113,20 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                 if (pluginFileName == string.Empty) continue;
 
                 string fullPluginFileName = System.IO.Path.Combine(pluginDirectory, pluginFileName);
-
-                // What is the type and interface of the pluging class?
-                ProductFramePluginType pType = PluginLoader.GetPluginType(fullPluginFileName, typeof(IDeviceIdentificationPlugin));
-                // If the lookup returns null, or a null PluginType, the next line throws outside
-                // the inner try, and the exception reaches DetectPlugins.
-                Type pluginClassType = pType.PluginType;
-
-                // A public parameterless constructor is required. Without one this is null, and
-                // the Invoke below throws inside the try, which is logged as a failed load.
-                ConstructorInfo constructorInfo = pluginClassType.GetConstructor(new Type[] { });
+                Type pluginClassType = null;
 
                 try
                 {
+                    // What is the type and interface of the pluging class?
+                    ProductFramePluginType pType = PluginLoader.GetPluginType(fullPluginFileName, typeof(IDeviceIdentificationPlugin));
+                    // A missing file, or one without a matching class, throws here and is logged
+                    // below as a failed load of this entry; the next entry is still tried.
+                    pluginClassType = pType.PluginType;
+
+                    // A public parameterless constructor is required. Without one this is null, and
+                    // the Invoke below throws, which is logged as a failed load.
+                    ConstructorInfo constructorInfo = pluginClassType.GetConstructor(new Type[] { });
+
                     // Instantiate the plugin class. 
                     object pluginObject = constructorInfo.Invoke(new object[] { });
                     // A class that does not implement the interface fails this cast and is logged
@@ -139,8 +140,8 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                 }
                 catch
                 {
-                    m_EventLogger.LogError("Discovery Agent Plugin Manager:  Failed to load " +
-                        pType.PluginInterfaceName + " plugin class " + pluginClassType.ToString());
+                    m_EventLogger.LogError("Discovery Agent Plugin Manager:  Failed to load " + typeof(IDeviceIdentificationPlugin).Name +
+                        " plugin class " + (pluginClassType != null ? pluginClassType.ToString() : "from " + pluginFileName));
                 }
             }
         }
@@ -163,17 +164,18 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                 if (pluginFileName == string.Empty) continue;
 
                 string fullPluginFileName = System.IO.Path.Combine(pluginDirectory, pluginFileName);
-
-                // What is the type and interface of the pluging class?
-                ProductFramePluginType pType = PluginLoader.GetPluginType(fullPluginFileName, typeof(INetworkConfigurationPlugin));
-                Type pluginClassType = pType.PluginType;
-
-                // Without a public parameterless constructor this is null, and the failure is
-                // caught and logged below.
-                ConstructorInfo constructorInfo = pluginClassType.GetConstructor(new Type[] { });
+                Type pluginClassType = null;
 
                 try
                 {
+                    // What is the type and interface of the pluging class?
+                    ProductFramePluginType pType = PluginLoader.GetPluginType(fullPluginFileName, typeof(INetworkConfigurationPlugin));
+                    pluginClassType = pType.PluginType;
+
+                    // Without a public parameterless constructor this is null, and the failure is
+                    // caught and logged below.
+                    ConstructorInfo constructorInfo = pluginClassType.GetConstructor(new Type[] { });
+
                     // Instantiate the plugin class. 
                     object pluginObject = constructorInfo.Invoke(new object[] { });
                     INetworkConfigurationPlugin newPlugin = (INetworkConfigurationPlugin)pluginObject;
@@ -184,8 +186,8 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                 }
                 catch
                 {
-                    m_EventLogger.LogError("Discovery Agent Plugin Manager:  Failed to load " +
-                        pType.PluginInterfaceName + " plugin class " + pluginClassType.ToString());
+                    m_EventLogger.LogError("Discovery Agent Plugin Manager:  Failed to load " + typeof(INetworkConfigurationPlugin).Name +
+                        " plugin class " + (pluginClassType != null ? pluginClassType.ToString() : "from " + pluginFileName));
                 }
             }
         }

@@ -3,7 +3,8 @@
 // agent (005) call, and answers them from a repository file: WMI_REPOSITORY, else
 // $STUBS_STATE_DIR/wmi.xml (stubs/wmi.xml is a sample). WQL "SELECT ... FROM class [WHERE p = v
 // AND ...]" and object paths (Class.Key="v",...) read it; Put and the methods below change it, and
-// each method call is recorded in wmi.log beside it. Win32Shutdown is recorded only. Like Windows, the
+// each method call is recorded in wmi.log beside it. Win32Shutdown is recorded only, and so is
+// Microsoft_IPMI's RequestResponse (its BMC answers completion code 0, no data). Like Windows, the
 // Win32_NetworkAdapterConfiguration methods also write the adapter's Tcpip\Parameters registry key.
 using System;
 using System.Collections;
@@ -98,7 +99,19 @@ namespace System.Management
 
         public object GetPropertyValue(string propertyName)
         {
+            // As WMI's, a disposed object has released its values; one with a path (a
+            // ManagementObject) reads its instance again.
+            if (disposed && !(this is ManagementObject))
+                throw new ObjectDisposedException(GetType().Name);
             return Properties.Find(propertyName).Value;
+        }
+
+        bool disposed;
+
+        protected override void Dispose(bool disposing)
+        {
+            disposed = true;
+            base.Dispose(disposing);
         }
     }
 
@@ -163,6 +176,12 @@ namespace System.Management
             uint returnValue = Repository.Invoke(this, methodName, inParameters ?? GetMethodParameters(methodName));
             ManagementBaseObject outParameters = new ManagementBaseObject();
             outParameters.properties.List.Add(new PropertyData("ReturnValue", "uint32", returnValue));
+            if (methodName == "RequestResponse")
+            {
+                outParameters.properties.List.Add(new PropertyData("CompletionCode", "uint8", (byte)0));
+                outParameters.properties.List.Add(new PropertyData("ResponseDataSize", "uint32", 0u));
+                outParameters.properties.List.Add(new PropertyData("ResponseData", "uint8[]", new byte[0]));
+            }
             return outParameters;
         }
 
@@ -177,7 +196,8 @@ namespace System.Management
     {
         public ManagementClass(string path) : base(null)
         {
-            ClassName = path;
+            // A namespace before the class (root\WMI:Class) is taken as given: there is one repository.
+            ClassName = path.Substring(path.LastIndexOf(':') + 1);
         }
 
         public ManagementObjectCollection GetInstances()
@@ -283,6 +303,7 @@ namespace System.Management
             { "Win32_NetworkAdapterConfiguration.SetDNSDomain", new[] { "DNSDomain" } },
             { "Win32_NetworkAdapterConfiguration.SetDNSServerSearchOrder", new[] { "DNSServerSearchOrder" } },
             { "Win32_OperatingSystem.Win32Shutdown", new[] { "Flags", "Reserved" } },
+            { "Microsoft_IPMI.RequestResponse", new[] { "Command", "Lun", "NetworkFunction", "RequestData", "RequestDataSize", "ResponderAddress" } },
         };
 
         static string FilePath

@@ -24,10 +24,10 @@ static const struct {
 	{ "SeRemoteShutdownPrivilege", 24 },
 };
 
-BOOL InitiateSystemShutdown(const char *machine, const char *message, int64_t timeout, int force, int reboot)
+BOOL InitiateSystemShutdown(const char *machine, const char *message, DWORD timeout, int force, int reboot)
 {
-	stub_record("advapi32.log", "InitiateSystemShutdown machine=\"%s\" timeout=%lld force=%d reboot=%d message=\"%s\"",
-		machine ? machine : "", (long long)timeout, force, reboot, message ? message : "");
+	stub_record("advapi32.log", "InitiateSystemShutdown machine=\"%s\" timeout=%u force=%d reboot=%d message=\"%s\"",
+		machine ? machine : "", (unsigned)timeout, force, reboot, message ? message : "");
 	errno = 0;
 	return 1;
 }

@@ -120,11 +120,20 @@ namespace K2ClientDeviceIdentificationPlugin
 
                 if (sysLed != null)
                 {
-                    // Seconds to milliseconds, e.g. 10 s gives 10000 ms. Convert.ToUInt32 throws
-                    // on a negative product.
-                    uint mSecToBlink = Convert.ToUInt32(threadData.DurationInSeconds * 1000);
+                    // An unhandled exception on a worker thread ends the process, so a failure
+                    // here is caught and logged.
+                    try
+                    {
+                        // Seconds to milliseconds, e.g. 10 s gives 10000 ms. Convert.ToUInt32 throws
+                        // on a negative product.
+                        uint mSecToBlink = Convert.ToUInt32(threadData.DurationInSeconds * 1000);
 
-                    DoBlink(sysLed, mSecToBlink);
+                        DoBlink(sysLed, mSecToBlink);
+                    }
+                    catch (Exception e)
+                    {
+                        eventLogger.LogError("K2ClientIdentifyThread exception:  " + e.Message);
+                    }
                 }
                 else
                 {
