@@ -105,7 +105,9 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     s_EventLogger.LogInfo("Thread Stopped.");
                 }
             }
-            s_EventLogger = null;
+            // A worker still running after the abort's join may log yet, so it keeps the logger.
+            if (workerThread == null || !workerThread.IsAlive)
+                s_EventLogger = null;
         }
         #endregion
 

@@ -52,6 +52,11 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent.Dell
                 // logged here and reported as false instead of being thrown to the agent.
                 m_EventLogger.LogError("DellServerDeviceIdentificationPlugin:  Error starting omconfig.exe process to request chassis identification led to flash.");
             }
+            finally
+            {
+                // Releases only this object's handle; omconfig keeps running.
+                scriptProcess.Dispose();
+            }
             return rc;
         }
 
