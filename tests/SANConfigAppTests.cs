@@ -155,12 +155,13 @@ namespace IxmeZo.Tests
 		}
 
 		[Fact]
-		public void Tree_DropsASystemWhoseFileIsGoneAndTakesTheFilesId()
+		public void Tree_DropsASystemWhoseFileIsGoneSkipsAnUnreadableOneAndTakesTheFilesId()
 		{
-			Known("<System Name='Studio A' UniqueId='other' /><System Name='Gone' UniqueId='x' />");
+			Known("<System Name='Studio A' UniqueId='other' /><System Name='Broken' UniqueId='y' /><System Name='Gone' UniqueId='x' />");
+			File.WriteAllText(state.File("SANConfig", "Broken.xml"), "<SAN Label='Broken'");
 			form = new MainForm(new string[0]);
 			tree = StateDir.Field<SANTreeView>(form, "sanTreeView");
-			using (new Dialogs(f => Dialogs.Answer(f, DialogResult.OK), f => Dialogs.Answer(f, DialogResult.OK), f => Dialogs.Answer(f, DialogResult.OK)))
+			using (new Dialogs(f => Dialogs.Answer(f, DialogResult.OK), f => Dialogs.Answer(f, DialogResult.OK), f => Dialogs.Answer(f, DialogResult.OK), f => Dialogs.Answer(f, DialogResult.OK)))
 				form.Show();
 			Assert.Single(tree.Nodes);
 			string known = File.ReadAllText(Utils.sanConfigFile);
@@ -198,6 +199,9 @@ namespace IxmeZo.Tests
 			using (new Dialogs(f => { StateDir.Field<ComboBox>(f, "typeBox").SelectedItem = DeviceTypeEnum.MacClient; Dialogs.Answer(f, DialogResult.OK); }))
 				san.AddDevice();
 			Assert.Equal("[MacClient1]", san.Nodes[4].Text);
+			// The server still to configure, chosen again after the add, holds each handler once.
+			foreach (string handler in new[] { "onComplete", "onRemoved" })
+				Assert.Single(StateDir.Field<Delegate>(san.Nodes[1], handler).GetInvocationList());
 
 			using (new Dialogs(f => { StateDir.Field<TextBox>(f, "nameBox").Text = "Studio B"; Dialogs.Answer(f, DialogResult.OK); }))
 				san.RenameSAN();

@@ -202,10 +202,14 @@ namespace IxmeZo.Tests
 			Assert.Equal("Network configuration successfully modified.", shown[4]);
 			Assert.Equal("10.16.41.50", ports.Items[1].SubItems[3].Text);
 			Assert.Equal("10.16.41.50", ((XmlElement)NodeState("NetworkConfiguration").ChildNodes[1]).GetAttribute("IPAddress"));
+			using (new Dialogs(f => { StateDir.Field<CheckBox>(f, "dhcpBox").Checked = true; Answer(f, DialogResult.OK); }, Message(shown, DialogResult.Yes), Message(shown)))
+				Click(page, "modifyBtn_Click");
+			Assert.Equal(new[] { "Confirm if you would like this port to be DHCP enabled.", "Network configuration successfully modified." }, shown.GetRange(5, 2));
+			Assert.Equal("Yes", ports.Items[1].SubItems[1].Text);
 
 			tree.SelectedNode = san;
 			XmlElement adapter = (XmlElement)san.sanDesc.SANConfigXmlDoc.SelectSingleNode("/SAN/Device[@Hostname='127.0.0.1']/DeviceConfiguration/NetworkConfiguration/NetworkAdapter[@Label='en1']");
-			Assert.Equal("10.16.41.50", adapter.GetAttribute("IPAddress"));
+			Assert.Equal(new[] { "10.16.41.50", "True" }, new[] { adapter.GetAttribute("IPAddress"), adapter.GetAttribute("DHCPEnabled") });
 		}
 
 		[Fact]

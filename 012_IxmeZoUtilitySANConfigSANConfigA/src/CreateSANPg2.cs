@@ -98,7 +98,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			System.Windows.Forms.ListViewItem listViewItem10 = new System.Windows.Forms.ListViewItem(SANSERVER, 0);
 			System.Windows.Forms.ListViewItem listViewItem11 = new System.Windows.Forms.ListViewItem(ETHERNETSWITCH, 1);
 			System.Windows.Forms.ListViewItem listViewItem12 = new System.Windows.Forms.ListViewItem(MX, 3);
-			System.Windows.Forms.ListViewItem listViewItem13 = new System.Windows.Forms.ListViewItem(K2SUMMIT, 2);
+			System.Windows.Forms.ListViewItem listViewItem13 = new System.Windows.Forms.ListViewItem(K2SUMMIT, 3);
 			System.Windows.Forms.ListViewItem listViewItem14 = new System.Windows.Forms.ListViewItem(GENERICCLIENT, 2);
 			System.Windows.Forms.ListViewItem listViewItem15 = new System.Windows.Forms.ListViewItem(FCSWITCH, 4);
 			System.Windows.Forms.ListViewItem listViewItem16 = new System.Windows.Forms.ListViewItem(K2APPLIANCE, 2);
@@ -298,7 +298,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			else if(sanDesc.SANType == SANTypeEnum.NPLUSONE.ToString()
 				|| sanDesc.SANType == SANTypeEnum.MDXGVTRINIUM.ToString()
 				|| sanDesc.SANType == SANTypeEnum.MDXOMNEON.ToString()
-				|| sanDesc.SANType == SANTypeEnum.NEARLINESTRATUS.ToString())
+				|| sanDesc.SANType == SANTypeEnum.NEARLINESTRATUS.ToString()
+				|| sanDesc.SANType == SANTypeEnum.FIBRECHANNEL.ToString())
 			{
 				instructionText.Text = "Define the number of"
 					+" devices on this K2 system by selecting the appropriate device type and clicking the \"Select\""
@@ -608,7 +609,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				{
 					child.ParentNode.RemoveChild(child);
 				}
-				xmlString = string.Format("/SAN/Device[@DeviceType='{0}']", DeviceTypeEnum.GVIOClient.ToString());
+				xmlString = string.Format("/SAN/Device[@DeviceType='{0}' or @DeviceType='{1}']", DeviceTypeEnum.GVIOClient.ToString(), DeviceTypeEnum.XCode.ToString());
 				nodeList = sanCfgXml.SelectNodes(xmlString);
 				foreach (XmlNode child in nodeList)
 				{
@@ -1044,6 +1045,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 						&& sanDesc.SANType != SANTypeEnum.IAM.ToString()
 						&& sanDesc.SANType != SANTypeEnum.SiteDesign_CustomSAN.ToString()
 						&& sanDesc.SANType != SANTypeEnum.NEARLINESTRATUS.ToString()
+						&& sanDesc.SANType != SANTypeEnum.STRATUS_GV_IO.ToString()
                         && sanDesc.SANType != SANTypeEnum.NPLUSONE.ToString())
 					{
 						this.removeDevice.Enabled = false;

@@ -373,6 +373,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				// directory as strHtml.
 				xtw =  new XmlTextWriter("PortAssignments.html", null);
 				xsLt.Transform(nav, null, xtw, null);
+				// Closed before the browser opens it, so the report is complete on disk.
+				xtw.Close();
 
 				Process p = new Process();
 				p.StartInfo.FileName = "IExplore.exe";
@@ -386,8 +388,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			}
 			finally
 			{
-				// Closed in finally so the HTML file is not left open when the transform or the
-				// browser launch fails.
+				// Closed in finally as well, so the HTML file is not left open when the transform
+				// fails.
 				if (xtw != null)
 					xtw.Close();
 			}
@@ -482,9 +484,11 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                     {
                         deviceNode.EnableConfiguration();
                         nextDeviceToConfigure = deviceNode.Text;
-                        // Handlers are attached again on each pass, so the same handler can be
-                        // subscribed to a node more than once.
+                        // Each pass detaches the handlers before attaching them, so a node holds
+                        // each one once however often it is chosen.
+                        deviceNode.onComplete  -= new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnConfigComplete(this.CompletedDeviceConfig);
                         deviceNode.onComplete  += new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnConfigComplete(this.CompletedDeviceConfig);
+                        deviceNode.onRemoved -= new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnDeviceRemoved(this.DeviceRemoved);
                         deviceNode.onRemoved += new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnDeviceRemoved(this.DeviceRemoved);
                         TreeView.SelectedNode = deviceNode;
                         foundServer = true;
@@ -505,13 +509,17 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                             doOnce = true;
                             nextDeviceToConfigure = deviceNode.Text;
                             deviceNode.EnableConfiguration();
+                            deviceNode.onComplete  -= new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnConfigComplete(this.CompletedDeviceConfig);
                             deviceNode.onComplete  += new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnConfigComplete(this.CompletedDeviceConfig);
+                            deviceNode.onRemoved -= new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnDeviceRemoved(this.DeviceRemoved);
                             deviceNode.onRemoved += new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnDeviceRemoved(this.DeviceRemoved);
                             TreeView.SelectedNode = deviceNode;
                         } else
                         {
                             deviceNode.EnableConfiguration();
+                            deviceNode.onComplete  -= new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnConfigComplete(this.CompletedDeviceConfig);
                             deviceNode.onComplete  += new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnConfigComplete(this.CompletedDeviceConfig);
+                            deviceNode.onRemoved -= new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnDeviceRemoved(this.DeviceRemoved);
                             deviceNode.onRemoved += new IxmeZo.Utility.SANConfig.SANConfigApp.DeviceNode.OnDeviceRemoved(this.DeviceRemoved);
                         }                            
 

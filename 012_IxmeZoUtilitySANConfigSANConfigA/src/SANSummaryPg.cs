@@ -429,8 +429,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                     lbl_option.Text = "Live Production mode not enabled";
                 }
 
-                // Only online SANs expose the multicast base controls. The button is hidden in the
-                // designer, so baseButton_Click can only run after this branch.
+                // Only online SANs show the multicast base controls, and other types hide them
+                // again, so baseButton_Click can run only for an online SAN.
                 if (sanDesc.SANType == SANTypeEnum.CustomSAN.ToString())
                 {
                     this.ipBaseBox.Visible = true;
@@ -442,6 +442,14 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                     // Minimum..Maximum. The stored bases must lie in 192–255 and 31820–31825.
                     this.ipBaseBox.Value = sanDesc.IPBase;
                     this.portBaseBox.Value = sanDesc.PortBase;
+                }
+                else
+                {
+                    this.ipBaseBox.Visible = false;
+                    this.ipBaseLabel.Visible = false;
+                    this.portBaseBox.Visible = false;
+                    this.portBaseLabel.Visible = false;
+                    this.baseButton.Visible = false;
                 }
 
                 int count = 0;
@@ -490,8 +498,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
         /// <summary>
         /// Sorts every Macintosh client device into three lists: needs setting, already set, or
-        /// write-filtered. It asks before each step, then sets and reboots. Other device types are
-        /// ignored.
+        /// write-filtered or offline. It asks before each step, then sets and reboots. Other device
+        /// types are ignored.
         /// </summary>
         private void SetSummitProxyConfiguration()
         {
@@ -516,8 +524,9 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
                         if (DeviceTypeEnum.MacClient.ToString() == deviceType)
                         {
-                            // WriteFilterEnabled returns false on any failure. A device whose
-                            // query throws therefore goes on to the proxy read below.
+                            // WriteFilterEnabled returns true for a device that cannot be
+                            // reached, so only a device that answers goes on to the proxy read
+                            // below.
                             if (WriteFilterEnabled(ip) == false)
                             {
                                 uint ipAddr = 0;
@@ -601,8 +610,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         }
 
         /// <summary>
-        /// Returns true only when the remote query succeeds and reports the filter on. Any
-        /// exception or failed query yields false.
+        /// Returns true when the remote query reports the filter on or the device cannot be
+        /// reached; a failed query yields false.
         /// </summary>
         private bool WriteFilterEnabled(string hostname)
         {
@@ -621,6 +630,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             catch (Exception e)
             {
                 log.Write("WriteFilterEnabled() " + e.Message);
+                // An unreachable device is listed with the write-filtered ones, as offline.
+                return true;
             }
             return false;
         }

@@ -426,6 +426,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                     catch ( Exception ex )
                     {
                         log.Write( "ReadConfiguration: " + ex.Message );
+                        doc = null;
                     }
                 }
 
@@ -450,15 +451,16 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                             catch ( Exception )
                             {
                                 MessageBox.Show( "The file '" + sanFile + "' could not be opened and the K2 System will not be loaded.", "K2 System Configuration", MessageBoxButtons.OK, MessageBoxIcon.Warning );
+                                doc = null;
                             }
                         }
                         else
                         {
                             MessageBox.Show( "Configuration file for " + sanName + " was not found on the local system drive. Cannot retrieve SAN configuration.", "K2 System Configuration", MessageBoxButtons.OK, MessageBoxIcon.Warning );
-                            // Removing the entry from the list being iterated is possible because
-                            // SelectNodes returns a node list that has already been evaluated; the
-                            // trimmed list is saved afterwards.
-                            node.ParentNode.RemoveChild ( node );
+                            // The entry is removed after the loop: SelectNodes may read its list
+                            // as it goes, and a removed node would end it. The trimmed list is
+                            // saved afterwards.
+                            errorNodes.Add ( node );
                             resetConfigFile = true;
                         }
                     }
@@ -498,6 +500,10 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 }
             }
 
+            foreach ( XmlElement node in errorNodes )
+            {
+                node.ParentNode.RemoveChild ( node );
+            }
             // resave the config file if any reordering has been done
             if ( resetConfigFile == true )
             {
@@ -980,6 +986,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                     node.Initialize ( newSANDesc );
                     node.sanDesc.UserCredentials = userCredentials;
                 }
+                getSANTypeDlg.Dispose();
             }
 
             // Search for and process sub sites

@@ -198,9 +198,10 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 Wizard.Text = "Network Configuration - " + device.Hostname;
             }
 
-            // The page can be activated repeatedly, so old rows are removed before the list is
-            // refilled.
+            // The page can be activated repeatedly, so old rows are removed and Modify enabled
+            // again before the list is refilled.
             portList.Items.Clear();
+            modifyBtn.Enabled = true;
             if (!PopulateEthernetPorts())
             {
                 DisablePage();
@@ -254,6 +255,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 catch (Exception ex)
                 {
                     log.Write(ex.Message);
+                    return status;
                 }
             }
             else if ((status == false) && (Wizard.IsNavigableWizard))
@@ -348,7 +350,9 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 string xpath = string.Format("/SAN/Device[@Hostname='{0}']/DeviceConfiguration", device.Hostname);
                 XmlElement sanConfigDeviceConfigNode = (XmlElement)sanDesc.SANConfigXmlDoc.SelectSingleNode(xpath);
                 XmlElement sanConfigNetworkConfigNode = sanDesc.SANConfigXmlDoc.CreateElement("NetworkConfiguration");
-                sanConfigDeviceConfigNode.AppendChild(sanConfigNetworkConfigNode);
+                // A saved configuration that already has the node keeps its one node.
+                if (sanConfigDeviceConfigNode["NetworkConfiguration"] == null)
+                    sanConfigDeviceConfigNode.AppendChild(sanConfigNetworkConfigNode);
                 xmlNodeCreated = true;
             }
         }
@@ -436,12 +440,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                             XmlElement nodeToModify = (XmlElement)xdoc.SelectSingleNode(xpath);
                             nodeToModify.SetAttribute("IPAddress", ip);
                             nodeToModify.SetAttribute("SubnetMask", subnet);
+                            nodeToModify.SetAttribute("DHCPEnabled", modifyIP.DHCP.ToString());
+                            portList.Items[listIdx].SubItems[1].Text = modifyIP.DHCP ? "Yes" : "No";
                             portList.Items[listIdx].SubItems[3].Text = ip;
                             portList.Items[listIdx].SubItems[4].Text = subnet;
                             nwConfigChanged = true;
                         }
                     }
                 }
+                modifyIP.Dispose();
             }
         }
 
@@ -484,10 +491,10 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             if (name == "en0")
                 return "Control";
 
-            // The pattern takes at most one digit after "en", for example en1 gives "Ethernet 2".
-            // Plain "en" yields an empty group, so Int32.Parse throws, the error is logged and the
-            // raw name is returned.
-            Regex reg = new Regex(@"en(\d?)");
+            // The pattern takes the digits after "en", for example en1 gives "Ethernet 2" and en10
+            // "Ethernet 11". Plain "en" yields an empty group, so Int32.Parse throws, the error is
+            // logged and the raw name is returned.
+            Regex reg = new Regex(@"en(\d*)");
             Match m = reg.Match(name);
             try
             {
