@@ -230,7 +230,7 @@ namespace IxmeZo.Tests
 				System.Threading.Thread.Sleep(100);
 			Assert.Equal(state.File("PortAssignments.html") + "\n", state.Log("IExplore.log"));
 			// The primary file system server and the database server, k2-a1 both.
-			for (int i = 0; i < 50 && state.Log("ServerControlPanel.log") == string.Empty; i++)
+			for (int i = 0; i < 50 && (state.Log("StorageUtility.log") == string.Empty || state.Log("ServerControlPanel.log") == string.Empty); i++)
 				System.Threading.Thread.Sleep(100);
 			Assert.Equal(new[] { "k2-a1\n", "k2-a1\n" }, new[] { state.Log("StorageUtility.log"), state.Log("ServerControlPanel.log") });
 

@@ -69,7 +69,7 @@ namespace K2Node
 	}
 
 	/// <summary>
-	/// The node's state folder; node.xml is read and written under one lock, a call at a time.
+	/// The node's state folder; node.xml is read and written under one lock, a call at a time, and replaced whole.
 	/// </summary>
 	static class Node
 	{
@@ -88,7 +88,12 @@ namespace K2Node
 					doc.LoadXml("<K2Node/>");
 				T result = change(doc.DocumentElement);
 				Directory.CreateDirectory(Dir);
-				doc.Save(file);
+				// Saved beside and moved in whole, so that a reader never finds it half written.
+				doc.Save(file + ".new");
+				if (File.Exists(file))
+					File.Replace(file + ".new", file, null);
+				else
+					File.Move(file + ".new", file);
 				return result;
 			}
 		}
