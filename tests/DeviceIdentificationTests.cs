@@ -8,7 +8,7 @@ namespace IxmeZo.Tests
 	using Xunit;
 
 	/// <summary>
-	/// The K2 client (011) and Dell (002) device identification plug-ins as the agent loads them from its
+	/// The K2 client and Dell device identification plug-ins as the agent loads them from its
 	/// config, asked through the web service and the NetConfig device.
 	/// </summary>
 	public class DeviceIdentificationTests

@@ -377,7 +377,7 @@ namespace IxmeZo.Tests
 		}
 	}
 
-	/// <summary>A device identification plug-in, marked as 002's and 011's are.</summary>
+	/// <summary>A device identification plug-in, marked as the Dell and K2 client plug-ins are.</summary>
 	[ProductFramePlugin(typeof(IDeviceIdentificationPlugin))]
 	public class IdentificationPlugin : IDeviceIdentificationPlugin
 	{

@@ -1,4 +1,4 @@
-// Stands in for the appliance hardware that 003's Module1 reaches through its native device calls:
+// Stands in for the appliance hardware that DiagGlue's Module1 reaches through its native device calls:
 // the I2C buses with the 256-byte board-info EEPROM at 0xA2 on bus 2 (blank bytes read 0xFF), each
 // channel's boot progress and the platform id. It keeps them as files under
 // $STUBS_STATE_DIR/appliance: eeprom-2-a2.bin, boot<channel> and platformid (decimal numbers, 0 when

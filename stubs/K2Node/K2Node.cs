@@ -1,9 +1,9 @@
 // Stand-in for the K2 configuration service of a K2 node: the .NET remoting objects that
-// SANConfigApp (012) calls at http://<node>:<sanConfigPort>/<endpoint> (binary formatter over HTTP).
+// SANConfigApp calls at http://<node>:<sanConfigPort>/<endpoint> (binary formatter over HTTP).
 // One process is one node. It publishes them at a loopback address (127.0.0.1, or the one given)
 // and at the port given as its first argument, else at its setting sanConfigPort; a device of a
 // system reaches it when its hostname is that address. Its storage manager (/StorageMgr, which
-// SANCfgMgr (021) calls) is served over TCP at the same address and the StorageUtilityPort of
+// SANCfgMgr calls) is served over TCP at the same address and the StorageUtilityPort of
 // IxmeZo.Utility.ServerUtil.ChannelSettings. The node's state is kept in
 // $STUBS_STATE_DIR/K2Node/<address>:
 //   SANConfig.xml  the system XML the node holds (GetSANConfigurationFile)

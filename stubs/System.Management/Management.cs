@@ -1,6 +1,6 @@
 // Stand-in for System.Management (WMI) off Windows, where Mono leaves it unimplemented. It holds
-// only the members that NetworkAdapterManager (017), K2ConfigWCFService (013) and the discovery
-// agent (005) call, and answers them from a repository file: WMI_REPOSITORY, else
+// only the members that NetworkAdapterManager, K2ConfigWCFService and the discovery
+// agent call, and answers them from a repository file: WMI_REPOSITORY, else
 // $STUBS_STATE_DIR/wmi.xml (stubs/wmi.xml is a sample). WQL "SELECT ... FROM class [WHERE p = v
 // AND ...]" and object paths (Class.Key="v",...) read it; Put and the methods below change it, and
 // each method call is recorded in wmi.log beside it. Win32Shutdown is recorded only, and so is
