@@ -63,7 +63,7 @@ namespace CryptoUtility
 			byte[] bytez;
 			bstr = Marshal.SecureStringToGlobalAllocUnicode(secure);
 			bytez = new byte[skip + (secure.Length * 2)];
-			byte* source = (byte*)(void*)bstr;
+			byte* source = (byte*)bstr;
 			for (int i = 0; i < bytez.Length - skip; i++)
 			{
 				bytez[i + skip] = source[i];
