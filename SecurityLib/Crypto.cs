@@ -90,7 +90,6 @@ namespace SecurityLib
 			var maxDataSize = GetMaxEncryptSize( rsa );
 			var chunkSize = GetChunkSize( rsa );
 			var buffer = new byte[ maxDataSize ];
-			var j = 0;
 
 			// If the number of bytes to encrypt is greater than the maximum data size.
 			var chunks = data.Length / maxDataSize;
@@ -116,8 +115,7 @@ namespace SecurityLib
 					// chunkSize in order to split them again.
 					Buffer.BlockCopy( rsa.Encrypt( buffer, RSAEncryptionPadding.Pkcs1 ), 0, result, destinationIndex, chunkSize );
 					sourceIndex = i * maxDataSize;
-					j = ( i * chunkSize );
-					destinationIndex = j;
+					destinationIndex = i * chunkSize;
 				}
 
 				Array.Clear( buffer, 0, maxDataSize );
