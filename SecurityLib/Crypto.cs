@@ -203,7 +203,7 @@ namespace SecurityLib
 		/// </summary>
 		unsafe public string DecryptString( string cipherString )
 		{
-			var secureString = string.Empty;
+			var decryptedString = string.Empty;
 			var encrypted = Convert.FromBase64String( cipherString );
 			if( encrypted.Length % 128 != 0 )
 			{
@@ -227,7 +227,7 @@ namespace SecurityLib
 					Decrypt( rsaCSP, encrypted, ref decrypted, out bytesDecrypted );
 
 					var pStr = (char *) pin.AddrOfPinnedObject();
-					secureString = new string( pStr, 0, bytesDecrypted / 2 );
+					decryptedString = new string( pStr, 0, bytesDecrypted / 2 );
 				}
 				finally
 				{
@@ -237,7 +237,7 @@ namespace SecurityLib
 						pin.Free();
 				}
 			}
-			return secureString;
+			return decryptedString;
 		}
 
 		/// <summary>
@@ -247,7 +247,7 @@ namespace SecurityLib
 		/// </summary>
 		unsafe static public string DecryptData( string data )
 		{
-			var secureString = string.Empty;
+			var decryptedString = string.Empty;
 			var encrypted = Convert.FromBase64String( data );
 			if( encrypted.Length % 128 != 0 )
 			{
@@ -271,7 +271,7 @@ namespace SecurityLib
 					Decrypt( rsaCSP, encrypted, ref decrypted, out bytesDecrypted );
 
 					var pStr = (char *) pin.AddrOfPinnedObject();
-					secureString = new string( pStr, 0, bytesDecrypted / 2 );
+					decryptedString = new string( pStr, 0, bytesDecrypted / 2 );
 				}
 				finally
 				{
@@ -283,7 +283,7 @@ namespace SecurityLib
 						pin.Free();
 				}
 			}
-			return secureString; 
+			return decryptedString; 
 		}
 
 		static unsafe private void ChunkedDecrypt( RSACryptoServiceProvider rsa, byte[] encrypted, ref byte[] result, out int bytesDecrypted )
