@@ -275,22 +275,22 @@ namespace SiteConfigSystemConfiguration
             Console.WriteLine("Allowing remote operations to be run as administrators.");
             // A value of 1 lets remote connections made with local administrator accounts run with
             // full administrative rights rather than a filtered token.
-            using (RegistryKey h = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", true))
+            using (RegistryKey policiesKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", true))
             {
-                if (h != null)
+                if (policiesKey != null)
                 {
-                    object o = h.GetValue("LocalAccountTokenFilterPolicy");
+                    object oValue = policiesKey.GetValue("LocalAccountTokenFilterPolicy");
 
-                    if (o != null)
+                    if (oValue != null)
                     {
-                        if ((Int32)o != 1)
+                        if ((Int32)oValue != 1)
                         {
-                            h.SetValue("LocalAccountTokenFilterPolicy", 1, RegistryValueKind.DWord);
+                            policiesKey.SetValue("LocalAccountTokenFilterPolicy", 1, RegistryValueKind.DWord);
                         }
                     }
                     else
                     {
-                        h.SetValue("LocalAccountTokenFilterPolicy", 1, RegistryValueKind.DWord);
+                        policiesKey.SetValue("LocalAccountTokenFilterPolicy", 1, RegistryValueKind.DWord);
                     }
                 }
             }
