@@ -478,8 +478,7 @@ class viewmovie
 			get
 			{
 				// Returns a new array on each call.
-				string[] stringarray = (string[])defaultArguments.ToArray(typeof(System.String));
-				return stringarray;
+				return (string[])defaultArguments.ToArray(typeof(System.String));
 			}
 
 		}
