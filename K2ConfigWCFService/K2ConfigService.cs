@@ -56,7 +56,7 @@ namespace K2ConfigWCFService
                         string gateway = string.Empty;
                         string macAddress = string.Empty;
 
-                        XElement result2 = new XElement("AdapterInfo");
+                        XElement adapterInfo = new XElement("AdapterInfo");
 
                         uint interfaceIndex = (uint)objMO["InterfaceIndex"];
 
@@ -98,16 +98,16 @@ namespace K2ConfigWCFService
 
                         if (!String.IsNullOrEmpty(name) && !name.ToLower().Contains("loopback"))
                         {
-                            result2.Add(new XAttribute("interfaceIndex", interfaceIndex));
-                            result2.Add(new XAttribute("enabled", enabled));
-                            result2.Add(new XAttribute("name", name));
-                            result2.Add(new XAttribute("speed", speed));
-                            result2.Add(new XAttribute("ipAddress", ipAddress));
-                            result2.Add(new XAttribute("subnetMask", subnetMask));
-                            result2.Add(new XAttribute("gateway", gateway));
-                            result2.Add(new XAttribute("macAddress", macAddress));
+                            adapterInfo.Add(new XAttribute("interfaceIndex", interfaceIndex));
+                            adapterInfo.Add(new XAttribute("enabled", enabled));
+                            adapterInfo.Add(new XAttribute("name", name));
+                            adapterInfo.Add(new XAttribute("speed", speed));
+                            adapterInfo.Add(new XAttribute("ipAddress", ipAddress));
+                            adapterInfo.Add(new XAttribute("subnetMask", subnetMask));
+                            adapterInfo.Add(new XAttribute("gateway", gateway));
+                            adapterInfo.Add(new XAttribute("macAddress", macAddress));
 
-                            result.Add(result2);
+                            result.Add(adapterInfo);
                         }
                     }
                 }
@@ -144,7 +144,7 @@ namespace K2ConfigWCFService
 
         public string GetMessage()
         {
-            return "Hello! This is " + Environment.MachineName.ToString();
+            return "Hello! This is " + Environment.MachineName;
         }
 
         public bool SetHostTable(string[] newHostEntries)
