@@ -24,20 +24,20 @@ namespace NetworkAdapterManager
             foreach (ManagementObject objMoAdapter in objMcAdapter.GetInstances())
             {
 
-                foreach (PropertyData PC in objMoAdapter.Properties)
+                foreach (PropertyData property in objMoAdapter.Properties)
                 {
-                    if (objMoAdapter[PC.Name] != null)
+                    if (objMoAdapter[property.Name] != null)
                     {
                         // If object is an array, write all array contents.
                         // If object is not array, write its name.
-                        if (objMoAdapter[PC.Name].GetType().IsArray)
+                        if (objMoAdapter[property.Name].GetType().IsArray)
                         {
-                            Console.WriteLine(PC.Name + ":");
-                            builder.AppendLine(PC.Name.ToString());
+                            Console.WriteLine(property.Name + ":");
+                            builder.AppendLine(property.Name.ToString());
 
                             // Non-string arrays fail the "as" cast, so only their name is
                             // recorded.
-                            string[] sa = objMoAdapter[PC.Name] as string[];
+                            string[] sa = objMoAdapter[property.Name] as string[];
 
                             if (sa != null)
                             {
@@ -50,10 +50,10 @@ namespace NetworkAdapterManager
                         }
                         else
                         {
-                            builder.AppendLine(PC.Name.ToString());
+                            builder.AppendLine(property.Name.ToString());
                         }
 
-                        Console.WriteLine(PC.Name + ": " + objMoAdapter[PC.Name].ToString());
+                        Console.WriteLine(property.Name + ": " + objMoAdapter[property.Name].ToString());
                     }
                 }
 
@@ -283,22 +283,22 @@ namespace NetworkAdapterManager
                         new ManagementObjectSearcher(queryObj);
 
                     bool ipEnabled;
-                    bool configurationManagerError;
+                    bool ipDisabled;
 
                     ipEnabled = false;
-                    configurationManagerError = false;
+                    ipDisabled = false;
 
                     foreach (ManagementObject moAdapter in searcherObj.Get())
                     {
                         ipEnabled = (bool)moAdapter["IPEnabled"];
 
                         if (!ipEnabled)
-                            configurationManagerError = true;
+                            ipDisabled = true;
                     }
 
                     // A matching adapter with IP disabled is skipped, and the search moves on to
                     // the next adapter.
-                    if (!configurationManagerError)
+                    if (!ipDisabled)
                     {
                         return interfaceIndex;
                     }
