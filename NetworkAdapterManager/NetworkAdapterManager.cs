@@ -33,7 +33,7 @@ namespace NetworkAdapterManager
                         if (objMoAdapter[property.Name].GetType().IsArray)
                         {
                             Console.WriteLine(property.Name + ":");
-                            builder.AppendLine(property.Name.ToString());
+                            builder.AppendLine(property.Name);
 
                             // Non-string arrays fail the "as" cast, so only their name is
                             // recorded.
@@ -50,7 +50,7 @@ namespace NetworkAdapterManager
                         }
                         else
                         {
-                            builder.AppendLine(property.Name.ToString());
+                            builder.AppendLine(property.Name);
                         }
 
                         Console.WriteLine(property.Name + ": " + objMoAdapter[property.Name].ToString());
@@ -88,7 +88,7 @@ namespace NetworkAdapterManager
                 }
             }
 
-            return new Uri(ret.ToString());
+            return new Uri(ret);
         }
 
         /// <summary>
@@ -116,9 +116,6 @@ namespace NetworkAdapterManager
 
             try
             {
-                //Create ManagementObject for each installed adapter
-                ManagementObjectCollection objMoCollection = objMcAdapterConfig.GetInstances();
-
                 ManagementObject adapterConfig = FindAdapterConfig(interfaceIndex);
                 if (adapterConfig != null)
                 {
