@@ -65,20 +65,19 @@ namespace IxmeZo.ProductFrame.Utilities
                 // for each Id, so a missing feature is reported only once.
                 foreach (MsiFeatureReference msiFeatureReference in dependentFeatures)
                 {
-                    bool add = false;
+                    bool alreadyKept = false;
 
                     foreach (MsiFeatureReference newMsiFeatureReference in newDependentFeatures)
                     {
                         if (newMsiFeatureReference.Id == msiFeatureReference.Id)
                         {
-                            add = true;
+                            alreadyKept = true;
                             break;
                         }
                     }
 
-                    // Here "add" is true when the Id has already been kept, so the reference is
-                    // added only when it is new.
-                    if (!add)
+                    // The reference is added only when its Id has not been kept yet.
+                    if (!alreadyKept)
                         newDependentFeatures.Add(msiFeatureReference);
                 }
 
@@ -92,18 +91,18 @@ namespace IxmeZo.ProductFrame.Utilities
 
                     foreach (MsiFeatureReference msiFeatureReference in newDependentFeatures)
                     {
-                        bool find = false;
+                        bool found = false;
 
                         foreach (MsiFeatureReference testMsiFeatureReference in msiAllFeatures)
                         {
                             if (testMsiFeatureReference.Id == msiFeatureReference.Id)
                             {
-                                find = true;
+                                found = true;
                                 break;
                             }
                         }
 
-                        if (!find)
+                        if (!found)
                         {
                             errorStrings.Add("Feature '" + msiFeatureReference.Id + "' not found in Install Database file '" + msiFile.FileName);
                         }
