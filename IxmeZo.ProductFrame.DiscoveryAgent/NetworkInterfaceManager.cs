@@ -300,7 +300,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             while (eNWAdapterIDToDevInstIDEnumerator.MoveNext())
             {
                 // Separate out the WMI-returned Adapter Setting ID from the Device Instance ID 
-                string strInternalNetworkAdapterSettingID = eNWAdapterIDToDevInstIDEnumerator.Current.Value;
+                string strDeviceInstanceID = eNWAdapterIDToDevInstIDEnumerator.Current.Value;
 
                 // Process each device
                 foreach (PnPNetworkDevice device in m_AllDevices)
@@ -308,7 +308,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     // Instance IDs are compared case-insensitively here. The break after the first
                     // match means only the first matching device in m_AllDevices is used for this
                     // WMI entry.
-                    if (device.DeviceInstanceID.ToUpperInvariant() == strInternalNetworkAdapterSettingID.ToUpperInvariant())
+                    if (device.DeviceInstanceID.ToUpperInvariant() == strDeviceInstanceID.ToUpperInvariant())
                     {
                         NetworkInterfaceInfo.AdapterType effectiveAdapterType = device.AdapterType;
 
@@ -358,7 +358,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 
         private Dictionary<string, PluginDeviceInfo> GetNWAdapterIDToNWConfigPluginDictionary()
         {
-            Dictionary<string, PluginDeviceInfo> nwConfigDicionary = new Dictionary<string, PluginDeviceInfo>();
+            Dictionary<string, PluginDeviceInfo> nwConfigDictionary = new Dictionary<string, PluginDeviceInfo>();
 
             foreach (PnPNetworkDevice device in m_AllDevices)
             {
@@ -393,13 +393,13 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 
                     // If two devices are given the same internal ID, Add throws and the exception
                     // leaves the constructor.
-                    nwConfigDicionary.Add(internalId, new PluginDeviceInfo(device, plugin));
+                    nwConfigDictionary.Add(internalId, new PluginDeviceInfo(device, plugin));
                     m_EventLogger.LogInfo("Successfully registered device.");
                     break;
                 }
             }
 
-            return nwConfigDicionary;
+            return nwConfigDictionary;
         }
 
         private string[] StringCollectionToStringArray(System.Collections.Specialized.StringCollection stringCollection)
@@ -415,12 +415,12 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             return stringArray;
         }
 
-        private void AcquireDevicesForDeviceClass(SupportedDeviceFilter sdc, AdapterTypeMappingSpecification[] dssList)
+        private void AcquireDevicesForDeviceClass(SupportedDeviceFilter filter, AdapterTypeMappingSpecification[] mappingSpecs)
         {
             int nDevNum = 0;
             // Find all the instance IDs from the device class.
-            string[] deviceInstanceIDs = WindowsDeviceManager.GetDeviceInstanceIDsForDeviceClass(sdc.DeviceClass, 
-                sdc.ExcludedDeviceEnumerators, sdc.AdditionallySupportedHardwareIds);
+            string[] deviceInstanceIDs = WindowsDeviceManager.GetDeviceInstanceIDsForDeviceClass(filter.DeviceClass, 
+                filter.ExcludedDeviceEnumerators, filter.AdditionallySupportedHardwareIds);
 
             // Process each device
             List<PnPNetworkDevice> subList = new List<PnPNetworkDevice>();
@@ -440,7 +440,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 
                 // Exclude devices that match the exclude list.
                 bool bExclude = false;
-                foreach (string excludeString in sdc.ExcludedHardwareIDs)
+                foreach (string excludeString in filter.ExcludedHardwareIDs)
                 {
                     foreach (string hardwareID in description.HardwareIDs)
                     {
@@ -462,10 +462,10 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                 bool bEthernetTeamSupported = false;
                 // The loop always breaks after its first element. Only the team pass hands in a
                 // single ETHERNET_TEAM specification, so that pass is the only one that sets
-                // bEthernetTeamSupported. With an empty dssList it stays false.
-                foreach (AdapterTypeMappingSpecification dss in dssList)
+                // bEthernetTeamSupported. With an empty mappingSpecs it stays false.
+                foreach (AdapterTypeMappingSpecification spec in mappingSpecs)
                 {
-                    if (dss.AdapterType == NetworkInterfaceInfo.AdapterType.ETHERNET_TEAM)
+                    if (spec.AdapterType == NetworkInterfaceInfo.AdapterType.ETHERNET_TEAM)
                     {
                         bEthernetTeamSupported = true;
                     }
@@ -480,7 +480,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     bExclude = false;
                     LogInfo("Found a Marathon virtual adapter at " + deviceInstanceID);
 				}
-                else if (sdc.DeviceClass == PNPDeviceDescription.GUID_DEVCLASS_NETWORK_ADAPTER && strEnumerator.Equals("root") && !bEthernetTeamSupported)
+                else if (filter.DeviceClass == PNPDeviceDescription.GUID_DEVCLASS_NETWORK_ADAPTER && strEnumerator.Equals("root") && !bEthernetTeamSupported)
                 {
                     bExclude = true; // Exclude all devices having a root enumerator, with the exception of ethernet team adapters and Marathon adapters.
                     LogInfo("Ignoring a ROOT adapter");
@@ -488,15 +488,15 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 
                 if (!bExclude)
                 {
-                    PnPNetworkDevice pnpDev = new PnPNetworkDevice(deviceInstanceID, sdc.DeviceClass, location, description);
+                    PnPNetworkDevice pnpDev = new PnPNetworkDevice(deviceInstanceID, filter.DeviceClass, location, description);
 
                     // The first matching specification sets the type. A device matched by none
                     // keeps the AdapterType its constructor gave it but is still added.
-                    foreach (AdapterTypeMappingSpecification dss in dssList)
+                    foreach (AdapterTypeMappingSpecification spec in mappingSpecs)
                     {
-                        if (dss.IsMatching(pnpDev))
+                        if (spec.IsMatching(pnpDev))
                         {
-                            pnpDev.AdapterType = dss.AdapterType;
+                            pnpDev.AdapterType = spec.AdapterType;
                             break;
                         }
                     }
@@ -1435,8 +1435,8 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                         try
                         {
                             // A null TcpWindowSize becomes 0 rather than failing the whole read.
-                            object tempObj = mgmtObj["TcpWindowSize"];
-                            if (tempObj != null)
+                            object tcpWindowSize = mgmtObj["TcpWindowSize"];
+                            if (tcpWindowSize != null)
                             {
                                 naInfo.TCPWindowSize = (ushort)mgmtObj["TcpWindowSize"];
                             }
@@ -1900,7 +1900,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 
                     // Natively, WMI provides these properties but none of them are aligned with the ones we would expect.  In particular, InterfaceIndex
                     // and Index are not one which you would expect unless you peruse the adapters' information using the GUI tool tunip.cpl.
-                    string strDesc = (string)element["AdapterType"];
+                    string strAdapterType = (string)element["AdapterType"];
                     uint nErrCode = (uint)element["ConfigManagerErrorCode"];
                     string strDevID = (string)element["DeviceID"];
                     uint nIndex = (uint)element["Index"];
@@ -2095,9 +2095,9 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                             // first address can be used by the conflict check.
                             bool bGetAdapterInfoSucceeded = GetNetworkAdapterInfo(adapterId, ref ni, ref strMessage);
 
-                            foreach (IPAddressDescriptor adperInfo in ipAddresses)
+                            foreach (IPAddressDescriptor ipAddressDescriptor in ipAddresses)
                             {
-                                if (adperInfo.IPAddress.Length > 0)
+                                if (ipAddressDescriptor.IPAddress.Length > 0)
                                 {
                                     string strSourceIPForArpCheck = null;
                                     string currentAdapterMacAddress = ni.MACAddress;
@@ -2133,14 +2133,14 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                                     // (compared case-insensitively). Re-applying an address the
                                     // adapter already holds is therefore not treated as a
                                     // conflict.
-                                    if (IsIPAddressAvailable(adperInfo.IPAddress, strSourceIPForArpCheck, out strDestinationMacAddress) 
+                                    if (IsIPAddressAvailable(ipAddressDescriptor.IPAddress, strSourceIPForArpCheck, out strDestinationMacAddress) 
                                         || string.Compare(strDestinationMacAddress, currentAdapterMacAddress, true) == 0)
                                     {
-                                        listIPAddresses.Add(adperInfo.IPAddress);
+                                        listIPAddresses.Add(ipAddressDescriptor.IPAddress);
                                     }
                                     else
                                     {
-                                        errorMessage = string.Format("IP Address {0} is already assigned to another Network Interface at MAC Address {1}.", adperInfo.IPAddress, strDestinationMacAddress);
+                                        errorMessage = string.Format("IP Address {0} is already assigned to another Network Interface at MAC Address {1}.", ipAddressDescriptor.IPAddress, strDestinationMacAddress);
 
                                         if (mgmtObj != null)
                                         {
@@ -2164,14 +2164,14 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 
                                 // Empty masks and gateways are skipped, so the lists may end up
                                 // shorter than the address list.
-                                if (adperInfo.SubnetMask.Length > 0)
+                                if (ipAddressDescriptor.SubnetMask.Length > 0)
                                 {
-                                    listSubnetMasks.Add(adperInfo.SubnetMask);
+                                    listSubnetMasks.Add(ipAddressDescriptor.SubnetMask);
                                 }
 
-                                if (adperInfo.GatewayIP.Length > 0)
+                                if (ipAddressDescriptor.GatewayIP.Length > 0)
                                 {
-                                    listGateways.Add(adperInfo.GatewayIP);
+                                    listGateways.Add(ipAddressDescriptor.GatewayIP);
                                 }
                             }
 
@@ -2808,10 +2808,10 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             {
                 if (rk != null)
                 {
-                    string dhcpNameServers = (string)rk.GetValue("NameServer");
-                    if (dhcpNameServers != null)
+                    string nameServers = (string)rk.GetValue("NameServer");
+                    if (nameServers != null)
                     {
-                        dnsServers = dhcpNameServers.Split(new char[] { ' ', ',' });
+                        dnsServers = nameServers.Split(new char[] { ' ', ',' });
                     }
                 }
             }
