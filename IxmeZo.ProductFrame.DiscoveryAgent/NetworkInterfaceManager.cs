@@ -2191,13 +2191,12 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                             LogInfo("EnableStatic return:  " + result.ToString());
                             if (result is ManagementBaseObject)
                             {
-                                ManagementBaseObject mgmtBaseObj = (ManagementBaseObject)result;
-                                foreach (PropertyData testProperty in mgmtBaseObj.Properties)
+                                foreach (PropertyData testProperty in result.Properties)
                                 {
                                     LogInfo("Name:  " + testProperty.Name + " Value:  " + testProperty.Value.ToString());
                                 }
 
-                                if (mgmtBaseObj.Properties.Count < 1)
+                                if (result.Properties.Count < 1)
                                 {
                                     LogInfo("Returned management base object has not properties");
                                 }
@@ -2540,7 +2539,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     case 95:
                         errorMessage = "Unable to notify service.";
                         break;
-                    case 94:
+                    case WMIERROR_PATH_OR_FILE_OR_OBJECT_NOT_FOUND:
                         errorMessage = "Path, file, or object not found.";
                         break;
                     case 93:
@@ -2663,12 +2662,11 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             {
                 if (rk != null)
                 {
-                    object enableDhcp = rk.GetValue("EnableDHCP");
-                    int nResult = (int)enableDhcp;
+                    int enableDhcp = (int)rk.GetValue("EnableDHCP");
 
                     // An EnableDHCP value of 1 selects the Dhcp* values. Otherwise the static
                     // values are used. A missing EnableDHCP value throws on the int cast.
-                    if (nResult == ((int)1))
+                    if (enableDhcp == 1)
                     {
                         ipAddresses = new string[] { (string)rk.GetValue("DhcpIPAddress") };
                     }
@@ -2693,9 +2691,8 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             {
                 if (rk != null)
                 {
-                    object enableDhcp = rk.GetValue("EnableDHCP");
-                    int nResult = (int)enableDhcp;
-                    if (nResult == ((int)1))
+                    int enableDhcp = (int)rk.GetValue("EnableDHCP");
+                    if (enableDhcp == 1)
                     {
                         subnetMasks = new string[] { (string)rk.GetValue("DhcpSubnetMask") };
                     }
@@ -2719,9 +2716,8 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             {
                 if (rk != null)
                 {
-                    object enableDhcp = rk.GetValue("EnableDHCP");
-                    int nResult = (int)enableDhcp;
-                    if (nResult == ((int)1))
+                    int enableDhcp = (int)rk.GetValue("EnableDHCP");
+                    if (enableDhcp == 1)
                     {
                         defaultGateways = (string[])rk.GetValue("DhcpDefaultGateway");
                     }
@@ -2745,9 +2741,8 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             {
                 if (rk != null)
                 {
-                    object enableDhcp = rk.GetValue("EnableDHCP");
-                    int nResult = (int)enableDhcp;
-                    if (nResult != ((int)1))
+                    int enableDhcp = (int)rk.GetValue("EnableDHCP");
+                    if (enableDhcp != 1)
                     {
                         string[] defaultGatewayMetricsRaw = (string[])rk.GetValue("DefaultGatewayMetric");
                         // The raw metrics are strings converted to UInt16. A value above 65535 or
