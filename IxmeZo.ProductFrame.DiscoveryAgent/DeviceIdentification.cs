@@ -121,12 +121,12 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
         {
 	        // The buffer holds 128 characters, and 127 is passed as its length.
 	        System.Text.StringBuilder sb = new System.Text.StringBuilder(128);
-	        IntPtr intPtr = new IntPtr(0);
-	        DeviceIdentification.mciSendString("set CDAudio door open", sb, 127, intPtr); 
+	        IntPtr winHandle = new IntPtr(0);
+	        DeviceIdentification.mciSendString("set CDAudio door open", sb, 127, winHandle); 
             // Thread.Sleep takes milliseconds, so 15 seconds becomes 15000. A product below -1
             // makes Sleep throw, and the close command is then not sent. -1 itself waits forever.
             Thread.Sleep(durationInSeconds * 1000);
-            DeviceIdentification.mciSendString("set CDAudio door close", sb, 127, intPtr); 
+            DeviceIdentification.mciSendString("set CDAudio door close", sb, 127, winHandle); 
         }
 
         //-----------------------------------------------------------------------
@@ -227,7 +227,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
             uint uiClassID = 0x00000001;
 
             IxmeZo.ProductFrame.DiscoveryAgent.Properties.Settings settings = new IxmeZo.ProductFrame.DiscoveryAgent.Properties.Settings();
-            uiClassID = (uint)settings.NetConfigClassID;
+            uiClassID = settings.NetConfigClassID;
 
             return uiClassID;
         }
@@ -315,8 +315,8 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
                     // Obtain return values
                     byte completionCode = (byte)response["CompletionCode"];
                     string errMessage;
-                    bool boolValue = ProcessMicrosoft_IPMI_CompletionCode(completionCode, out errMessage);
-                    if (boolValue)
+                    bool bIsOK = ProcessMicrosoft_IPMI_CompletionCode(completionCode, out errMessage);
+                    if (bIsOK)
                     {
                         uint responseDataSize = (uint)response["ResponseDataSize"];
                         byte[] responseData = (byte[])response["ResponseData"];
