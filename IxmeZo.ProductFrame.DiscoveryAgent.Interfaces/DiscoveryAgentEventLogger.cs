@@ -13,14 +13,11 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 		/// </summary>
 		public DiscoveryAgentEventLogger()
 		{
-			string	evtSourceName = EVENT_SOURCE_NAME;
-			string	evtLogName    = EVENT_LOG;
-
 			try
 			{	// if console, this will not work unless DI is run as an administrator
-				if ( !EventLog.SourceExists( evtSourceName ) )
+				if ( !EventLog.SourceExists( EVENT_SOURCE_NAME ) )
 				{
-					EventLog.CreateEventSource( evtSourceName, evtLogName );
+					EventLog.CreateEventSource( EVENT_SOURCE_NAME, EVENT_LOG );
 				}
 			}
 			catch
