@@ -35,7 +35,7 @@ namespace K2ClientDeviceIdentificationPlugin
             Guid sysStatusServerClassID = new Guid("39D0005A-B8DA-4871-96E3-2D76DFEF2E3C");
             // IID of IUnknown; the returned object is cast to ISysLed on the worker thread
             // instead.
-            Guid saSysLedGuid = new Guid("00000000-0000-0000-C000-000000000046");
+            Guid iUnknownIID = new Guid("00000000-0000-0000-C000-000000000046");
             object statusServerInstance = null;
 
             // Asks for an out-of-process instance; a nonzero HRESULT means the status server could
@@ -43,7 +43,7 @@ namespace K2ClientDeviceIdentificationPlugin
             uint statusServerHResult = Ole32Methods.CoCreateInstance(ref sysStatusServerClassID,
                                                                      null,
                                                                      4u, // CLSCTX_LOCAL_SERVER
-                                                                     ref saSysLedGuid,
+                                                                     ref iUnknownIID,
                                                                      out statusServerInstance);
             if (statusServerHResult == 0u)
             {
