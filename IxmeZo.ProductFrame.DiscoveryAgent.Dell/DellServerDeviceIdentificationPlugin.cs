@@ -21,7 +21,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent.Dell
             m_EventLogger = new DiscoveryAgentEventLogger();
         }
 
-        #region IDeviceIdentificationProvider Members
+        #region IDeviceIdentificationPlugin Members
         /// <summary>
         /// Flashes the device identification indicator for a device amongst other similar devices.
         /// </summary>
@@ -33,18 +33,18 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent.Dell
         public bool IdentifyDevice( int durationInSeconds )
         {
             bool rc = false;
-            Process scriptProcess = new Process();
+            Process omconfigProcess = new Process();
             try
             {
                 // uses Dell Open Manage omconfig utility to control chassis leds
-                scriptProcess.StartInfo.FileName = "omconfig.exe";
+                omconfigProcess.StartInfo.FileName = "omconfig.exe";
                 // The duration is passed through unchecked, so a zero or negative value reaches
                 // omconfig as given and the tool decides how to treat it.
-                scriptProcess.StartInfo.Arguments = "chassis leds led=identify flash=on timeout=" + durationInSeconds.ToString();
-                scriptProcess.StartInfo.CreateNoWindow = true;
+                omconfigProcess.StartInfo.Arguments = "chassis leds led=identify flash=on timeout=" + durationInSeconds.ToString();
+                omconfigProcess.StartInfo.CreateNoWindow = true;
                 // Start only launches omconfig and does not wait for it, so true means the process
                 // started, not that the light is flashing or that the command succeeded.
-                rc = scriptProcess.Start();
+                rc = omconfigProcess.Start();
             }
             catch
             {
@@ -55,7 +55,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent.Dell
             finally
             {
                 // Releases only this object's handle; omconfig keeps running.
-                scriptProcess.Dispose();
+                omconfigProcess.Dispose();
             }
             return rc;
         }
