@@ -12,8 +12,7 @@ namespace IxmeZo.ProductFrame.DiscoveryAgent
 
         public static string WebServiceURL(string ipAddress)
         {
-            int port = GVPFWebServicePort;
-            return "soap.tcp://" + ipAddress + ":" + port.ToString() + "/PFConfigWebService";
+            return "soap.tcp://" + ipAddress + ":" + GVPFWebServicePort.ToString() + "/PFConfigWebService";
         }
 
         public static EndpointReference WebServiceEndpointReference(string ipAddress)
