@@ -55,8 +55,7 @@ namespace IxmeZo.Mseries.ScheduleEditor
                 // and usable without counting.
                 Interop.AppServerLog.AppServerLog appServerLog = (Interop.AppServerLog.AppServerLog)
                     Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("17299374-2B43-4BB9-9D08-37F398E4E800")));
-                string msg1 = "ScheduleEditor: " + e.Message;
-                appServerLog.LogMsg(EntryPointMsgType.eErrorMsg, 0, msg1);
+                appServerLog.LogMsg(EntryPointMsgType.eErrorMsg, 0, "ScheduleEditor: " + e.Message);
             }
         }
 
