@@ -447,7 +447,7 @@ internal partial class Module1
 
 	internal static void module__noop_1_() { }
 
-	internal static unsafe int std__Pocma_1___Perform_assign_Eq_memcmp_vs2015___(sbyte* first1, sbyte* first2, uint count)
+	internal static unsafe int std_char_traits_char__compare_(sbyte* first1, sbyte* first2, uint count)
 	{
 		for (; count != 0u; count--, first1++, first2++)
 		{
@@ -468,7 +468,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal static unsafe uint std__Pocma_2___Length_vs2015___(sbyte* first)
+	internal static unsafe uint std_char_traits_char__length_(sbyte* first)
 	{
 		sbyte* cursor = first;
 		while (*cursor != 0)
@@ -479,7 +479,7 @@ internal partial class Module1
 		return (uint)(int)((nint)cursor - (nint)first);
 	}
 
-	internal static unsafe sbyte* std__Preinitmem_0___Move_s2ev_vs2015___(sbyte* first1, sbyte* first2, uint count)
+	internal static unsafe sbyte* std_char_traits_char__move_(sbyte* first1, sbyte* first2, uint count)
 	{
 		// With a zero count, memmove is never called.
 		if (count == 0u)
@@ -490,12 +490,12 @@ internal partial class Module1
 		return (sbyte*)memmove((void*)first1, (void*)first2, count);
 	}
 
-	internal static unsafe void std_char_traits_char__Assign_vs2015___(sbyte* left, sbyte* right)
+	internal static unsafe void std_char_traits_char__assign_(sbyte* left, sbyte* right)
 	{
 		*left = *right;
 	}
 
-	internal static unsafe void std__Iterator_base9___Orphan_me_noop_vs2015_(std._Iterator_base0* iterator, void* container) { }
+	internal static unsafe void std__Iterator_base0___Adopt_(std._Iterator_base0* iterator, void* container) { }
 
 	internal static unsafe std._Container_base12* std__Container_base12__copy_ctor_(std._Container_base12* self, std._Container_base12* other)
 	{
@@ -899,7 +899,7 @@ internal partial class Module1
 	internal static unsafe std.dq* std_string__append_(std.dq* self, sbyte* ptr)
 	{
 		// The length comes from scanning for the null, so ptr must be null-terminated.
-		return std_string__append_(self, ptr, std__Pocma_2___Length_vs2015___(ptr));
+		return std_string__append_(self, ptr, std_char_traits_char__length_(ptr));
 	}
 
 	internal static unsafe std.dq* std_string__append_(std.dq* self, std.dq* right)
@@ -910,7 +910,7 @@ internal partial class Module1
 
 	internal static unsafe std.dq* std_string__assign_operator_(std.dq* self, sbyte* ptr)
 	{
-		return std_string__assign_(self, ptr, std__Pocma_2___Length_vs2015___(ptr));
+		return std_string__assign_(self, ptr, std_char_traits_char__length_(ptr));
 	}
 
 	internal static unsafe std.dq* std_string__assign_operator_(std.dq* self, std.dq* right)
@@ -963,7 +963,7 @@ internal partial class Module1
 		uint count = leftSize >= rightSize ? rightSize : leftSize;
 		if (count != 0u)
 		{
-			int result = std__Pocma_1___Perform_assign_Eq_memcmp_vs2015___(left, right, count);
+			int result = std_char_traits_char__compare_(left, right, count);
 			if (result != 0)
 			{
 				return result;
@@ -1001,7 +1001,7 @@ internal partial class Module1
 
 	internal static unsafe std.dq* std_string__assign_(std.dq* self, sbyte* ptr)
 	{
-		return std_string__assign_(self, ptr, std__Pocma_2___Length_vs2015___(ptr));
+		return std_string__assign_(self, ptr, std_char_traits_char__length_(ptr));
 	}
 
 	internal static unsafe std.dq* std_string__append_operator_(std.dq* self, std.dq* right)
