@@ -845,10 +845,8 @@ internal partial class Module1
 			IntPtr buffer = Marshal.StringToHGlobalAnsi(BoardInfo[record]);
 			sbyte* text = (sbyte*)buffer.ToPointer();
 			bool terminated = false;
-			/// <summary>
-			/// Each record takes a 32-byte slot. The (byte) cast keeps only the low 8 bits, so
-			/// record 8 would start again at offset 0.
-			/// </summary>
+			// Each record takes a 32-byte slot. The (byte) cast keeps only the low 8 bits, so
+			// record 8 would start again at offset 0.
 			int address = record * 32;
 			for (int index = 0; index < 32; index++, address++)
 			{
