@@ -104,12 +104,12 @@ public class DiagGlue : IDisposable
         uint dw = Module1.WaitForSingleObject(this.ghKillSemaphore, 10000);
         if (dw == (uint)Module1.ewait.WAIT_OBJECT_0)
         {
-            bool dw2 = Module1.gKill;
+            bool killed = Module1.gKill;
             if (Module1.ReleaseSemaphore(this.ghKillSemaphore, 1, null) == 0)
             {
                 Debug.Print("ReleaseSemaphore error on Getting Semaphore:\n");
             }
-            return dw2;
+            return killed;
         }
         else
         {
@@ -120,7 +120,7 @@ public class DiagGlue : IDisposable
 
     public Int32 GetListSize()
     {
-        return (Int32)this.gListSize;
+        return this.gListSize;
     }
 
     public Int32 GetPlatformID()
@@ -132,9 +132,9 @@ public class DiagGlue : IDisposable
     {
         // The ANSI buffer is freed as soon as the native call returns, so the pointer is valid
         // only during that call.
-        sbyte* chan = (sbyte*)Marshal.StringToHGlobalAnsi(message).ToPointer();
-        Module1.reportInfoLogMain(chan);
-        Marshal.FreeHGlobal((IntPtr)chan);
+        sbyte* text = (sbyte*)Marshal.StringToHGlobalAnsi(message).ToPointer();
+        Module1.reportInfoLogMain(text);
+        Marshal.FreeHGlobal((IntPtr)text);
     }
 
     public unsafe Int32 GetSharedData(int* item)
@@ -142,12 +142,12 @@ public class DiagGlue : IDisposable
         uint result = Module1.WaitForSingleObject(Module1.gPubDataSemaphore, 10000);
         if (result == (uint)Module1.ewait.WAIT_OBJECT_0)
         {
-            Int32 temp = (*item);
+            Int32 value = (*item);
             if (Module1.ReleaseSemaphore(Module1.gPubDataSemaphore, 1, null) == 0)
             {
                 Debug.Print("Could not release semaphore error in SetSharedData()\n");
             }
-            return temp;
+            return value;
         }
         else
         {
@@ -256,7 +256,6 @@ class StandardAsyncOutput
     public static void Run()
     {
         Process p;
-        Exception ex = null;
         p = new Process();
         p.StartInfo.FileName = executable;
         p.StartInfo.UseShellExecute = false;
@@ -277,7 +276,6 @@ class StandardAsyncOutput
         }
         catch (Exception e)
         {
-            ex = e;
             e.ToString();
         }
         Console.WriteLine(output);
