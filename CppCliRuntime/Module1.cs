@@ -31,10 +31,10 @@ internal partial class Module1
     internal static unsafe delegate*<void>* __onexitbegin_app_domain;
 
     [FixedAddressValueType]
-    internal static b.Progress nativeInitProgress;
+    internal static CrtImplementationDetails.Progress nativeInitProgress;
 
     [FixedAddressValueType]
-    internal static b.Progress perProcessInitProgress;
+    internal static CrtImplementationDetails.Progress perProcessInitProgress;
 
     [FixedAddressValueType]
     internal static int isDomainInitialized;
@@ -43,10 +43,10 @@ internal partial class Module1
     internal static bool isProcessInitialized;
 
     [FixedAddressValueType]
-    internal static b.Progress vtableInitProgress;
+    internal static CrtImplementationDetails.Progress vtableInitProgress;
 
     [FixedAddressValueType]
-    internal static b.Progress perAppDomainInitProgress;
+    internal static CrtImplementationDetails.Progress perAppDomainInitProgress;
 
     /// <summary>
     /// DecodePointer reverses EncodePointer for the same process. A value stored encoded must be
@@ -4644,7 +4644,7 @@ internal partial class Module1
     /// </summary>
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     /// <summary>
@@ -4652,12 +4652,12 @@ internal partial class Module1
     /// </summary>
     internal static void ThrowModuleLoadException(string errorMessage)
     {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
     {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     /// <summary>
@@ -4665,7 +4665,7 @@ internal partial class Module1
     /// </summary>
     internal static void RegisterModuleUninitializer(EventHandler handler)
     {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     /// <summary>
@@ -4722,22 +4722,22 @@ internal partial class Module1
 
     internal static void ResetVtableProgress()
     {
-        vtableInitProgress = default(b.Progress);
+        vtableInitProgress = default(CrtImplementationDetails.Progress);
     }
 
     internal static void ResetNativeProgress()
     {
-        nativeInitProgress = default(b.Progress);
+        nativeInitProgress = default(CrtImplementationDetails.Progress);
     }
 
     internal static void ResetPerAppDomainProgress()
     {
-        perAppDomainInitProgress = default(b.Progress);
+        perAppDomainInitProgress = default(CrtImplementationDetails.Progress);
     }
 
     internal static void ResetPerProcessProgress()
     {
-        perProcessInitProgress = default(b.Progress);
+        perProcessInitProgress = default(CrtImplementationDetails.Progress);
     }
 
     /// <summary>
@@ -4745,7 +4745,7 @@ internal partial class Module1
     /// with this text.
     /// </summary>
     [SecuritySafeCritical]
-    internal unsafe static void InitializeDefaultDomain(b.LanguageSupport* self)
+    internal unsafe static void InitializeDefaultDomain(CrtImplementationDetails.LanguageSupport* self)
     {
         SetHandleString((qg*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         frf();
@@ -4757,7 +4757,7 @@ internal partial class Module1
     /// </summary>
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal unsafe static void RegisterUninitialization(b.LanguageSupport* self)
+    internal unsafe static void RegisterUninitialization(CrtImplementationDetails.LanguageSupport* self)
     {
         SetHandleString((qg*)self, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(OnDomainUnload);
@@ -4826,7 +4826,7 @@ internal partial class Module1
     [SecurityCritical]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [DebuggerStepThrough]
-    internal unsafe static void CleanupAfterFailure(b.LanguageSupport* self, Exception innerException)
+    internal unsafe static void CleanupAfterFailure(CrtImplementationDetails.LanguageSupport* self, Exception innerException)
     {
         try
         {
@@ -4857,14 +4857,14 @@ internal partial class Module1
     /// stays alive for the life of the process.
     /// </summary>
     [SecurityCritical]
-    internal unsafe static b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* self)
+    internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
         AllocateHandle((qg*)self);
         return self;
     }
 
     [SecurityCritical]
-    internal unsafe static void DestroyLanguageSupport(b.LanguageSupport* self)
+    internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
         FreeHandle((qg*)self);
     }
@@ -4877,7 +4877,7 @@ internal partial class Module1
     [SecurityCritical]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [DebuggerStepThrough]
-    internal unsafe static void InitializeLanguageSupport(b.LanguageSupport* self)
+    internal unsafe static void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
         bool exchangeOccurred = false;
         RuntimeHelpers.PrepareConstrainedRegions();
@@ -5189,13 +5189,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Module identity comes from b.ThisModule, so tokens resolve against this assembly's module
+    /// Module identity comes from CrtImplementationDetails.ThisModule, so tokens resolve against this assembly's module
     /// and no other.
     /// </summary>
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     /// <summary>
