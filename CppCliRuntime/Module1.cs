@@ -4687,15 +4687,16 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Decides whether initialization has to run. It returns true when frb() holds and dfm is
-    /// false, or when frc() holds, dfs is false and native startup is still uninitialized.
-    /// UninitializeDomainCallback restores exactly these flags, which is what allows a second pass.
+    /// Decides whether initialization has to run. It returns true when HasPerProcess() holds and
+    /// initializedPerProcess is false, or when HasNative() holds, initializedNative is false and
+    /// native startup is still uninitialized. UninitializeDomainCallback restores exactly these
+    /// flags, which is what allows a second pass.
     /// </summary>
     [SecuritySafeCritical]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ShouldInitialize()
     {
-        byte result = (((frb() && !dfm) || (frc() && !dfs && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized)) ? ((byte)1) : ((byte)0));
+        byte result = (((HasPerProcess() && !initializedPerProcess) || (HasNative() && !initializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized)) ? ((byte)1) : ((byte)0));
         return (byte)result != 0;
     }
 
@@ -4741,14 +4742,14 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The message is stored before frf runs, so a failure in the default-domain step is reported
-    /// with this text.
+    /// The message is stored before DefaultDomainInitialize runs, so a failure in the
+    /// default-domain step is reported with this text.
     /// </summary>
     [SecuritySafeCritical]
     internal unsafe static void InitializeDefaultDomain(CrtImplementationDetails.LanguageSupport* self)
     {
-        SetHandleString((qg*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        frf();
+        SetHandleString((gcroot*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        DefaultDomainInitialize();
     }
 
     /// <summary>
@@ -4759,7 +4760,7 @@ internal partial class Module1
     [SecurityCritical]
     internal unsafe static void RegisterUninitialization(CrtImplementationDetails.LanguageSupport* self)
     {
-        SetHandleString((qg*)self, "The C++ module failed to load during registration for the unload events.\n");
+        SetHandleString((gcroot*)self, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(OnDomainUnload);
     }
 
@@ -4770,8 +4771,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Tears down per-domain state. It clears dfm and dfs so that ShouldInitialize can return true
-    /// again for a later domain.
+    /// Tears down per-domain state. It clears initializedPerProcess and initializedNative so that
+    /// ShouldInitialize can return true again for a later domain.
     /// </summary>
     [SecurityCritical]
     internal unsafe static int UninitializeDomainCallback(void* cookie)
@@ -4779,17 +4780,17 @@ internal partial class Module1
         // Exit callbacks run before any flag is cleared, so they still see the module as
         // initialized.
         _exit_callback();
-        dfm = false;
-        // Native teardown happens only if dfp was set. The native startup state is reset after
-        // _cexit so that a later startup can run native initialization again.
-        if (dfp)
+        initializedPerProcess = false;
+        // Native teardown happens only if initializedNativeFromCctor was set. The native startup
+        // state is reset after _cexit so that a later startup can run native initialization again.
+        if (initializedNativeFromCctor)
         {
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
-            dfp = false;
+            initializedNativeFromCctor = false;
         }
-        // dfs is cleared whether or not native teardown ran.
-        dfs = false;
+        // initializedNative is cleared whether or not native teardown ran.
+        initializedNative = false;
         return 0;
     }
 
@@ -4808,12 +4809,12 @@ internal partial class Module1
         if (isDomainInitialized != 0 && Interlocked.Exchange(ref uninitializedFlag, 1) == 0)
         {
             // The decision is taken before the callbacks, as in CleanupAfterFailure. The two paths
-            // must stay in step, or dfn can reach zero twice or never.
-            bool flag = Interlocked.Decrement(ref dfn) == 0;
+            // must stay in step, or loadCount can reach zero twice or never.
+            bool flag = Interlocked.Decrement(ref loadCount) == 0;
             RunAppExitCallback();
             if (flag)
             {
-                frw();
+                DefaultDomainUninitialize();
             }
         }
     }
@@ -4830,13 +4831,13 @@ internal partial class Module1
     {
         try
         {
-            // The count is decided before the exit callbacks run. Only the caller that takes dfn
-            // to zero goes on to frw.
-            bool flag = Interlocked.Decrement(ref dfn) == 0;
+            // The count is decided before the exit callbacks run. Only the caller that takes
+            // loadCount to zero goes on to DefaultDomainUninitialize.
+            bool flag = Interlocked.Decrement(ref loadCount) == 0;
             RunAppExitCallback();
             if (flag)
             {
-                frw();
+                DefaultDomainUninitialize();
             }
         }
         catch (Exception exception)
@@ -4859,14 +4860,14 @@ internal partial class Module1
     [SecurityCritical]
     internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
-        AllocateHandle((qg*)self);
+        AllocateHandle((gcroot*)self);
         return self;
     }
 
     [SecurityCritical]
     internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
-        FreeHandle((qg*)self);
+        FreeHandle((gcroot*)self);
     }
 
     /// <summary>
@@ -4883,39 +4884,40 @@ internal partial class Module1
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
-            // This generic message stays in place unless frt stores a more specific one. Whatever
-            // text is there when a throw happens is the text reported.
-            SetHandleString((qg*)self, "The C++ module failed to load.\n");
-            // The increment of dfn and the setting of exchangeOccurred sit in the finally of an
-            // empty try inside a constrained region. A thread abort therefore cannot land between
-            // them. The catch blocks use the flag to decide whether the count has to be given
-            // back.
+            // This generic message stays in place unless InitializeCore stores a more specific one.
+            // Whatever text is there when a throw happens is the text reported.
+            SetHandleString((gcroot*)self, "The C++ module failed to load.\n");
+            // The increment of loadCount and the setting of exchangeOccurred sit in the finally of
+            // an empty try inside a constrained region. A thread abort therefore cannot land
+            // between them. The catch blocks use the flag to decide whether the count has to be
+            // given back.
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
             }
             finally
             {
-                // Each successful load adds one to dfn. CleanupAfterFailure and OnDomainUnload
-                // each take one back, and only the caller that brings it to zero calls frw.
-                Interlocked.Increment(ref dfn);
+                // Each successful load adds one to loadCount. CleanupAfterFailure and
+                // OnDomainUnload each take one back, and only the caller that brings it to zero
+                // calls DefaultDomainUninitialize.
+                Interlocked.Increment(ref loadCount);
                 exchangeOccurred = true;
             }
-            // frt runs only after the count is taken. If it throws, the catch blocks undo the
-            // count before they rethrow.
-            frt(self);
+            // InitializeCore runs only after the count is taken. If it throws, the catch blocks
+            // undo the count before they rethrow.
+            InitializeCore(self);
         }
         catch (Exception e)
         {
-            // If the increment never happened, no cleanup runs. Decrementing here would push dfn
-            // below the number of live loads.
+            // If the increment never happened, no cleanup runs. Decrementing here would push
+            // loadCount below the number of live loads.
             if (exchangeOccurred)
             {
                 CleanupAfterFailure(self, e);
             }
             // The message is read back from the handle, so it names the last stage that stored
             // one, not always the generic text.
-            ThrowModuleLoadException(GetHandleString((qg*)self), e);
+            ThrowModuleLoadException(GetHandleString((gcroot*)self), e);
         }
         catch
         {
@@ -4925,7 +4927,7 @@ internal partial class Module1
             {
                 CleanupAfterFailure(self, null);
             }
-            ThrowModuleLoadException(GetHandleString((qg*)self), (Exception)null);
+            ThrowModuleLoadException(GetHandleString((gcroot*)self), (Exception)null);
         }
     }
 
@@ -4935,7 +4937,7 @@ internal partial class Module1
     /// InvalidOperationException.
     /// </summary>
     [SecuritySafeCritical]
-    internal unsafe static string GetHandleString(qg* self)
+    internal unsafe static string GetHandleString(gcroot* self)
     {
         IntPtr intPtr = new IntPtr(*(long*)self);
         GCHandle gCHandle = (GCHandle)intPtr;
@@ -4948,7 +4950,7 @@ internal partial class Module1
     /// </summary>
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal unsafe static qg* SetHandleString(qg* self, string t)
+    internal unsafe static gcroot* SetHandleString(gcroot* self, string t)
     {
         IntPtr intPtr = new IntPtr(*(long*)self);
         GCHandle gCHandle = (GCHandle)intPtr;
@@ -4962,7 +4964,7 @@ internal partial class Module1
     /// </summary>
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal unsafe static void FreeHandle(qg* self)
+    internal unsafe static void FreeHandle(gcroot* self)
     {
         IntPtr intPtr = new IntPtr(*(long*)self);
         GCHandle gCHandle = (GCHandle)intPtr;
@@ -4976,7 +4978,7 @@ internal partial class Module1
     /// </summary>
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal unsafe static qg* AllocateHandle(qg* self)
+    internal unsafe static gcroot* AllocateHandle(gcroot* self)
     {
         IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
         *(long*)self = (long)intPtr.ToPointer();
@@ -5004,22 +5006,21 @@ internal partial class Module1
     {
         if (lockHandle != null)
         {
-            IntPtr vv = new IntPtr(lockHandle);
-            return (ValueType)GCHandle.FromIntPtr(vv);
+            return (ValueType)GCHandle.FromIntPtr(new IntPtr(lockHandle));
         }
         return null;
     }
 
     /// <summary>
-    /// The raw handle is cleared before fsj stores the new object, so a stale handle is never
-    /// paired with the new lock object.
+    /// The raw handle is cleared before StoreLockObject stores the new object, so a stale handle is
+    /// never paired with the new lock object.
     /// </summary>
     [SecurityCritical]
     [DebuggerStepThrough]
     internal unsafe static void SetLockObject(object value)
     {
         lockHandle = null;
-        fsj(value);
+        StoreLockObject(value);
     }
 
     [SecurityCritical]
@@ -5027,7 +5028,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsLockInitialized()
     {
-        byte result = ((fsk() == null) ? ((byte)0) : ((byte)1));
+        byte result = ((GetLockObject() == null) ? ((byte)0) : ((byte)1));
         return (byte)result != 0;
     }
 
@@ -5050,7 +5051,7 @@ internal partial class Module1
 
     /// <summary>
     /// Each call must match an earlier AddLockReference. The count reaching exactly zero triggers
-    /// fsl; an extra release takes it negative and fsl is never reached again.
+    /// DestroyLock; an extra release takes it negative and DestroyLock is never reached again.
     /// </summary>
     [DebuggerStepThrough]
     [SecurityCritical]
@@ -5059,7 +5060,7 @@ internal partial class Module1
         lockRefCount--;
         if (lockRefCount == 0)
         {
-            fsl();
+            DestroyLock();
         }
     }
 
@@ -5071,7 +5072,7 @@ internal partial class Module1
     [SecurityCritical]
     internal static void EnterLock()
     {
-        Monitor.Enter(fsk());
+        Monitor.Enter(GetLockObject());
     }
 
     /// <summary>
@@ -5082,7 +5083,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static void ExitLock()
     {
-        Monitor.Exit(fsk());
+        Monitor.Exit(GetLockObject());
     }
 
     /// <summary>
@@ -5158,11 +5159,11 @@ internal partial class Module1
             IntPtr intPtr = Marshal.AllocHGlobal(256);
             // The start is stored encoded. It must go through DecodePointer before it can be used
             // as an address.
-            dhw = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
             // Begin equal to end means the list holds no entries yet.
-            dia = dhw;
+            __onexitend_m = __onexitbegin_m;
             // The capacity is counted in entries, not bytes: 256 / 8 = 32.
-            dhx = 32uL;
+            __exit_list_size = 32uL;
             result = 1;
         }
         return result;
@@ -5189,8 +5190,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Module identity comes from CrtImplementationDetails.ThisModule, so tokens resolve against this assembly's module
-    /// and no other.
+    /// Module identity comes from CrtImplementationDetails.ThisModule, so tokens resolve against
+    /// this assembly's module and no other.
     /// </summary>
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()
