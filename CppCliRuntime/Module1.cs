@@ -2304,12 +2304,12 @@ internal partial class Module1
 
     internal unsafe static sbyte* AllocateChars(std.ko* self, ulong _Count)
     {
-        return (sbyte*)dvv(_Count, 1uL, true);
+        return (sbyte*)Allocate(_Count, 1uL, true);
     }
 
     internal unsafe static void DeallocateChars(std.ko* self, sbyte* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 1uL);
+        Deallocate(_Ptr, _Count, 1uL);
     }
 
     [SpecialName]
@@ -2358,7 +2358,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void DeallocateArgs(std.jk* self, clara.detail.Arg* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 96uL);
+        Deallocate(_Ptr, _Count, 96uL);
     }
 
     internal unsafe static void DestroyArgPair(std.ji* self)
@@ -2394,7 +2394,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateOpts(std.jo* self, clara.detail.Opt* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 120uL);
+        Deallocate(_Ptr, _Count, 120uL);
     }
 
     internal unsafe static void DestroyOptPair(std.jm* self)
@@ -2431,7 +2431,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateHelp(std.js* self, clara.detail.HelpColumns* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 64uL);
+        Deallocate(_Ptr, _Count, 64uL);
     }
 
     internal unsafe static void SwapHelpPair(std.jq* self, std.jq* _Right)
@@ -2470,12 +2470,12 @@ internal partial class Module1
 
     internal unsafe static void DeallocateTokens(std.jz* self, clara.detail.Token* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 40uL);
+        Deallocate(_Ptr, _Count, 40uL);
     }
 
     internal unsafe static clara.detail.Token* AllocateTokens(std.jz* self, ulong _Count)
     {
-        return (clara.detail.Token*)dvv(_Count, 40uL, true);
+        return (clara.detail.Token*)Allocate(_Count, 40uL, true);
     }
 
     internal unsafe static std.kc* TokenPairBaseConst(std.kb* self)
@@ -2523,12 +2523,12 @@ internal partial class Module1
 
     internal unsafe static void DeallocateIterators(std.kd* self, clara.TextFlow.Column.iterator* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 48uL);
+        Deallocate(_Ptr, _Count, 48uL);
     }
 
     internal unsafe static clara.TextFlow.Column.iterator* AllocateIterators(std.kd* self, ulong _Count)
     {
-        return (clara.TextFlow.Column.iterator*)dvv(_Count, 48uL, true);
+        return (clara.TextFlow.Column.iterator*)Allocate(_Count, 48uL, true);
     }
 
     internal unsafe static std.la* IteratorPairValue(std.kf* self)
@@ -2575,12 +2575,12 @@ internal partial class Module1
 
     internal unsafe static void DeallocateColumns(std.kg* self, clara.TextFlow.Column* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 48uL);
+        Deallocate(_Ptr, _Count, 48uL);
     }
 
     internal unsafe static clara.TextFlow.Column* AllocateColumns(std.kg* self, ulong _Count)
     {
-        return (clara.TextFlow.Column*)dvv(_Count, 48uL, true);
+        return (clara.TextFlow.Column*)Allocate(_Count, 48uL, true);
     }
 
     internal unsafe static std.kj* ColumnPairBaseConst(std.ki* self)
@@ -2613,7 +2613,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateStrings(std.km* self, std.fe* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 32uL);
+        Deallocate(_Ptr, _Count, 32uL);
     }
 
     internal unsafe static std.kl* StringPairBaseConst(std.kk* self)
@@ -2635,7 +2635,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateWideChars(std.lj* self, char* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 2uL);
+        Deallocate(_Ptr, _Count, 2uL);
     }
 
     internal unsafe static std.lj* WideAllocatorSelect(std.lj* self, std.lj* result, std._Nil tag)
@@ -2701,7 +2701,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateNarrow(std.hz* self, sbyte* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 1uL);
+        Deallocate(_Ptr, _Count, 1uL);
     }
 
     internal unsafe static std.gf._Bxty* NarrowStringBuffer(std.gb* self)
@@ -2721,7 +2721,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Arg* AllocateArgs(std.jk* self, ulong _Count)
     {
-        return (clara.detail.Arg*)dvv(_Count, 96uL, true);
+        return (clara.detail.Arg*)Allocate(_Count, 96uL, true);
     }
 
     internal unsafe static std.jk* ArgAllocatorConst(std.ji* self)
@@ -2731,7 +2731,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateArgBlock(std.lq* self, clara.detail.Arg* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 96uL);
+        Deallocate(_Ptr, _Count, 96uL);
     }
 
     internal unsafe static ulong OptAllocatorMaxSize(std.jo* self, std._Nil tag)
@@ -2741,7 +2741,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Opt* AllocateOpts(std.jo* self, ulong _Count)
     {
-        return (clara.detail.Opt*)dvv(_Count, 120uL, true);
+        return (clara.detail.Opt*)Allocate(_Count, 120uL, true);
     }
 
     internal unsafe static std.jo* OptAllocatorConst(std.jm* self)
@@ -2751,12 +2751,12 @@ internal partial class Module1
 
     internal unsafe static void DeallocateOptBlock(std.lr* self, clara.detail.Opt* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 120uL);
+        Deallocate(_Ptr, _Count, 120uL);
     }
 
     internal unsafe static void DeallocateHelpBlock(std.gl* self, clara.detail.HelpColumns* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 64uL);
+        Deallocate(_Ptr, _Count, 64uL);
     }
 
     internal unsafe static std.kc* TokenVectorPairConst(std.ku* self)
@@ -2771,12 +2771,12 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Token* AllocateTokenBlock(std.kw* self, ulong _Count)
     {
-        return (clara.detail.Token*)dvv(_Count, 40uL, true);
+        return (clara.detail.Token*)Allocate(_Count, 40uL, true);
     }
 
     internal unsafe static void DeallocateTokenBlock(std.kw* self, clara.detail.Token* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 40uL);
+        Deallocate(_Ptr, _Count, 40uL);
     }
 
     [SpecialName]
@@ -2802,12 +2802,12 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column.iterator* AllocateIteratorBlock(std.kz* self, ulong _Count)
     {
-        return (clara.TextFlow.Column.iterator*)dvv(_Count, 48uL, true);
+        return (clara.TextFlow.Column.iterator*)Allocate(_Count, 48uL, true);
     }
 
     internal unsafe static void DeallocateIteratorBlock(std.kz* self, clara.TextFlow.Column.iterator* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 48uL);
+        Deallocate(_Ptr, _Count, 48uL);
     }
 
     [SpecialName]
@@ -2828,12 +2828,12 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column* AllocateColumnBlock(std.ld* self, ulong _Count)
     {
-        return (clara.TextFlow.Column*)dvv(_Count, 48uL, true);
+        return (clara.TextFlow.Column*)Allocate(_Count, 48uL, true);
     }
 
     internal unsafe static void DeallocateColumnBlock(std.ld* self, clara.TextFlow.Column* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 48uL);
+        Deallocate(_Ptr, _Count, 48uL);
     }
 
     [SpecialName]
@@ -2854,7 +2854,7 @@ internal partial class Module1
 
     internal unsafe static std.fe* AllocateStrings(std.km* self, ulong _Count)
     {
-        return (std.fe*)dvv(_Count, 32uL, true);
+        return (std.fe*)Allocate(_Count, 32uL, true);
     }
 
     internal unsafe static std.km* StringAllocatorConst(std.kk* self)
@@ -2864,7 +2864,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateStringBlock(std.ls* self, std.fe* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 32uL);
+        Deallocate(_Ptr, _Count, 32uL);
     }
 
     internal unsafe static std.jg* WidePairValue(std.jd* self)
@@ -2922,7 +2922,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateWideBlock(std.lm* self, char* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 2uL);
+        Deallocate(_Ptr, _Count, 2uL);
     }
 
     [SpecialName]
@@ -2943,7 +2943,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Arg* AllocateArgBlock(std.lq* self, ulong _Count)
     {
-        return (clara.detail.Arg*)dvv(_Count, 96uL, true);
+        return (clara.detail.Arg*)Allocate(_Count, 96uL, true);
     }
 
     internal unsafe static std.jo* OptVectorAllocatorConst(std.ks* self)
@@ -2958,7 +2958,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Opt* AllocateOptBlock(std.lr* self, ulong _Count)
     {
-        return (clara.detail.Opt*)dvv(_Count, 120uL, true);
+        return (clara.detail.Opt*)Allocate(_Count, 120uL, true);
     }
 
     internal unsafe static ulong TokenBlockMaxSize(std.kw* _Al)
@@ -2988,7 +2988,7 @@ internal partial class Module1
 
     internal unsafe static std.fe* AllocateStringBlock(std.ls* self, ulong _Count)
     {
-        return (std.fe*)dvv(_Count, 32uL, true);
+        return (std.fe*)Allocate(_Count, 32uL, true);
     }
 
     /// <summary>
@@ -3002,7 +3002,7 @@ internal partial class Module1
 
     internal unsafe static char* AllocateWideChars(std.lj* self, ulong _Count)
     {
-        return (char*)dvv(_Count, 2uL, true);
+        return (char*)Allocate(_Count, 2uL, true);
     }
 
     internal unsafe static void CompatibleCharIterators(std.dz* self, std.dz* other)
@@ -3016,7 +3016,7 @@ internal partial class Module1
 
     internal unsafe static sbyte* AllocateNarrow(std.hz* self, ulong _Count)
     {
-        return (sbyte*)dvv(_Count, 1uL, true);
+        return (sbyte*)Allocate(_Count, 1uL, true);
     }
 
     internal unsafe static ulong ArgBlockLimit(std.lq* self)
@@ -3056,7 +3056,7 @@ internal partial class Module1
 
     internal unsafe static char* AllocateWideBlock(std.lm* self, ulong _Count)
     {
-        return (char*)dvv(_Count, 2uL, true);
+        return (char*)Allocate(_Count, 2uL, true);
     }
 
     internal unsafe static ulong WideBlockLimit(std.lm* self)
@@ -3811,7 +3811,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.HelpColumns* AllocateHelp(std.js* self, ulong _Count)
     {
-        return (clara.detail.HelpColumns*)dvv(_Count, 64uL, true);
+        return (clara.detail.HelpColumns*)Allocate(_Count, 64uL, true);
     }
 
     internal unsafe static std.js* CopyHelpAllocatorValue(std.js* self, std.js* _Right)
@@ -3896,7 +3896,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.HelpColumns* AllocateHelpBlock(std.gl* self, ulong _Count)
     {
-        return (clara.detail.HelpColumns*)dvv(_Count, 64uL, true);
+        return (clara.detail.HelpColumns*)Allocate(_Count, 64uL, true);
     }
 
     [SpecialName]
