@@ -876,12 +876,12 @@ internal partial class Module1
 
     internal static unsafe sbyte* ElementName(tinyxml2.XMLElement* self)
     {
-        return dnc((tinyxml2.XMLNode*)self);
+        return NodeValue((tinyxml2.XMLNode*)self);
     }
 
     internal static unsafe void SetElementName(tinyxml2.XMLElement* self, sbyte* str, [MarshalAs(UnmanagedType.U1)] bool staticMem)
     {
-        dnd((tinyxml2.XMLNode*)self, str, staticMem);
+        SetNodeValue((tinyxml2.XMLNode*)self, str, staticMem);
     }
 
     internal static unsafe tinyxml2.XMLElement* ElementToElement(tinyxml2.XMLElement* self)
@@ -900,7 +900,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe tinyxml2.XMLError QueryIntAttribute(tinyxml2.XMLElement* self, sbyte* name, int* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
+        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
         if (intPtr == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
@@ -910,7 +910,7 @@ internal partial class Module1
 
     internal static unsafe tinyxml2.XMLError QueryUnsignedAttribute(tinyxml2.XMLElement* self, sbyte* name, uint* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
+        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
         if (intPtr == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
@@ -920,7 +920,7 @@ internal partial class Module1
 
     internal static unsafe tinyxml2.XMLError QueryInt64Attribute(tinyxml2.XMLElement* self, sbyte* name, long* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
+        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
         if (intPtr == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
@@ -930,7 +930,7 @@ internal partial class Module1
 
     internal static unsafe tinyxml2.XMLError QueryBoolAttribute(tinyxml2.XMLElement* self, sbyte* name, bool* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
+        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
         if (intPtr == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
@@ -940,7 +940,7 @@ internal partial class Module1
 
     internal static unsafe tinyxml2.XMLError QueryDoubleAttribute(tinyxml2.XMLElement* self, sbyte* name, double* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
+        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
         if (intPtr == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
@@ -950,7 +950,7 @@ internal partial class Module1
 
     internal static unsafe tinyxml2.XMLError QueryFloatAttribute(tinyxml2.XMLElement* self, sbyte* name, float* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
+        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
         if (intPtr == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
@@ -960,7 +960,7 @@ internal partial class Module1
 
     internal static unsafe void SetAttribute(tinyxml2.XMLElement* self, sbyte* name, sbyte* value)
     {
-        dpd(dqd(self, name), value);
+        SetAttributeValue(FindOrCreateAttribute(self, name), value);
     }
 
     internal static unsafe tinyxml2.XMLDocument* DocumentToDocument(tinyxml2.XMLDocument* self)
@@ -975,7 +975,7 @@ internal partial class Module1
 
     internal static unsafe void ClearError(tinyxml2.XMLDocument* self)
     {
-        fsy(self, tinyxml2.XMLError.XML_SUCCESS, 0, 0L);
+        SetError(self, tinyxml2.XMLError.XML_SUCCESS, 0, 0L);
     }
 
     /// <summary>
@@ -1058,13 +1058,13 @@ internal partial class Module1
 
     internal static unsafe void DestroyStrPair(tinyxml2.StrPair* self)
     {
-        dmg(self);
+        ResetStrPair(self);
     }
 
     internal static unsafe void DeleteChild(tinyxml2.XMLNode* self, tinyxml2.XMLNode* node)
     {
-        dng(self, node);
-        dnq(node);
+        UnlinkChild(self, node);
+        DeleteNode(node);
     }
 
     /// <summary>
@@ -1073,32 +1073,32 @@ internal partial class Module1
     /// </summary>
     internal static unsafe tinyxml2.XMLError QueryIntValue(tinyxml2.XMLAttribute* self, int* value)
     {
-        return (!dmr(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToInt(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryUnsignedValue(tinyxml2.XMLAttribute* self, uint* value)
     {
-        return (!dms(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToUnsigned(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryInt64Value(tinyxml2.XMLAttribute* self, long* value)
     {
-        return (!dmw(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToInt64(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryBoolValue(tinyxml2.XMLAttribute* self, bool* value)
     {
-        return (!dmt(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToBool(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryFloatValue(tinyxml2.XMLAttribute* self, float* value)
     {
-        return (!dmu(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToFloat(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryDoubleValue(tinyxml2.XMLAttribute* self, double* value)
     {
-        return (!dmv(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToDouble(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     /// <summary>
@@ -1107,7 +1107,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe sbyte* GetAttribute(tinyxml2.XMLElement* self, sbyte* name, sbyte* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
+        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
         if (intPtr == null)
         {
             return null;
@@ -1115,7 +1115,7 @@ internal partial class Module1
         // A null value means "any value". The attribute text is returned as it is.
         if (value != null)
         {
-            sbyte* sPtr = dou(intPtr);
+            sbyte* sPtr = AttributeValue(intPtr);
             // The match is exact and whole-string: int.MaxValue as the limit means both strings
             // are compared up to their terminators. Pointer equality skips the compare.
             if (sPtr != value && strncmp(sPtr, value, 2147483647uL) != 0)
@@ -1123,7 +1123,7 @@ internal partial class Module1
                 return null;
             }
         }
-        return dou(intPtr);
+        return AttributeValue(intPtr);
     }
 
     /// <summary>
@@ -1138,21 +1138,21 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool PrinterVisit(tinyxml2.XMLPrinter* self, tinyxml2.XMLComment* comment)
     {
-        drs(self, dnc((tinyxml2.XMLNode*)comment));
+        PushComment(self, NodeValue((tinyxml2.XMLNode*)comment));
         return true;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool PrinterVisit(tinyxml2.XMLPrinter* self, tinyxml2.XMLDeclaration* declaration)
     {
-        drt(self, dnc((tinyxml2.XMLNode*)declaration));
+        PushDeclaration(self, NodeValue((tinyxml2.XMLNode*)declaration));
         return true;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool PrinterVisit(tinyxml2.XMLPrinter* self, tinyxml2.XMLUnknown* unknown)
     {
-        dru(self, dnc((tinyxml2.XMLNode*)unknown));
+        PushUnknown(self, NodeValue((tinyxml2.XMLNode*)unknown));
         return true;
     }
 
