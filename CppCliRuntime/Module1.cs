@@ -1826,12 +1826,12 @@ internal partial class Module1
 
     internal unsafe static std.fe* AssignString(std.fe* self, std.fe* _Right)
     {
-        return ens(self, _Right, 0uL, ulong.MaxValue);
+        return Assign(self, _Right, 0uL, ulong.MaxValue);
     }
 
     internal unsafe static std.fe* AppendString(std.fe* self, std.fe* _Right)
     {
-        return ehg(self, _Right, 0uL, ulong.MaxValue);
+        return Append(self, _Right, 0uL, ulong.MaxValue);
     }
 
     /// <summary>
@@ -1842,7 +1842,7 @@ internal partial class Module1
     {
         if (self != _Right)
         {
-            ens(self, _Right, 0uL, ulong.MaxValue);
+            Assign(self, _Right, 0uL, ulong.MaxValue);
         }
         return self;
     }
@@ -1855,8 +1855,8 @@ internal partial class Module1
     {
         if (self != _Right)
         {
-            eno(self, true, 0uL);
-            ent(self, _Right);
+            Tidy(self, true, 0uL);
+            AssignRvalue(self, _Right);
         }
         return self;
     }
@@ -2265,12 +2265,12 @@ internal partial class Module1
 
     internal unsafe static std.fe* AssignFromString(std.fe* self, std.fe* _Right)
     {
-        return ens(self, _Right, 0uL, ulong.MaxValue);
+        return Assign(self, _Right, 0uL, ulong.MaxValue);
     }
 
     internal unsafe static std.fe* AppendString(std.fe* self, sbyte _Ch)
     {
-        return ehg(self, 1uL, _Ch);
+        return Append(self, 1uL, _Ch);
     }
 
     /// <summary>
@@ -3086,7 +3086,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool StringNotEqual(std.fe* _Left, sbyte* _Right)
     {
-        return (byte)((egu(_Left, _Right) != 0) ? 1u : 0u) != 0;
+        return (byte)((Compare(_Left, _Right) != 0) ? 1u : 0u) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -3098,13 +3098,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool StringEquals(std.fe* _Left, sbyte* _Right)
     {
-        return (byte)((egu(_Left, _Right) == 0) ? 1u : 0u) != 0;
+        return (byte)((Compare(_Left, _Right) == 0) ? 1u : 0u) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool StringEquals(std.fe* _Left, std.fe* _Right)
     {
-        return (byte)((egu(_Left, _Right) == 0) ? 1u : 0u) != 0;
+        return (byte)((Compare(_Left, _Right) == 0) ? 1u : 0u) != 0;
     }
 
     /// <summary>
