@@ -1381,7 +1381,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyColumn(clara.TextFlow.Column* self)
     {
-        emq((std.ha*)self);
+        TidyStringVector((std.ha*)self);
     }
 
     internal unsafe static clara.TextFlow.Columns* AddColumn(clara.TextFlow.Columns* self, clara.TextFlow.Column* col)
@@ -1399,7 +1399,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyColumns(clara.TextFlow.Columns* self)
     {
-        emb((std.gy*)self);
+        TidyColumnVector((std.gy*)self);
     }
 
     internal unsafe static clara.TextFlow.Columns* MoveAssignColumns(clara.TextFlow.Columns* self, clara.TextFlow.Columns* other)
@@ -1516,7 +1516,7 @@ internal partial class Module1
 
     internal unsafe static void DestroySpacer(clara.TextFlow.Spacer* self)
     {
-        emq((std.ha*)self);
+        TidyStringVector((std.ha*)self);
     }
 
     /// <summary>
@@ -1756,7 +1756,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyColumnVector(std.gy* self)
     {
-        emb(self);
+        TidyColumnVector(self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1800,7 +1800,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyStringVector(std.ha* self)
     {
-        emq(self);
+        TidyStringVector(self);
     }
 
     internal unsafe static int DurationCount(std.chrono.hq* self)
@@ -4066,12 +4066,12 @@ internal partial class Module1
 
     internal unsafe static void DestroyHelp(std.js* self, clara.detail.HelpColumns* _Ptr)
     {
-        fol(_Ptr, 0u);
+        DeleteHelpColumns(_Ptr, 0u);
     }
 
     internal unsafe static void DestroyColumnIn(std.kg* self, clara.TextFlow.Column* _Ptr)
     {
-        emq((std.ha*)_Ptr);
+        TidyStringVector((std.ha*)_Ptr);
     }
 
     internal unsafe static std.fe* StringSource(std.fe* _Src)
@@ -4192,12 +4192,12 @@ internal partial class Module1
 
     internal unsafe static void DestroyHelpWith(std.gl* _Al, clara.detail.HelpColumns* _Ptr)
     {
-        fol(_Ptr, 0u);
+        DeleteHelpColumns(_Ptr, 0u);
     }
 
     internal unsafe static void DestroyColumnWith(std.ld* _Al, clara.TextFlow.Column* _Ptr)
     {
-        emq((std.ha*)_Ptr);
+        TidyStringVector((std.ha*)_Ptr);
     }
 
     internal unsafe static std.jk* ForwardArgAllocatorRef(std.jk* _Arg)
@@ -4306,12 +4306,12 @@ internal partial class Module1
 
     internal unsafe static void DestroyHelpIn(std.gl* self, clara.detail.HelpColumns* _Ptr)
     {
-        fol(_Ptr, 0u);
+        DeleteHelpColumns(_Ptr, 0u);
     }
 
     internal unsafe static void DestroyColumnAt(std.ld* self, clara.TextFlow.Column* _Ptr)
     {
-        emq((std.ha*)_Ptr);
+        TidyStringVector((std.ha*)_Ptr);
     }
 
     internal unsafe static std.km* ForwardStringAllocator(std.km* _Arg)
@@ -4329,7 +4329,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void* DeleteColumn(clara.TextFlow.Column* self, uint flags)
     {
-        emq((std.ha*)self);
+        TidyStringVector((std.ha*)self);
         if ((flags & 1) != 0)
         {
             delete(self, 48uL);
