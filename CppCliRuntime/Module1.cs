@@ -694,7 +694,7 @@ internal partial class Module1
         // The byte cast makes the value 0..255 before isspace sees it. Passing a sign-extended
         // negative sbyte such as -32 would leave the range isspace accepts.
         byte result = (((uint)(byte)p >> 7) == 0 && isspace((int)(byte)p) != 0) ? ((byte)1) : ((byte)0);
-        return (byte)result != 0;
+        return result != 0;
     }
 
     /// <summary>
@@ -719,14 +719,14 @@ internal partial class Module1
         default:
             {
                 byte result = ((ch != 95) ? ((byte)0) : ((byte)1));
-                return (byte)result != 0;
+                return result != 0;
             }
         case 58:
             break;
         }
         {
             byte result = 1;
-            return (byte)result != 0;
+            return result != 0;
         }
     }
 
@@ -738,7 +738,7 @@ internal partial class Module1
     internal static bool IsNameChar(byte ch)
     {
         byte result = (((IsNameStartChar(ch) || isdigit((int)ch) != 0) || ch == 46) || ch == 45) ? ((byte)1) : ((byte)0);
-        return (byte)result != 0;
+        return result != 0;
     }
 
     /// <summary>
@@ -1666,7 +1666,7 @@ internal partial class Module1
     internal unsafe static bool HasBoundValue(std.gp* self)
     {
         byte result = ((*(long*)self != 0L) ? ((byte)1) : ((byte)0));
-        return (byte)result != 0;
+        return result != 0;
     }
 
     internal unsafe static clara.detail.BoundValueRefBase* GetBoundValue(std.gp* self)
@@ -4676,7 +4676,7 @@ internal partial class Module1
     internal static bool __scrt_is_safe_for_managed_code()
     {
         byte result = ((__scrt_native_dllmain_reason <= 1) ? ((byte)0) : ((byte)1));
-        return (byte)result != 0;
+        return result != 0;
     }
 
     [SecuritySafeCritical]
@@ -4697,7 +4697,7 @@ internal partial class Module1
     internal static bool ShouldInitialize()
     {
         byte result = (((HasPerProcess() && !initializedPerProcess) || (HasNative() && !initializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized)) ? ((byte)1) : ((byte)0));
-        return (byte)result != 0;
+        return result != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -5029,7 +5029,7 @@ internal partial class Module1
     internal static bool IsLockInitialized()
     {
         byte result = ((GetLockObject() == null) ? ((byte)0) : ((byte)1));
-        return (byte)result != 0;
+        return result != 0;
     }
 
     /// <summary>
