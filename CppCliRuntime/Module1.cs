@@ -900,62 +900,62 @@ internal partial class Module1
     /// </summary>
     internal static unsafe tinyxml2.XMLError QueryIntAttribute(tinyxml2.XMLElement* self, sbyte* name, int* value)
     {
-        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryIntValue(intPtr, value);
+        return QueryIntValue(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryUnsignedAttribute(tinyxml2.XMLElement* self, sbyte* name, uint* value)
     {
-        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryUnsignedValue(intPtr, value);
+        return QueryUnsignedValue(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryInt64Attribute(tinyxml2.XMLElement* self, sbyte* name, long* value)
     {
-        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryInt64Value(intPtr, value);
+        return QueryInt64Value(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryBoolAttribute(tinyxml2.XMLElement* self, sbyte* name, bool* value)
     {
-        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryBoolValue(intPtr, value);
+        return QueryBoolValue(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryDoubleAttribute(tinyxml2.XMLElement* self, sbyte* name, double* value)
     {
-        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryDoubleValue(intPtr, value);
+        return QueryDoubleValue(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryFloatAttribute(tinyxml2.XMLElement* self, sbyte* name, float* value)
     {
-        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryFloatValue(intPtr, value);
+        return QueryFloatValue(attribute, value);
     }
 
     internal static unsafe void SetAttribute(tinyxml2.XMLElement* self, sbyte* name, sbyte* value)
@@ -1107,23 +1107,23 @@ internal partial class Module1
     /// </summary>
     internal static unsafe sbyte* GetAttribute(tinyxml2.XMLElement* self, sbyte* name, sbyte* value)
     {
-        tinyxml2.XMLAttribute* intPtr = FindAttribute(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return null;
         }
         // A null value means "any value". The attribute text is returned as it is.
         if (value != null)
         {
-            sbyte* sPtr = AttributeValue(intPtr);
+            sbyte* text = AttributeValue(attribute);
             // The match is exact and whole-string: int.MaxValue as the limit means both strings
             // are compared up to their terminators. Pointer equality skips the compare.
-            if (sPtr != value && strncmp(sPtr, value, 2147483647uL) != 0)
+            if (text != value && strncmp(text, value, 2147483647uL) != 0)
             {
                 return null;
             }
         }
-        return AttributeValue(intPtr);
+        return AttributeValue(attribute);
     }
 
     /// <summary>
