@@ -4279,7 +4279,6 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ConstructTokenGuarded(std.jz* self, clara.detail.Token* _Ptr, clara.detail.Token* source)
     {
-        clara.detail.Token* intPtr = _Ptr;
         // The flag becomes true only once construction finished or was skipped for null. Only a
         // throw leaves it false.
         bool flag = false;
@@ -4299,7 +4298,7 @@ internal partial class Module1
             {
                 // This is the placement delete, which does nothing. The storage stays with the
                 // caller, who must release it after the exception.
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4356,7 +4355,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructTokenGuardedWith(std.kw* _Al, clara.detail.Token* _Ptr, clara.detail.Token* source)
     {
-        clara.detail.Token* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4372,7 +4370,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4429,7 +4427,6 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ConstructHelpGuarded(std.js* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4445,7 +4442,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4457,7 +4454,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructHelpGuardedMoved(std.js* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4473,14 +4469,13 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
 
     internal unsafe static void ConstructTokenGuardedBlock(std.kw* self, clara.detail.Token* _Ptr, clara.detail.Token* source)
     {
-        clara.detail.Token* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4496,7 +4491,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4525,7 +4520,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructHelpGuardedWith(std.gl* _Al, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4541,7 +4535,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4553,7 +4547,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructHelpGuardedMovedWith(std.gl* _Al, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4569,7 +4562,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4594,7 +4587,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructHelpGuardedIn(std.gl* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4610,14 +4602,13 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
 
     internal unsafe static void ConstructHelpGuardedMovedIn(std.gl* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4633,7 +4624,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
