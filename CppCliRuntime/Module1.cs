@@ -1386,14 +1386,14 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Columns* AddColumn(clara.TextFlow.Columns* self, clara.TextFlow.Column* col)
     {
-        efw((std.gy*)self, col);
+        PushBackColumn((std.gy*)self, col);
         return self;
     }
 
     [SpecialName]
     internal unsafe static clara.TextFlow.Columns* AssignColumns(clara.TextFlow.Columns* self, clara.TextFlow.Columns* other)
     {
-        egc((std.gy*)self, (std.gy*)other);
+        AssignColumnVector((std.gy*)self, (std.gy*)other);
         return self;
     }
 
@@ -1404,7 +1404,7 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Columns* MoveAssignColumns(clara.TextFlow.Columns* self, clara.TextFlow.Columns* other)
     {
-        gll((std.gy*)self, (std.gy*)other);
+        MoveAssignColumnVector((std.gy*)self, (std.gy*)other);
         return self;
     }
 
@@ -1588,7 +1588,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyArgVector(std.gg* self)
     {
-        eiv(self);
+        TidyArgVector(self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1619,7 +1619,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyOptVector(std.gi* self)
     {
-        ejg(self);
+        TidyOptVector(self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1651,7 +1651,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyHelpVector(std.fx* self)
     {
-        ejv(self);
+        TidyHelpVector(self);
     }
 
     internal unsafe static std.gl* CopyHelpAllocator(std.gl* self)
@@ -1697,7 +1697,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyTokenVector(std.gv* self)
     {
-        ekr(self);
+        TidyTokenVector(self);
     }
 
     /// <summary>
@@ -1716,7 +1716,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyIteratorVector(std.gx* self)
     {
-        elh(self);
+        TidyIteratorVector(self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
