@@ -3080,7 +3080,7 @@ internal partial class Module1
 
     internal unsafe static std.iv* ReadLine(std.iv* _Istr, std.fe* _Str, sbyte _Delim)
     {
-        return gof(_Istr, _Str, _Delim);
+        return GetLine(_Istr, _Str, _Delim);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -3092,7 +3092,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool IteratorVectorsNotEqual(std.gx* _Left, std.gx* _Right)
     {
-        return (byte)(!evh(_Left, _Right) ? 1u : 0u) != 0;
+        return (byte)(!IteratorVectorsEqual(_Left, _Right) ? 1u : 0u) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -3166,7 +3166,7 @@ internal partial class Module1
     internal unsafe static void DestroyTokenRange(clara.detail.Token* _First, ulong _Count, std.jz* _Al)
     {
         std.eb _Ph = default(std.eb);
-        fdj(_First, _Count, _Al, _Ph);
+        DestroyRange(_First, _Count, _Al, _Ph);
     }
 
     internal unsafe static clara.detail.Token* TokenAddressOf(clara.detail.Token* _Val)
@@ -3198,7 +3198,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Token* CopyTokens(std.gv* self, std.cz _First, std.cz _Last, clara.detail.Token* _Ptr)
     {
-        return fdn(_First, _Last, _Ptr, (std.jz*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.jz*)self);
     }
 
     internal unsafe static clara.TextFlow.Column.iterator* IteratorAddressOf(clara.TextFlow.Column.iterator* _Val)
@@ -3223,7 +3223,7 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column.iterator* CopyIterators(std.gx* self, std.dr _First, std.dr _Last, clara.TextFlow.Column.iterator* _Ptr)
     {
-        return fdr(_First, _Last, _Ptr, (std.kd*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.kd*)self);
     }
 
     internal unsafe static clara.TextFlow.Column* ColumnAddressOf(clara.TextFlow.Column* _Val)
@@ -3248,7 +3248,7 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column* CopyColumns(std.gy* self, std.ds _First, std.ds _Last, clara.TextFlow.Column* _Ptr)
     {
-        return fdy(_First, _Last, _Ptr, (std.kg*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.kg*)self);
     }
 
     internal unsafe static std.fe* StringAddressOf(std.fe* _Val)
@@ -3308,7 +3308,7 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column.iterator* MoveIterators(std.gx* self, clara.TextFlow.Column.iterator* _First, clara.TextFlow.Column.iterator* _Last, clara.TextFlow.Column.iterator* _Ptr)
     {
-        return fej(_First, _Last, _Ptr, (std.kd*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.kd*)self);
     }
 
     internal unsafe static std.kg* ConvertColumnAllocator(std.kg* self, std.ld* _Right)
@@ -3375,17 +3375,17 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Arg* MoveArgs(std.gg* self, clara.detail.Arg* _First, clara.detail.Arg* _Last, clara.detail.Arg* _Ptr)
     {
-        return feu(_First, _Last, _Ptr, (std.jk*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.jk*)self);
     }
 
     internal unsafe static clara.detail.Opt* MoveOpts(std.gi* self, clara.detail.Opt* _First, clara.detail.Opt* _Last, clara.detail.Opt* _Ptr)
     {
-        return few(_First, _Last, _Ptr, (std.jo*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.jo*)self);
     }
 
     internal unsafe static clara.detail.Token* MoveTokens(std.gv* self, clara.detail.Token* _First, clara.detail.Token* _Last, clara.detail.Token* _Ptr)
     {
-        return fez(_First, _Last, _Ptr, (std.jz*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.jz*)self);
     }
 
     internal unsafe static void DestroyIteratorsRange(clara.TextFlow.Column.iterator* _First, clara.TextFlow.Column.iterator* _Last, std.kd* _Al)
@@ -3394,12 +3394,12 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column* MoveColumns(std.gy* self, clara.TextFlow.Column* _First, clara.TextFlow.Column* _Last, clara.TextFlow.Column* _Ptr)
     {
-        return ffb(_First, _Last, _Ptr, (std.kg*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.kg*)self);
     }
 
     internal unsafe static std.fe* MoveStrings(std.ha* self, std.fe* _First, std.fe* _Last, std.fe* _Ptr)
     {
-        return ffd(_First, _Last, _Ptr, (std.km*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.km*)self);
     }
 
     internal unsafe static std.lj* ConvertWideAllocator(std.lj* self, std.lm* _Right)
@@ -3568,7 +3568,7 @@ internal partial class Module1
     internal static bool EqualRanges(std.dr _First1, std.dr _Last1, std.dr _First2)
     {
         std.ef _Ph = default(std.ef);
-        return fhn(_First1, _Last1, _First2, _Ph);
+        return Equal(_First1, _Last1, _First2, _Ph);
     }
 
     internal unsafe static a.cx* ForwardCx(a.cx* _Arg)
@@ -3771,12 +3771,12 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Arg* CopyArgs(std.gg* self, std.dg _First, std.dg _Last, clara.detail.Arg* _Ptr)
     {
-        return fjy(_First, _Last, _Ptr, (std.jk*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.jk*)self);
     }
 
     internal unsafe static clara.detail.Opt* CopyOpts(std.gi* self, std.df _First, std.df _Last, clara.detail.Opt* _Ptr)
     {
-        return fkb(_First, _Last, _Ptr, (std.jo*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.jo*)self);
     }
 
     internal unsafe static std.gq* ForwardGq(std.gq* _Arg)
@@ -3796,7 +3796,7 @@ internal partial class Module1
 
     internal unsafe static void DestroySentry(std.iv.sentry* _Sentry)
     {
-        fgw((std.iv._Sentry_base*)_Sentry);
+        DestroySentryBase((std.iv._Sentry_base*)_Sentry);
     }
 
     internal unsafe static std.jk* CopyArgAllocatorValue(std.jk* self)
@@ -3947,12 +3947,12 @@ internal partial class Module1
 
     internal unsafe static clara.detail.HelpColumns* MoveHelp(std.fx* self, clara.detail.HelpColumns* _First, clara.detail.HelpColumns* _Last, clara.detail.HelpColumns* _Ptr)
     {
-        return fla(_First, _Last, _Ptr, (std.js*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.js*)self);
     }
 
     internal unsafe static clara.detail.HelpColumns* CopyHelp(std.fx* self, std.dh _First, std.dh _Last, clara.detail.HelpColumns* _Ptr)
     {
-        return flb(_First, _Last, _Ptr, (std.js*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.js*)self);
     }
 
     internal unsafe static std.js* ConvertHelpAllocator(std.js* self, std.gl* _Right)
@@ -3962,7 +3962,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.HelpColumns* MoveHelpBackward(std.fx* self, clara.detail.HelpColumns* _First, clara.detail.HelpColumns* _Last, clara.detail.HelpColumns* _Ptr)
     {
-        return flm(_First, _Last, _Ptr, (std.js*)self);
+        return MoveBackward(_First, _Last, _Ptr, (std.js*)self);
     }
 
     internal unsafe static clara.detail.Token* ForwardTokenValue(clara.detail.Token* _Arg)
@@ -4212,7 +4212,7 @@ internal partial class Module1
 
     internal unsafe static std.fe* CopyStrings(std.ha* self, std.cy _First, std.cy _Last, std.fe* _Ptr)
     {
-        return foi(_First, _Last, _Ptr, (std.km*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.km*)self);
     }
 
     internal unsafe static std.km* ConvertStringAllocator(std.km* self, std.ls* _Right)
