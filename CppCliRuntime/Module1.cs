@@ -1375,7 +1375,7 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column.iterator* ColumnBegin(clara.TextFlow.Column* self, clara.TextFlow.Column.iterator* result)
     {
-        dxt(result, self);
+        ConstructColumnIterator(result, self);
         return result;
     }
 
@@ -1510,7 +1510,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static std.fq* WriteParser(std.fq* os, clara.detail.Parser* parser)
     {
-        ecd(parser, os);
+        WriteToStream(parser, os);
         return os;
     }
 
@@ -4449,7 +4449,7 @@ internal partial class Module1
 
     internal unsafe static void AssignHelp(clara.detail.HelpColumns* _Left, clara.detail.HelpColumns* _Right)
     {
-        fqg(_Left, _Right);
+        AssignHelpColumns(_Left, _Right);
     }
 
     internal unsafe static void ConstructHelpGuardedMoved(std.js* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
