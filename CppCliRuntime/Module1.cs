@@ -31,10 +31,10 @@ internal partial class Module1
     internal static unsafe delegate*<void>* __onexitbegin_app_domain;
 
     [FixedAddressValueType]
-    internal static b.Progress nativeInitProgress;
+    internal static CrtImplementationDetails.Progress nativeInitProgress;
 
     [FixedAddressValueType]
-    internal static b.Progress perProcessInitProgress;
+    internal static CrtImplementationDetails.Progress perProcessInitProgress;
 
     [FixedAddressValueType]
     internal static int isDomainInitialized;
@@ -43,10 +43,10 @@ internal partial class Module1
     internal static bool isProcessInitialized;
 
     [FixedAddressValueType]
-    internal static b.Progress vtableInitProgress;
+    internal static CrtImplementationDetails.Progress vtableInitProgress;
 
     [FixedAddressValueType]
-    internal static b.Progress perAppDomainInitProgress;
+    internal static CrtImplementationDetails.Progress perAppDomainInitProgress;
 
     /// <summary>
     /// DecodePointer reverses EncodePointer for the same process. A value stored encoded must be
@@ -694,7 +694,7 @@ internal partial class Module1
         // The byte cast makes the value 0..255 before isspace sees it. Passing a sign-extended
         // negative sbyte such as -32 would leave the range isspace accepts.
         byte result = (((uint)(byte)p >> 7) == 0 && isspace((int)(byte)p) != 0) ? ((byte)1) : ((byte)0);
-        return (byte)result != 0;
+        return result != 0;
     }
 
     /// <summary>
@@ -719,14 +719,14 @@ internal partial class Module1
         default:
             {
                 byte result = ((ch != 95) ? ((byte)0) : ((byte)1));
-                return (byte)result != 0;
+                return result != 0;
             }
         case 58:
             break;
         }
         {
             byte result = 1;
-            return (byte)result != 0;
+            return result != 0;
         }
     }
 
@@ -738,7 +738,7 @@ internal partial class Module1
     internal static bool IsNameChar(byte ch)
     {
         byte result = (((IsNameStartChar(ch) || isdigit((int)ch) != 0) || ch == 46) || ch == 45) ? ((byte)1) : ((byte)0);
-        return (byte)result != 0;
+        return result != 0;
     }
 
     /// <summary>
@@ -876,12 +876,12 @@ internal partial class Module1
 
     internal static unsafe sbyte* ElementName(tinyxml2.XMLElement* self)
     {
-        return dnc((tinyxml2.XMLNode*)self);
+        return NodeValue((tinyxml2.XMLNode*)self);
     }
 
     internal static unsafe void SetElementName(tinyxml2.XMLElement* self, sbyte* str, [MarshalAs(UnmanagedType.U1)] bool staticMem)
     {
-        dnd((tinyxml2.XMLNode*)self, str, staticMem);
+        SetNodeValue((tinyxml2.XMLNode*)self, str, staticMem);
     }
 
     internal static unsafe tinyxml2.XMLElement* ElementToElement(tinyxml2.XMLElement* self)
@@ -900,67 +900,67 @@ internal partial class Module1
     /// </summary>
     internal static unsafe tinyxml2.XMLError QueryIntAttribute(tinyxml2.XMLElement* self, sbyte* name, int* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryIntValue(intPtr, value);
+        return QueryIntValue(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryUnsignedAttribute(tinyxml2.XMLElement* self, sbyte* name, uint* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryUnsignedValue(intPtr, value);
+        return QueryUnsignedValue(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryInt64Attribute(tinyxml2.XMLElement* self, sbyte* name, long* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryInt64Value(intPtr, value);
+        return QueryInt64Value(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryBoolAttribute(tinyxml2.XMLElement* self, sbyte* name, bool* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryBoolValue(intPtr, value);
+        return QueryBoolValue(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryDoubleAttribute(tinyxml2.XMLElement* self, sbyte* name, double* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryDoubleValue(intPtr, value);
+        return QueryDoubleValue(attribute, value);
     }
 
     internal static unsafe tinyxml2.XMLError QueryFloatAttribute(tinyxml2.XMLElement* self, sbyte* name, float* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return tinyxml2.XMLError.XML_NO_ATTRIBUTE;
         }
-        return QueryFloatValue(intPtr, value);
+        return QueryFloatValue(attribute, value);
     }
 
     internal static unsafe void SetAttribute(tinyxml2.XMLElement* self, sbyte* name, sbyte* value)
     {
-        dpd(dqd(self, name), value);
+        SetAttributeValue(FindOrCreateAttribute(self, name), value);
     }
 
     internal static unsafe tinyxml2.XMLDocument* DocumentToDocument(tinyxml2.XMLDocument* self)
@@ -975,7 +975,7 @@ internal partial class Module1
 
     internal static unsafe void ClearError(tinyxml2.XMLDocument* self)
     {
-        fsy(self, tinyxml2.XMLError.XML_SUCCESS, 0, 0L);
+        SetError(self, tinyxml2.XMLError.XML_SUCCESS, 0, 0L);
     }
 
     /// <summary>
@@ -1058,13 +1058,13 @@ internal partial class Module1
 
     internal static unsafe void DestroyStrPair(tinyxml2.StrPair* self)
     {
-        dmg(self);
+        ResetStrPair(self);
     }
 
     internal static unsafe void DeleteChild(tinyxml2.XMLNode* self, tinyxml2.XMLNode* node)
     {
-        dng(self, node);
-        dnq(node);
+        UnlinkChild(self, node);
+        DeleteNode(node);
     }
 
     /// <summary>
@@ -1073,32 +1073,32 @@ internal partial class Module1
     /// </summary>
     internal static unsafe tinyxml2.XMLError QueryIntValue(tinyxml2.XMLAttribute* self, int* value)
     {
-        return (!dmr(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToInt(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryUnsignedValue(tinyxml2.XMLAttribute* self, uint* value)
     {
-        return (!dms(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToUnsigned(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryInt64Value(tinyxml2.XMLAttribute* self, long* value)
     {
-        return (!dmw(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToInt64(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryBoolValue(tinyxml2.XMLAttribute* self, bool* value)
     {
-        return (!dmt(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToBool(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryFloatValue(tinyxml2.XMLAttribute* self, float* value)
     {
-        return (!dmu(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToFloat(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     internal static unsafe tinyxml2.XMLError QueryDoubleValue(tinyxml2.XMLAttribute* self, double* value)
     {
-        return (!dmv(dou(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
+        return (!ToDouble(AttributeValue(self), value)) ? tinyxml2.XMLError.XML_WRONG_ATTRIBUTE_TYPE : tinyxml2.XMLError.XML_SUCCESS;
     }
 
     /// <summary>
@@ -1107,23 +1107,23 @@ internal partial class Module1
     /// </summary>
     internal static unsafe sbyte* GetAttribute(tinyxml2.XMLElement* self, sbyte* name, sbyte* value)
     {
-        tinyxml2.XMLAttribute* intPtr = dph(self, name);
-        if (intPtr == null)
+        tinyxml2.XMLAttribute* attribute = FindAttribute(self, name);
+        if (attribute == null)
         {
             return null;
         }
         // A null value means "any value". The attribute text is returned as it is.
         if (value != null)
         {
-            sbyte* sPtr = dou(intPtr);
+            sbyte* text = AttributeValue(attribute);
             // The match is exact and whole-string: int.MaxValue as the limit means both strings
             // are compared up to their terminators. Pointer equality skips the compare.
-            if (sPtr != value && strncmp(sPtr, value, 2147483647uL) != 0)
+            if (text != value && strncmp(text, value, 2147483647uL) != 0)
             {
                 return null;
             }
         }
-        return dou(intPtr);
+        return AttributeValue(attribute);
     }
 
     /// <summary>
@@ -1138,21 +1138,21 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool PrinterVisit(tinyxml2.XMLPrinter* self, tinyxml2.XMLComment* comment)
     {
-        drs(self, dnc((tinyxml2.XMLNode*)comment));
+        PushComment(self, NodeValue((tinyxml2.XMLNode*)comment));
         return true;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool PrinterVisit(tinyxml2.XMLPrinter* self, tinyxml2.XMLDeclaration* declaration)
     {
-        drt(self, dnc((tinyxml2.XMLNode*)declaration));
+        PushDeclaration(self, NodeValue((tinyxml2.XMLNode*)declaration));
         return true;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool PrinterVisit(tinyxml2.XMLPrinter* self, tinyxml2.XMLUnknown* unknown)
     {
-        dru(self, dnc((tinyxml2.XMLNode*)unknown));
+        PushUnknown(self, NodeValue((tinyxml2.XMLNode*)unknown));
         return true;
     }
 
@@ -1375,36 +1375,36 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column.iterator* ColumnBegin(clara.TextFlow.Column* self, clara.TextFlow.Column.iterator* result)
     {
-        dxt(result, self);
+        ConstructColumnIterator(result, self);
         return result;
     }
 
     internal unsafe static void DestroyColumn(clara.TextFlow.Column* self)
     {
-        emq((std.ha*)self);
+        TidyStringVector((std.ha*)self);
     }
 
     internal unsafe static clara.TextFlow.Columns* AddColumn(clara.TextFlow.Columns* self, clara.TextFlow.Column* col)
     {
-        efw((std.gy*)self, col);
+        PushBackColumn((std.gy*)self, col);
         return self;
     }
 
     [SpecialName]
     internal unsafe static clara.TextFlow.Columns* AssignColumns(clara.TextFlow.Columns* self, clara.TextFlow.Columns* other)
     {
-        egc((std.gy*)self, (std.gy*)other);
+        AssignColumnVector((std.gy*)self, (std.gy*)other);
         return self;
     }
 
     internal unsafe static void DestroyColumns(clara.TextFlow.Columns* self)
     {
-        emb((std.gy*)self);
+        TidyColumnVector((std.gy*)self);
     }
 
     internal unsafe static clara.TextFlow.Columns* MoveAssignColumns(clara.TextFlow.Columns* self, clara.TextFlow.Columns* other)
     {
-        gll((std.gy*)self, (std.gy*)other);
+        MoveAssignColumnVector((std.gy*)self, (std.gy*)other);
         return self;
     }
 
@@ -1510,13 +1510,13 @@ internal partial class Module1
     /// </summary>
     internal unsafe static std.fq* WriteParser(std.fq* os, clara.detail.Parser* parser)
     {
-        ecd(parser, os);
+        WriteToStream(parser, os);
         return os;
     }
 
     internal unsafe static void DestroySpacer(clara.TextFlow.Spacer* self)
     {
-        emq((std.ha*)self);
+        TidyStringVector((std.ha*)self);
     }
 
     /// <summary>
@@ -1588,7 +1588,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyArgVector(std.gg* self)
     {
-        eiv(self);
+        TidyArgVector(self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1619,7 +1619,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyOptVector(std.gi* self)
     {
-        ejg(self);
+        TidyOptVector(self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1651,7 +1651,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyHelpVector(std.fx* self)
     {
-        ejv(self);
+        TidyHelpVector(self);
     }
 
     internal unsafe static std.gl* CopyHelpAllocator(std.gl* self)
@@ -1666,7 +1666,7 @@ internal partial class Module1
     internal unsafe static bool HasBoundValue(std.gp* self)
     {
         byte result = ((*(long*)self != 0L) ? ((byte)1) : ((byte)0));
-        return (byte)result != 0;
+        return result != 0;
     }
 
     internal unsafe static clara.detail.BoundValueRefBase* GetBoundValue(std.gp* self)
@@ -1697,7 +1697,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyTokenVector(std.gv* self)
     {
-        ekr(self);
+        TidyTokenVector(self);
     }
 
     /// <summary>
@@ -1716,7 +1716,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyIteratorVector(std.gx* self)
     {
-        elh(self);
+        TidyIteratorVector(self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1756,7 +1756,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyColumnVector(std.gy* self)
     {
-        emb(self);
+        TidyColumnVector(self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1800,7 +1800,7 @@ internal partial class Module1
 
     internal unsafe static void DestroyStringVector(std.ha* self)
     {
-        emq(self);
+        TidyStringVector(self);
     }
 
     internal unsafe static int DurationCount(std.chrono.hq* self)
@@ -1826,12 +1826,12 @@ internal partial class Module1
 
     internal unsafe static std.fe* AssignString(std.fe* self, std.fe* _Right)
     {
-        return ens(self, _Right, 0uL, ulong.MaxValue);
+        return Assign(self, _Right, 0uL, ulong.MaxValue);
     }
 
     internal unsafe static std.fe* AppendString(std.fe* self, std.fe* _Right)
     {
-        return ehg(self, _Right, 0uL, ulong.MaxValue);
+        return Append(self, _Right, 0uL, ulong.MaxValue);
     }
 
     /// <summary>
@@ -1842,7 +1842,7 @@ internal partial class Module1
     {
         if (self != _Right)
         {
-            ens(self, _Right, 0uL, ulong.MaxValue);
+            Assign(self, _Right, 0uL, ulong.MaxValue);
         }
         return self;
     }
@@ -1855,8 +1855,8 @@ internal partial class Module1
     {
         if (self != _Right)
         {
-            eno(self, true, 0uL);
-            ent(self, _Right);
+            Tidy(self, true, 0uL);
+            AssignRvalue(self, _Right);
         }
         return self;
     }
@@ -2265,12 +2265,12 @@ internal partial class Module1
 
     internal unsafe static std.fe* AssignFromString(std.fe* self, std.fe* _Right)
     {
-        return ens(self, _Right, 0uL, ulong.MaxValue);
+        return Assign(self, _Right, 0uL, ulong.MaxValue);
     }
 
     internal unsafe static std.fe* AppendString(std.fe* self, sbyte _Ch)
     {
-        return ehg(self, 1uL, _Ch);
+        return Append(self, 1uL, _Ch);
     }
 
     /// <summary>
@@ -2304,12 +2304,12 @@ internal partial class Module1
 
     internal unsafe static sbyte* AllocateChars(std.ko* self, ulong _Count)
     {
-        return (sbyte*)dvv(_Count, 1uL, true);
+        return (sbyte*)Allocate(_Count, 1uL, true);
     }
 
     internal unsafe static void DeallocateChars(std.ko* self, sbyte* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 1uL);
+        Deallocate(_Ptr, _Count, 1uL);
     }
 
     [SpecialName]
@@ -2358,7 +2358,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void DeallocateArgs(std.jk* self, clara.detail.Arg* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 96uL);
+        Deallocate(_Ptr, _Count, 96uL);
     }
 
     internal unsafe static void DestroyArgPair(std.ji* self)
@@ -2394,7 +2394,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateOpts(std.jo* self, clara.detail.Opt* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 120uL);
+        Deallocate(_Ptr, _Count, 120uL);
     }
 
     internal unsafe static void DestroyOptPair(std.jm* self)
@@ -2431,7 +2431,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateHelp(std.js* self, clara.detail.HelpColumns* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 64uL);
+        Deallocate(_Ptr, _Count, 64uL);
     }
 
     internal unsafe static void SwapHelpPair(std.jq* self, std.jq* _Right)
@@ -2470,12 +2470,12 @@ internal partial class Module1
 
     internal unsafe static void DeallocateTokens(std.jz* self, clara.detail.Token* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 40uL);
+        Deallocate(_Ptr, _Count, 40uL);
     }
 
     internal unsafe static clara.detail.Token* AllocateTokens(std.jz* self, ulong _Count)
     {
-        return (clara.detail.Token*)dvv(_Count, 40uL, true);
+        return (clara.detail.Token*)Allocate(_Count, 40uL, true);
     }
 
     internal unsafe static std.kc* TokenPairBaseConst(std.kb* self)
@@ -2523,12 +2523,12 @@ internal partial class Module1
 
     internal unsafe static void DeallocateIterators(std.kd* self, clara.TextFlow.Column.iterator* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 48uL);
+        Deallocate(_Ptr, _Count, 48uL);
     }
 
     internal unsafe static clara.TextFlow.Column.iterator* AllocateIterators(std.kd* self, ulong _Count)
     {
-        return (clara.TextFlow.Column.iterator*)dvv(_Count, 48uL, true);
+        return (clara.TextFlow.Column.iterator*)Allocate(_Count, 48uL, true);
     }
 
     internal unsafe static std.la* IteratorPairValue(std.kf* self)
@@ -2575,12 +2575,12 @@ internal partial class Module1
 
     internal unsafe static void DeallocateColumns(std.kg* self, clara.TextFlow.Column* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 48uL);
+        Deallocate(_Ptr, _Count, 48uL);
     }
 
     internal unsafe static clara.TextFlow.Column* AllocateColumns(std.kg* self, ulong _Count)
     {
-        return (clara.TextFlow.Column*)dvv(_Count, 48uL, true);
+        return (clara.TextFlow.Column*)Allocate(_Count, 48uL, true);
     }
 
     internal unsafe static std.kj* ColumnPairBaseConst(std.ki* self)
@@ -2613,7 +2613,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateStrings(std.km* self, std.fe* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 32uL);
+        Deallocate(_Ptr, _Count, 32uL);
     }
 
     internal unsafe static std.kl* StringPairBaseConst(std.kk* self)
@@ -2635,7 +2635,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateWideChars(std.lj* self, char* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 2uL);
+        Deallocate(_Ptr, _Count, 2uL);
     }
 
     internal unsafe static std.lj* WideAllocatorSelect(std.lj* self, std.lj* result, std._Nil tag)
@@ -2701,7 +2701,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateNarrow(std.hz* self, sbyte* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 1uL);
+        Deallocate(_Ptr, _Count, 1uL);
     }
 
     internal unsafe static std.gf._Bxty* NarrowStringBuffer(std.gb* self)
@@ -2721,7 +2721,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Arg* AllocateArgs(std.jk* self, ulong _Count)
     {
-        return (clara.detail.Arg*)dvv(_Count, 96uL, true);
+        return (clara.detail.Arg*)Allocate(_Count, 96uL, true);
     }
 
     internal unsafe static std.jk* ArgAllocatorConst(std.ji* self)
@@ -2731,7 +2731,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateArgBlock(std.lq* self, clara.detail.Arg* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 96uL);
+        Deallocate(_Ptr, _Count, 96uL);
     }
 
     internal unsafe static ulong OptAllocatorMaxSize(std.jo* self, std._Nil tag)
@@ -2741,7 +2741,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Opt* AllocateOpts(std.jo* self, ulong _Count)
     {
-        return (clara.detail.Opt*)dvv(_Count, 120uL, true);
+        return (clara.detail.Opt*)Allocate(_Count, 120uL, true);
     }
 
     internal unsafe static std.jo* OptAllocatorConst(std.jm* self)
@@ -2751,12 +2751,12 @@ internal partial class Module1
 
     internal unsafe static void DeallocateOptBlock(std.lr* self, clara.detail.Opt* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 120uL);
+        Deallocate(_Ptr, _Count, 120uL);
     }
 
     internal unsafe static void DeallocateHelpBlock(std.gl* self, clara.detail.HelpColumns* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 64uL);
+        Deallocate(_Ptr, _Count, 64uL);
     }
 
     internal unsafe static std.kc* TokenVectorPairConst(std.ku* self)
@@ -2771,12 +2771,12 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Token* AllocateTokenBlock(std.kw* self, ulong _Count)
     {
-        return (clara.detail.Token*)dvv(_Count, 40uL, true);
+        return (clara.detail.Token*)Allocate(_Count, 40uL, true);
     }
 
     internal unsafe static void DeallocateTokenBlock(std.kw* self, clara.detail.Token* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 40uL);
+        Deallocate(_Ptr, _Count, 40uL);
     }
 
     [SpecialName]
@@ -2802,12 +2802,12 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column.iterator* AllocateIteratorBlock(std.kz* self, ulong _Count)
     {
-        return (clara.TextFlow.Column.iterator*)dvv(_Count, 48uL, true);
+        return (clara.TextFlow.Column.iterator*)Allocate(_Count, 48uL, true);
     }
 
     internal unsafe static void DeallocateIteratorBlock(std.kz* self, clara.TextFlow.Column.iterator* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 48uL);
+        Deallocate(_Ptr, _Count, 48uL);
     }
 
     [SpecialName]
@@ -2828,12 +2828,12 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column* AllocateColumnBlock(std.ld* self, ulong _Count)
     {
-        return (clara.TextFlow.Column*)dvv(_Count, 48uL, true);
+        return (clara.TextFlow.Column*)Allocate(_Count, 48uL, true);
     }
 
     internal unsafe static void DeallocateColumnBlock(std.ld* self, clara.TextFlow.Column* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 48uL);
+        Deallocate(_Ptr, _Count, 48uL);
     }
 
     [SpecialName]
@@ -2854,7 +2854,7 @@ internal partial class Module1
 
     internal unsafe static std.fe* AllocateStrings(std.km* self, ulong _Count)
     {
-        return (std.fe*)dvv(_Count, 32uL, true);
+        return (std.fe*)Allocate(_Count, 32uL, true);
     }
 
     internal unsafe static std.km* StringAllocatorConst(std.kk* self)
@@ -2864,7 +2864,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateStringBlock(std.ls* self, std.fe* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 32uL);
+        Deallocate(_Ptr, _Count, 32uL);
     }
 
     internal unsafe static std.jg* WidePairValue(std.jd* self)
@@ -2922,7 +2922,7 @@ internal partial class Module1
 
     internal unsafe static void DeallocateWideBlock(std.lm* self, char* _Ptr, ulong _Count)
     {
-        dvw(_Ptr, _Count, 2uL);
+        Deallocate(_Ptr, _Count, 2uL);
     }
 
     [SpecialName]
@@ -2943,7 +2943,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Arg* AllocateArgBlock(std.lq* self, ulong _Count)
     {
-        return (clara.detail.Arg*)dvv(_Count, 96uL, true);
+        return (clara.detail.Arg*)Allocate(_Count, 96uL, true);
     }
 
     internal unsafe static std.jo* OptVectorAllocatorConst(std.ks* self)
@@ -2958,7 +2958,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Opt* AllocateOptBlock(std.lr* self, ulong _Count)
     {
-        return (clara.detail.Opt*)dvv(_Count, 120uL, true);
+        return (clara.detail.Opt*)Allocate(_Count, 120uL, true);
     }
 
     internal unsafe static ulong TokenBlockMaxSize(std.kw* _Al)
@@ -2988,7 +2988,7 @@ internal partial class Module1
 
     internal unsafe static std.fe* AllocateStringBlock(std.ls* self, ulong _Count)
     {
-        return (std.fe*)dvv(_Count, 32uL, true);
+        return (std.fe*)Allocate(_Count, 32uL, true);
     }
 
     /// <summary>
@@ -3002,7 +3002,7 @@ internal partial class Module1
 
     internal unsafe static char* AllocateWideChars(std.lj* self, ulong _Count)
     {
-        return (char*)dvv(_Count, 2uL, true);
+        return (char*)Allocate(_Count, 2uL, true);
     }
 
     internal unsafe static void CompatibleCharIterators(std.dz* self, std.dz* other)
@@ -3016,7 +3016,7 @@ internal partial class Module1
 
     internal unsafe static sbyte* AllocateNarrow(std.hz* self, ulong _Count)
     {
-        return (sbyte*)dvv(_Count, 1uL, true);
+        return (sbyte*)Allocate(_Count, 1uL, true);
     }
 
     internal unsafe static ulong ArgBlockLimit(std.lq* self)
@@ -3056,7 +3056,7 @@ internal partial class Module1
 
     internal unsafe static char* AllocateWideBlock(std.lm* self, ulong _Count)
     {
-        return (char*)dvv(_Count, 2uL, true);
+        return (char*)Allocate(_Count, 2uL, true);
     }
 
     internal unsafe static ulong WideBlockLimit(std.lm* self)
@@ -3080,31 +3080,31 @@ internal partial class Module1
 
     internal unsafe static std.iv* ReadLine(std.iv* _Istr, std.fe* _Str, sbyte _Delim)
     {
-        return gof(_Istr, _Str, _Delim);
+        return GetLine(_Istr, _Str, _Delim);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool StringNotEqual(std.fe* _Left, sbyte* _Right)
     {
-        return (byte)((egu(_Left, _Right) != 0) ? 1u : 0u) != 0;
+        return (byte)((Compare(_Left, _Right) != 0) ? 1u : 0u) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool IteratorVectorsNotEqual(std.gx* _Left, std.gx* _Right)
     {
-        return (byte)(!evh(_Left, _Right) ? 1u : 0u) != 0;
+        return (byte)(!IteratorVectorsEqual(_Left, _Right) ? 1u : 0u) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool StringEquals(std.fe* _Left, sbyte* _Right)
     {
-        return (byte)((egu(_Left, _Right) == 0) ? 1u : 0u) != 0;
+        return (byte)((Compare(_Left, _Right) == 0) ? 1u : 0u) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool StringEquals(std.fe* _Left, std.fe* _Right)
     {
-        return (byte)((egu(_Left, _Right) == 0) ? 1u : 0u) != 0;
+        return (byte)((Compare(_Left, _Right) == 0) ? 1u : 0u) != 0;
     }
 
     /// <summary>
@@ -3166,7 +3166,7 @@ internal partial class Module1
     internal unsafe static void DestroyTokenRange(clara.detail.Token* _First, ulong _Count, std.jz* _Al)
     {
         std.eb _Ph = default(std.eb);
-        fdj(_First, _Count, _Al, _Ph);
+        DestroyRange(_First, _Count, _Al, _Ph);
     }
 
     internal unsafe static clara.detail.Token* TokenAddressOf(clara.detail.Token* _Val)
@@ -3198,7 +3198,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Token* CopyTokens(std.gv* self, std.cz _First, std.cz _Last, clara.detail.Token* _Ptr)
     {
-        return fdn(_First, _Last, _Ptr, (std.jz*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.jz*)self);
     }
 
     internal unsafe static clara.TextFlow.Column.iterator* IteratorAddressOf(clara.TextFlow.Column.iterator* _Val)
@@ -3223,7 +3223,7 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column.iterator* CopyIterators(std.gx* self, std.dr _First, std.dr _Last, clara.TextFlow.Column.iterator* _Ptr)
     {
-        return fdr(_First, _Last, _Ptr, (std.kd*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.kd*)self);
     }
 
     internal unsafe static clara.TextFlow.Column* ColumnAddressOf(clara.TextFlow.Column* _Val)
@@ -3248,7 +3248,7 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column* CopyColumns(std.gy* self, std.ds _First, std.ds _Last, clara.TextFlow.Column* _Ptr)
     {
-        return fdy(_First, _Last, _Ptr, (std.kg*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.kg*)self);
     }
 
     internal unsafe static std.fe* StringAddressOf(std.fe* _Val)
@@ -3308,7 +3308,7 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column.iterator* MoveIterators(std.gx* self, clara.TextFlow.Column.iterator* _First, clara.TextFlow.Column.iterator* _Last, clara.TextFlow.Column.iterator* _Ptr)
     {
-        return fej(_First, _Last, _Ptr, (std.kd*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.kd*)self);
     }
 
     internal unsafe static std.kg* ConvertColumnAllocator(std.kg* self, std.ld* _Right)
@@ -3375,17 +3375,17 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Arg* MoveArgs(std.gg* self, clara.detail.Arg* _First, clara.detail.Arg* _Last, clara.detail.Arg* _Ptr)
     {
-        return feu(_First, _Last, _Ptr, (std.jk*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.jk*)self);
     }
 
     internal unsafe static clara.detail.Opt* MoveOpts(std.gi* self, clara.detail.Opt* _First, clara.detail.Opt* _Last, clara.detail.Opt* _Ptr)
     {
-        return few(_First, _Last, _Ptr, (std.jo*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.jo*)self);
     }
 
     internal unsafe static clara.detail.Token* MoveTokens(std.gv* self, clara.detail.Token* _First, clara.detail.Token* _Last, clara.detail.Token* _Ptr)
     {
-        return fez(_First, _Last, _Ptr, (std.jz*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.jz*)self);
     }
 
     internal unsafe static void DestroyIteratorsRange(clara.TextFlow.Column.iterator* _First, clara.TextFlow.Column.iterator* _Last, std.kd* _Al)
@@ -3394,12 +3394,12 @@ internal partial class Module1
 
     internal unsafe static clara.TextFlow.Column* MoveColumns(std.gy* self, clara.TextFlow.Column* _First, clara.TextFlow.Column* _Last, clara.TextFlow.Column* _Ptr)
     {
-        return ffb(_First, _Last, _Ptr, (std.kg*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.kg*)self);
     }
 
     internal unsafe static std.fe* MoveStrings(std.ha* self, std.fe* _First, std.fe* _Last, std.fe* _Ptr)
     {
-        return ffd(_First, _Last, _Ptr, (std.km*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.km*)self);
     }
 
     internal unsafe static std.lj* ConvertWideAllocator(std.lj* self, std.lm* _Right)
@@ -3568,7 +3568,7 @@ internal partial class Module1
     internal static bool EqualRanges(std.dr _First1, std.dr _Last1, std.dr _First2)
     {
         std.ef _Ph = default(std.ef);
-        return fhn(_First1, _Last1, _First2, _Ph);
+        return Equal(_First1, _Last1, _First2, _Ph);
     }
 
     internal unsafe static a.cx* ForwardCx(a.cx* _Arg)
@@ -3771,12 +3771,12 @@ internal partial class Module1
 
     internal unsafe static clara.detail.Arg* CopyArgs(std.gg* self, std.dg _First, std.dg _Last, clara.detail.Arg* _Ptr)
     {
-        return fjy(_First, _Last, _Ptr, (std.jk*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.jk*)self);
     }
 
     internal unsafe static clara.detail.Opt* CopyOpts(std.gi* self, std.df _First, std.df _Last, clara.detail.Opt* _Ptr)
     {
-        return fkb(_First, _Last, _Ptr, (std.jo*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.jo*)self);
     }
 
     internal unsafe static std.gq* ForwardGq(std.gq* _Arg)
@@ -3796,7 +3796,7 @@ internal partial class Module1
 
     internal unsafe static void DestroySentry(std.iv.sentry* _Sentry)
     {
-        fgw((std.iv._Sentry_base*)_Sentry);
+        DestroySentryBase((std.iv._Sentry_base*)_Sentry);
     }
 
     internal unsafe static std.jk* CopyArgAllocatorValue(std.jk* self)
@@ -3811,7 +3811,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.HelpColumns* AllocateHelp(std.js* self, ulong _Count)
     {
-        return (clara.detail.HelpColumns*)dvv(_Count, 64uL, true);
+        return (clara.detail.HelpColumns*)Allocate(_Count, 64uL, true);
     }
 
     internal unsafe static std.js* CopyHelpAllocatorValue(std.js* self, std.js* _Right)
@@ -3896,7 +3896,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.HelpColumns* AllocateHelpBlock(std.gl* self, ulong _Count)
     {
-        return (clara.detail.HelpColumns*)dvv(_Count, 64uL, true);
+        return (clara.detail.HelpColumns*)Allocate(_Count, 64uL, true);
     }
 
     [SpecialName]
@@ -3947,12 +3947,12 @@ internal partial class Module1
 
     internal unsafe static clara.detail.HelpColumns* MoveHelp(std.fx* self, clara.detail.HelpColumns* _First, clara.detail.HelpColumns* _Last, clara.detail.HelpColumns* _Ptr)
     {
-        return fla(_First, _Last, _Ptr, (std.js*)self);
+        return UninitializedMove(_First, _Last, _Ptr, (std.js*)self);
     }
 
     internal unsafe static clara.detail.HelpColumns* CopyHelp(std.fx* self, std.dh _First, std.dh _Last, clara.detail.HelpColumns* _Ptr)
     {
-        return flb(_First, _Last, _Ptr, (std.js*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.js*)self);
     }
 
     internal unsafe static std.js* ConvertHelpAllocator(std.js* self, std.gl* _Right)
@@ -3962,7 +3962,7 @@ internal partial class Module1
 
     internal unsafe static clara.detail.HelpColumns* MoveHelpBackward(std.fx* self, clara.detail.HelpColumns* _First, clara.detail.HelpColumns* _Last, clara.detail.HelpColumns* _Ptr)
     {
-        return flm(_First, _Last, _Ptr, (std.js*)self);
+        return MoveBackward(_First, _Last, _Ptr, (std.js*)self);
     }
 
     internal unsafe static clara.detail.Token* ForwardTokenValue(clara.detail.Token* _Arg)
@@ -4066,12 +4066,12 @@ internal partial class Module1
 
     internal unsafe static void DestroyHelp(std.js* self, clara.detail.HelpColumns* _Ptr)
     {
-        fol(_Ptr, 0u);
+        DeleteHelpColumns(_Ptr, 0u);
     }
 
     internal unsafe static void DestroyColumnIn(std.kg* self, clara.TextFlow.Column* _Ptr)
     {
-        emq((std.ha*)_Ptr);
+        TidyStringVector((std.ha*)_Ptr);
     }
 
     internal unsafe static std.fe* StringSource(std.fe* _Src)
@@ -4192,12 +4192,12 @@ internal partial class Module1
 
     internal unsafe static void DestroyHelpWith(std.gl* _Al, clara.detail.HelpColumns* _Ptr)
     {
-        fol(_Ptr, 0u);
+        DeleteHelpColumns(_Ptr, 0u);
     }
 
     internal unsafe static void DestroyColumnWith(std.ld* _Al, clara.TextFlow.Column* _Ptr)
     {
-        emq((std.ha*)_Ptr);
+        TidyStringVector((std.ha*)_Ptr);
     }
 
     internal unsafe static std.jk* ForwardArgAllocatorRef(std.jk* _Arg)
@@ -4212,7 +4212,7 @@ internal partial class Module1
 
     internal unsafe static std.fe* CopyStrings(std.ha* self, std.cy _First, std.cy _Last, std.fe* _Ptr)
     {
-        return foi(_First, _Last, _Ptr, (std.km*)self);
+        return UninitializedCopy(_First, _Last, _Ptr, (std.km*)self);
     }
 
     internal unsafe static std.km* ConvertStringAllocator(std.km* self, std.ls* _Right)
@@ -4279,7 +4279,6 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ConstructTokenGuarded(std.jz* self, clara.detail.Token* _Ptr, clara.detail.Token* source)
     {
-        clara.detail.Token* intPtr = _Ptr;
         // The flag becomes true only once construction finished or was skipped for null. Only a
         // throw leaves it false.
         bool flag = false;
@@ -4299,19 +4298,19 @@ internal partial class Module1
             {
                 // This is the placement delete, which does nothing. The storage stays with the
                 // caller, who must release it after the exception.
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
 
     internal unsafe static void DestroyHelpIn(std.gl* self, clara.detail.HelpColumns* _Ptr)
     {
-        fol(_Ptr, 0u);
+        DeleteHelpColumns(_Ptr, 0u);
     }
 
     internal unsafe static void DestroyColumnAt(std.ld* self, clara.TextFlow.Column* _Ptr)
     {
-        emq((std.ha*)_Ptr);
+        TidyStringVector((std.ha*)_Ptr);
     }
 
     internal unsafe static std.km* ForwardStringAllocator(std.km* _Arg)
@@ -4329,7 +4328,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void* DeleteColumn(clara.TextFlow.Column* self, uint flags)
     {
-        emq((std.ha*)self);
+        TidyStringVector((std.ha*)self);
         if ((flags & 1) != 0)
         {
             delete(self, 48uL);
@@ -4356,7 +4355,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructTokenGuardedWith(std.kw* _Al, clara.detail.Token* _Ptr, clara.detail.Token* source)
     {
-        clara.detail.Token* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4372,7 +4370,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4429,7 +4427,6 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ConstructHelpGuarded(std.js* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4445,19 +4442,18 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
 
     internal unsafe static void AssignHelp(clara.detail.HelpColumns* _Left, clara.detail.HelpColumns* _Right)
     {
-        fqg(_Left, _Right);
+        AssignHelpColumns(_Left, _Right);
     }
 
     internal unsafe static void ConstructHelpGuardedMoved(std.js* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4473,14 +4469,13 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
 
     internal unsafe static void ConstructTokenGuardedBlock(std.kw* self, clara.detail.Token* _Ptr, clara.detail.Token* source)
     {
-        clara.detail.Token* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4496,7 +4491,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4525,7 +4520,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructHelpGuardedWith(std.gl* _Al, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4541,7 +4535,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4553,7 +4547,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructHelpGuardedMovedWith(std.gl* _Al, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4569,7 +4562,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4594,7 +4587,6 @@ internal partial class Module1
 
     internal unsafe static void ConstructHelpGuardedIn(std.gl* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4610,14 +4602,13 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
 
     internal unsafe static void ConstructHelpGuardedMovedIn(std.gl* self, clara.detail.HelpColumns* _Ptr, clara.detail.HelpColumns* source)
     {
-        clara.detail.HelpColumns* intPtr = _Ptr;
         bool flag = false;
         try
         {
@@ -4633,7 +4624,7 @@ internal partial class Module1
         {
             if (!flag)
             {
-                delete((void*)intPtr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -4644,7 +4635,7 @@ internal partial class Module1
     /// </summary>
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     /// <summary>
@@ -4652,12 +4643,12 @@ internal partial class Module1
     /// </summary>
     internal static void ThrowModuleLoadException(string errorMessage)
     {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
     {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     /// <summary>
@@ -4665,7 +4656,7 @@ internal partial class Module1
     /// </summary>
     internal static void RegisterModuleUninitializer(EventHandler handler)
     {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     /// <summary>
@@ -4676,7 +4667,7 @@ internal partial class Module1
     internal static bool __scrt_is_safe_for_managed_code()
     {
         byte result = ((__scrt_native_dllmain_reason <= 1) ? ((byte)0) : ((byte)1));
-        return (byte)result != 0;
+        return result != 0;
     }
 
     [SecuritySafeCritical]
@@ -4687,16 +4678,17 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Decides whether initialization has to run. It returns true when frb() holds and dfm is
-    /// false, or when frc() holds, dfs is false and native startup is still uninitialized.
-    /// UninitializeDomainCallback restores exactly these flags, which is what allows a second pass.
+    /// Decides whether initialization has to run. It returns true when HasPerProcess() holds and
+    /// initializedPerProcess is false, or when HasNative() holds, initializedNative is false and
+    /// native startup is still uninitialized. UninitializeDomainCallback restores exactly these
+    /// flags, which is what allows a second pass.
     /// </summary>
     [SecuritySafeCritical]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ShouldInitialize()
     {
-        byte result = (((frb() && !dfm) || (frc() && !dfs && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized)) ? ((byte)1) : ((byte)0));
-        return (byte)result != 0;
+        byte result = (((HasPerProcess() && !initializedPerProcess) || (HasNative() && !initializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized)) ? ((byte)1) : ((byte)0));
+        return result != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -4722,33 +4714,33 @@ internal partial class Module1
 
     internal static void ResetVtableProgress()
     {
-        vtableInitProgress = default(b.Progress);
+        vtableInitProgress = default(CrtImplementationDetails.Progress);
     }
 
     internal static void ResetNativeProgress()
     {
-        nativeInitProgress = default(b.Progress);
+        nativeInitProgress = default(CrtImplementationDetails.Progress);
     }
 
     internal static void ResetPerAppDomainProgress()
     {
-        perAppDomainInitProgress = default(b.Progress);
+        perAppDomainInitProgress = default(CrtImplementationDetails.Progress);
     }
 
     internal static void ResetPerProcessProgress()
     {
-        perProcessInitProgress = default(b.Progress);
+        perProcessInitProgress = default(CrtImplementationDetails.Progress);
     }
 
     /// <summary>
-    /// The message is stored before frf runs, so a failure in the default-domain step is reported
-    /// with this text.
+    /// The message is stored before DefaultDomainInitialize runs, so a failure in the
+    /// default-domain step is reported with this text.
     /// </summary>
     [SecuritySafeCritical]
-    internal unsafe static void InitializeDefaultDomain(b.LanguageSupport* self)
+    internal unsafe static void InitializeDefaultDomain(CrtImplementationDetails.LanguageSupport* self)
     {
-        SetHandleString((qg*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        frf();
+        SetHandleString((gcroot*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        DefaultDomainInitialize();
     }
 
     /// <summary>
@@ -4757,9 +4749,9 @@ internal partial class Module1
     /// </summary>
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal unsafe static void RegisterUninitialization(b.LanguageSupport* self)
+    internal unsafe static void RegisterUninitialization(CrtImplementationDetails.LanguageSupport* self)
     {
-        SetHandleString((qg*)self, "The C++ module failed to load during registration for the unload events.\n");
+        SetHandleString((gcroot*)self, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(OnDomainUnload);
     }
 
@@ -4770,8 +4762,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Tears down per-domain state. It clears dfm and dfs so that ShouldInitialize can return true
-    /// again for a later domain.
+    /// Tears down per-domain state. It clears initializedPerProcess and initializedNative so that
+    /// ShouldInitialize can return true again for a later domain.
     /// </summary>
     [SecurityCritical]
     internal unsafe static int UninitializeDomainCallback(void* cookie)
@@ -4779,17 +4771,17 @@ internal partial class Module1
         // Exit callbacks run before any flag is cleared, so they still see the module as
         // initialized.
         _exit_callback();
-        dfm = false;
-        // Native teardown happens only if dfp was set. The native startup state is reset after
-        // _cexit so that a later startup can run native initialization again.
-        if (dfp)
+        initializedPerProcess = false;
+        // Native teardown happens only if initializedNativeFromCctor was set. The native startup
+        // state is reset after _cexit so that a later startup can run native initialization again.
+        if (initializedNativeFromCctor)
         {
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
-            dfp = false;
+            initializedNativeFromCctor = false;
         }
-        // dfs is cleared whether or not native teardown ran.
-        dfs = false;
+        // initializedNative is cleared whether or not native teardown ran.
+        initializedNative = false;
         return 0;
     }
 
@@ -4808,12 +4800,12 @@ internal partial class Module1
         if (isDomainInitialized != 0 && Interlocked.Exchange(ref uninitializedFlag, 1) == 0)
         {
             // The decision is taken before the callbacks, as in CleanupAfterFailure. The two paths
-            // must stay in step, or dfn can reach zero twice or never.
-            bool flag = Interlocked.Decrement(ref dfn) == 0;
+            // must stay in step, or loadCount can reach zero twice or never.
+            bool flag = Interlocked.Decrement(ref loadCount) == 0;
             RunAppExitCallback();
             if (flag)
             {
-                frw();
+                DefaultDomainUninitialize();
             }
         }
     }
@@ -4826,17 +4818,17 @@ internal partial class Module1
     [SecurityCritical]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [DebuggerStepThrough]
-    internal unsafe static void CleanupAfterFailure(b.LanguageSupport* self, Exception innerException)
+    internal unsafe static void CleanupAfterFailure(CrtImplementationDetails.LanguageSupport* self, Exception innerException)
     {
         try
         {
-            // The count is decided before the exit callbacks run. Only the caller that takes dfn
-            // to zero goes on to frw.
-            bool flag = Interlocked.Decrement(ref dfn) == 0;
+            // The count is decided before the exit callbacks run. Only the caller that takes
+            // loadCount to zero goes on to DefaultDomainUninitialize.
+            bool flag = Interlocked.Decrement(ref loadCount) == 0;
             RunAppExitCallback();
             if (flag)
             {
-                frw();
+                DefaultDomainUninitialize();
             }
         }
         catch (Exception exception)
@@ -4857,16 +4849,16 @@ internal partial class Module1
     /// stays alive for the life of the process.
     /// </summary>
     [SecurityCritical]
-    internal unsafe static b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* self)
+    internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
-        AllocateHandle((qg*)self);
+        AllocateHandle((gcroot*)self);
         return self;
     }
 
     [SecurityCritical]
-    internal unsafe static void DestroyLanguageSupport(b.LanguageSupport* self)
+    internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
-        FreeHandle((qg*)self);
+        FreeHandle((gcroot*)self);
     }
 
     /// <summary>
@@ -4877,45 +4869,46 @@ internal partial class Module1
     [SecurityCritical]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [DebuggerStepThrough]
-    internal unsafe static void InitializeLanguageSupport(b.LanguageSupport* self)
+    internal unsafe static void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* self)
     {
         bool exchangeOccurred = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
-            // This generic message stays in place unless frt stores a more specific one. Whatever
-            // text is there when a throw happens is the text reported.
-            SetHandleString((qg*)self, "The C++ module failed to load.\n");
-            // The increment of dfn and the setting of exchangeOccurred sit in the finally of an
-            // empty try inside a constrained region. A thread abort therefore cannot land between
-            // them. The catch blocks use the flag to decide whether the count has to be given
-            // back.
+            // This generic message stays in place unless InitializeCore stores a more specific one.
+            // Whatever text is there when a throw happens is the text reported.
+            SetHandleString((gcroot*)self, "The C++ module failed to load.\n");
+            // The increment of loadCount and the setting of exchangeOccurred sit in the finally of
+            // an empty try inside a constrained region. A thread abort therefore cannot land
+            // between them. The catch blocks use the flag to decide whether the count has to be
+            // given back.
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
             }
             finally
             {
-                // Each successful load adds one to dfn. CleanupAfterFailure and OnDomainUnload
-                // each take one back, and only the caller that brings it to zero calls frw.
-                Interlocked.Increment(ref dfn);
+                // Each successful load adds one to loadCount. CleanupAfterFailure and
+                // OnDomainUnload each take one back, and only the caller that brings it to zero
+                // calls DefaultDomainUninitialize.
+                Interlocked.Increment(ref loadCount);
                 exchangeOccurred = true;
             }
-            // frt runs only after the count is taken. If it throws, the catch blocks undo the
-            // count before they rethrow.
-            frt(self);
+            // InitializeCore runs only after the count is taken. If it throws, the catch blocks
+            // undo the count before they rethrow.
+            InitializeCore(self);
         }
         catch (Exception e)
         {
-            // If the increment never happened, no cleanup runs. Decrementing here would push dfn
-            // below the number of live loads.
+            // If the increment never happened, no cleanup runs. Decrementing here would push
+            // loadCount below the number of live loads.
             if (exchangeOccurred)
             {
                 CleanupAfterFailure(self, e);
             }
             // The message is read back from the handle, so it names the last stage that stored
             // one, not always the generic text.
-            ThrowModuleLoadException(GetHandleString((qg*)self), e);
+            ThrowModuleLoadException(GetHandleString((gcroot*)self), e);
         }
         catch
         {
@@ -4925,7 +4918,7 @@ internal partial class Module1
             {
                 CleanupAfterFailure(self, null);
             }
-            ThrowModuleLoadException(GetHandleString((qg*)self), (Exception)null);
+            ThrowModuleLoadException(GetHandleString((gcroot*)self), (Exception)null);
         }
     }
 
@@ -4935,7 +4928,7 @@ internal partial class Module1
     /// InvalidOperationException.
     /// </summary>
     [SecuritySafeCritical]
-    internal unsafe static string GetHandleString(qg* self)
+    internal unsafe static string GetHandleString(gcroot* self)
     {
         IntPtr intPtr = new IntPtr(*(long*)self);
         GCHandle gCHandle = (GCHandle)intPtr;
@@ -4948,7 +4941,7 @@ internal partial class Module1
     /// </summary>
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal unsafe static qg* SetHandleString(qg* self, string t)
+    internal unsafe static gcroot* SetHandleString(gcroot* self, string t)
     {
         IntPtr intPtr = new IntPtr(*(long*)self);
         GCHandle gCHandle = (GCHandle)intPtr;
@@ -4962,7 +4955,7 @@ internal partial class Module1
     /// </summary>
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal unsafe static void FreeHandle(qg* self)
+    internal unsafe static void FreeHandle(gcroot* self)
     {
         IntPtr intPtr = new IntPtr(*(long*)self);
         GCHandle gCHandle = (GCHandle)intPtr;
@@ -4976,7 +4969,7 @@ internal partial class Module1
     /// </summary>
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal unsafe static qg* AllocateHandle(qg* self)
+    internal unsafe static gcroot* AllocateHandle(gcroot* self)
     {
         IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
         *(long*)self = (long)intPtr.ToPointer();
@@ -5004,22 +4997,21 @@ internal partial class Module1
     {
         if (lockHandle != null)
         {
-            IntPtr vv = new IntPtr(lockHandle);
-            return (ValueType)GCHandle.FromIntPtr(vv);
+            return (ValueType)GCHandle.FromIntPtr(new IntPtr(lockHandle));
         }
         return null;
     }
 
     /// <summary>
-    /// The raw handle is cleared before fsj stores the new object, so a stale handle is never
-    /// paired with the new lock object.
+    /// The raw handle is cleared before StoreLockObject stores the new object, so a stale handle is
+    /// never paired with the new lock object.
     /// </summary>
     [SecurityCritical]
     [DebuggerStepThrough]
     internal unsafe static void SetLockObject(object value)
     {
         lockHandle = null;
-        fsj(value);
+        StoreLockObject(value);
     }
 
     [SecurityCritical]
@@ -5027,8 +5019,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsLockInitialized()
     {
-        byte result = ((fsk() == null) ? ((byte)0) : ((byte)1));
-        return (byte)result != 0;
+        byte result = ((GetLockObject() == null) ? ((byte)0) : ((byte)1));
+        return result != 0;
     }
 
     /// <summary>
@@ -5050,7 +5042,7 @@ internal partial class Module1
 
     /// <summary>
     /// Each call must match an earlier AddLockReference. The count reaching exactly zero triggers
-    /// fsl; an extra release takes it negative and fsl is never reached again.
+    /// DestroyLock; an extra release takes it negative and DestroyLock is never reached again.
     /// </summary>
     [DebuggerStepThrough]
     [SecurityCritical]
@@ -5059,7 +5051,7 @@ internal partial class Module1
         lockRefCount--;
         if (lockRefCount == 0)
         {
-            fsl();
+            DestroyLock();
         }
     }
 
@@ -5071,7 +5063,7 @@ internal partial class Module1
     [SecurityCritical]
     internal static void EnterLock()
     {
-        Monitor.Enter(fsk());
+        Monitor.Enter(GetLockObject());
     }
 
     /// <summary>
@@ -5082,7 +5074,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static void ExitLock()
     {
-        Monitor.Exit(fsk());
+        Monitor.Exit(GetLockObject());
     }
 
     /// <summary>
@@ -5158,11 +5150,11 @@ internal partial class Module1
             IntPtr intPtr = Marshal.AllocHGlobal(256);
             // The start is stored encoded. It must go through DecodePointer before it can be used
             // as an address.
-            dhw = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
             // Begin equal to end means the list holds no entries yet.
-            dia = dhw;
+            __onexitend_m = __onexitbegin_m;
             // The capacity is counted in entries, not bytes: 256 / 8 = 32.
-            dhx = 32uL;
+            __exit_list_size = 32uL;
             result = 1;
         }
         return result;
@@ -5189,13 +5181,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Module identity comes from b.ThisModule, so tokens resolve against this assembly's module
-    /// and no other.
+    /// Module identity comes from CrtImplementationDetails.ThisModule, so tokens resolve against
+    /// this assembly's module and no other.
     /// </summary>
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     /// <summary>
