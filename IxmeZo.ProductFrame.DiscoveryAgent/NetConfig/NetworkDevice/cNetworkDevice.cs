@@ -466,7 +466,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         public override void createDeviceInfo()
         {
             // Update Nic related info with the primary Nic's actual info, if available, otherwise use default
-            NICData primaryNICData = (NICData)GetNICDataByID(primaryNICID);
+            NICData primaryNICData = GetNICDataByID(primaryNICID);
             if (primaryNICData != null)
             {
                 bool bSuccessful = primaryNICData.Update();
@@ -513,7 +513,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         /// </summary>
         public override void setIpAddress(int nicNumber, uint addr)
         {
-            NICData nicData = (NICData)GetNICDataByIndex(nicNumber);
+            NICData nicData = GetNICDataByIndex(nicNumber);
             if (nicData != null)
             {
                 nicData.ipAddress = addr;
@@ -524,7 +524,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
         public override void setSubnetMask(int nicNumber, uint addr)
         {
-            NICData nicData = (NICData)GetNICDataByIndex(nicNumber);
+            NICData nicData = GetNICDataByIndex(nicNumber);
             if (nicData != null)
             {
                 nicData.subnetMask = addr;
@@ -535,7 +535,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
         public override void setGatewayAddress(int nicNumber, uint addr)
         {
-            NICData nicData = (NICData)GetNICDataByIndex(nicNumber);
+            NICData nicData = GetNICDataByIndex(nicNumber);
             if (nicData != null)
             {
                 nicData.gatewayAddress = addr;
@@ -610,7 +610,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         {
             uint retVal = 0;
 
-            NICData nicData = (NICData)GetNICDataByIndex(nicNum);
+            NICData nicData = GetNICDataByIndex(nicNum);
             if (nicData != null)
             {
                 retVal = nicData.ipAddress;
@@ -623,7 +623,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
             uint retVal = 0;
 
-            NICData nicData = (NICData)GetNICDataByIndex(nicNum);
+            NICData nicData = GetNICDataByIndex(nicNum);
             if (nicData != null)
             {
                 retVal = nicData.subnetMask;
@@ -636,7 +636,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         {
             uint retVal = 0;
 
-            NICData nicData = (NICData)GetNICDataByIndex(nicNum);
+            NICData nicData = GetNICDataByIndex(nicNum);
             if (nicData != null)
             {
                 retVal = nicData.gatewayAddress;
@@ -744,7 +744,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
             bSignificantIPConfigurationChange = false;
 
             // Update the primary NIC's configuration if it's changed
-            NICData primaryNIC = (NICData)GetNICDataByID(primaryNICID);
+            NICData primaryNIC = GetNICDataByID(primaryNICID);
             if (primaryNIC != null)
             {
                 // Only modify if changed
@@ -816,7 +816,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         /// </summary>
         public override void setPrimaryNetworkInterfaceID(string nicID)
         {
-            NICData newPrimaryNic = (NICData)GetNICDataByID(nicID);
+            NICData newPrimaryNic = GetNICDataByID(nicID);
             if (newPrimaryNic != null)
             {
                 primaryNICID = nicID;
@@ -918,7 +918,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
         public override void enableDHCP()
         {
-            NICData nicData = (NICData)GetNICDataByID(primaryNICID);
+            NICData nicData = GetNICDataByID(primaryNICID);
             if (nicData != null)
             {
                 nicData.DHCP = true;
