@@ -850,7 +850,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         /// </summary>
         public override void setPrimaryNetworkinterface(byte[] macAddress)
         {
-            if (macAddress.Length == 6)
+            if (macAddress.Length == Constants.NUM_MAC_BYTES)
             {
                 string primaryNICid = null;
                 foreach (NICData nicData in m_NicData)
@@ -860,7 +860,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
                         continue;
                     }
                     bool bEqual = true;
-                    for (int j = 0; j < 6; ++j)
+                    for (int j = 0; j < Constants.NUM_MAC_BYTES; ++j)
                     {
                         if (macAddress[j] != nicData.macAddress[j])
                         {
@@ -888,7 +888,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         public override string isMACAddressMatching(byte[] macAddress)
         {
             string targetNICid = null;
-            if (macAddress.Length == 6)
+            if (macAddress.Length == Constants.NUM_MAC_BYTES)
             {
                 foreach (NICData nicData in m_NicData)
                 {
@@ -897,7 +897,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
                         continue;
                     }
                     bool bEqual = true;
-                    for (int j = 0; j < 6; ++j)
+                    for (int j = 0; j < Constants.NUM_MAC_BYTES; ++j)
                     {
                         if (macAddress[j] != nicData.macAddress[j])
                         {
