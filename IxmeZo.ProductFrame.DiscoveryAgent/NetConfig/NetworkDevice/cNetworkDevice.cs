@@ -165,13 +165,13 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
 			if (ipadList.StaticIPAddresses.Length > 0)
 			{
-				string s1 = ipadList.StaticIPAddresses[0].IPAddress;
-				string s2 = ipadList.StaticIPAddresses[0].SubnetMask;
-				string s3 = ipadList.StaticIPAddresses[0].GatewayIP;
+				string ip = ipadList.StaticIPAddresses[0].IPAddress;
+				string mask = ipadList.StaticIPAddresses[0].SubnetMask;
+				string gateway = ipadList.StaticIPAddresses[0].GatewayIP;
 
-                m_ipAddress = (s1 == null) ? 0 : tDeviceInfo.GetIPAddress(s1);
-                m_subnetMask = (s2 == null) ? 0 : tDeviceInfo.GetIPAddress(s2);
-				m_gatewayAddress = (s3 == null) ? 0 : tDeviceInfo.GetIPAddress( s3 );
+                m_ipAddress = (ip == null) ? 0 : tDeviceInfo.GetIPAddress(ip);
+                m_subnetMask = (mask == null) ? 0 : tDeviceInfo.GetIPAddress(mask);
+				m_gatewayAddress = (gateway == null) ? 0 : tDeviceInfo.GetIPAddress( gateway );
 
                 m_bDHCP = ipadList.StaticIPAddresses[0].DHCP;
 
@@ -275,13 +275,13 @@ namespace IxmeZo.NetConfig.NetworkDevice
             {
                 if (ipadList.StaticIPAddresses.Length > 0)
                 {
-                    string s1 = ipadList.StaticIPAddresses[0].IPAddress;
-                    string s2 = ipadList.StaticIPAddresses[0].SubnetMask;
-                    string s3 = ipadList.StaticIPAddresses[0].GatewayIP;
+                    string ip = ipadList.StaticIPAddresses[0].IPAddress;
+                    string mask = ipadList.StaticIPAddresses[0].SubnetMask;
+                    string gateway = ipadList.StaticIPAddresses[0].GatewayIP;
 
-                    if (m_ipAddress != tDeviceInfo.GetIPAddress(s1) ||
-                        m_subnetMask != tDeviceInfo.GetIPAddress(s2) ||
-                        m_gatewayAddress != tDeviceInfo.GetIPAddress(s3) ||
+                    if (m_ipAddress != tDeviceInfo.GetIPAddress(ip) ||
+                        m_subnetMask != tDeviceInfo.GetIPAddress(mask) ||
+                        m_gatewayAddress != tDeviceInfo.GetIPAddress(gateway) ||
                         m_bDHCP != ipadList.StaticIPAddresses[0].DHCP)
                     {
                         bModified = true;
@@ -790,8 +790,8 @@ namespace IxmeZo.NetConfig.NetworkDevice
             bool bRebootRequired = false;
             if (deviceName.Length > 0)
             {
-                string[] temp = deviceName.Split(new char[]{'.'});
-                if (temp.Length > 0)
+                string[] labels = deviceName.Split(new char[]{'.'});
+                if (labels.Length > 0)
                 {
                     // Defaults to true before the call in case SetHostName does not assign the
                     // flag.
@@ -799,9 +799,9 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
                     string errMessage = "";
 
-                    if (m_nim.SetHostName(temp[0], ref errMessage, ref bRebootRequired) && temp.Length > 1)
+                    if (m_nim.SetHostName(labels[0], ref errMessage, ref bRebootRequired) && labels.Length > 1)
                     {
-                        string domainName = deviceName.Substring(temp[0].Length + 1);
+                        string domainName = deviceName.Substring(labels[0].Length + 1);
                         m_nim.SetDNSDomainName("", domainName, ref errMessage, ref bRebootRequired);
                     }
                 }
@@ -933,8 +933,8 @@ namespace IxmeZo.NetConfig.NetworkDevice
         {
             string networkInterfaceId = null;
 
-            IPAddress nullCheck;
-            if (IPAddress.TryParse( ipAddress, out nullCheck))
+            IPAddress parsedAddress;
+            if (IPAddress.TryParse( ipAddress, out parsedAddress))
             {
                 uint test_ipAddress = tDeviceInfo.GetIPAddress(ipAddress);
                 for (int i = 0; i < m_NicData.Count; i++)
