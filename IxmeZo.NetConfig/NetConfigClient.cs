@@ -108,9 +108,9 @@ namespace IxmeZo.NetConfig
             List<String> nicIDs = new List<string>();
             Socket m_sock = new Socket(AddressFamily.InterNetwork,
               SocketType.Dgram, ProtocolType.Udp);
-            IPEndPoint ipep = new IPEndPoint(IPAddress.Any, 18263);
+            IPEndPoint ipep = new IPEndPoint(IPAddress.Any, Constants.UDP_NETCONFIG_CLIENT_LISTEN_PORT);
             /* incoming messages on 18263 to any address */
-            IPEndPoint iepBroadcast = new IPEndPoint(Constants.BROADCAST_ADDRESS, 18264);                 /* outgoing messages on 18264 to broadcast address */
+            IPEndPoint iepBroadcast = new IPEndPoint(Constants.BROADCAST_ADDRESS, Constants.UDP_NETCONFIG_SERVER_LISTEN_PORT);                 /* outgoing messages on 18264 to broadcast address */
             m_sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
             m_sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
@@ -246,7 +246,7 @@ namespace IxmeZo.NetConfig
                             ipo[i] = ep2[i + 4];
                         }
                         IPAddress address = new IPAddress(ipo);
-                        IPEndPoint epDest = new IPEndPoint(address, 18264);
+                        IPEndPoint epDest = new IPEndPoint(address, Constants.UDP_NETCONFIG_SERVER_LISTEN_PORT);
 
                         if (0 != (mDebug & TRACE_RX) && 0 != (mDebug & TRACE_VERBOSE))
                         {

@@ -857,7 +857,7 @@ namespace IxmeZo.NetConfig
                 ProtocolType.Udp);
             // Every request goes to port 18263. The Broadcast option set next is required before
             // SendTo may target the broadcast address.
-            IPEndPoint broadcastEndPoint = new IPEndPoint(Constants.BROADCAST_ADDRESS, 18263);
+            IPEndPoint broadcastEndPoint = new IPEndPoint(Constants.BROADCAST_ADDRESS, Constants.UDP_NETCONFIG_CLIENT_LISTEN_PORT);
             s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
             
             WaitHandle[] waitHandles = new WaitHandle[] { m_EventStopTransmitThread, m_EventTransmitPacketReady};
@@ -917,7 +917,7 @@ namespace IxmeZo.NetConfig
                         {
                           try
                           {
-                              s.SendTo(sendThisOne.Packet.Data, new IPEndPoint(address, 18263));
+                              s.SendTo(sendThisOne.Packet.Data, new IPEndPoint(address, Constants.UDP_NETCONFIG_CLIENT_LISTEN_PORT));
                           }
                           catch (Exception )
                           {
@@ -944,7 +944,7 @@ namespace IxmeZo.NetConfig
 
 			// Replies are received on 18264, while requests go out to 18263 (see TransmitThread),
 			// so the two sockets never share a port.
-			IPEndPoint listenIP = new IPEndPoint(IPAddress.Any, 18264);
+			IPEndPoint listenIP = new IPEndPoint(IPAddress.Any, Constants.UDP_NETCONFIG_SERVER_LISTEN_PORT);
 			
 			// ReuseAddress lets this bind succeed even when another socket on the machine already
 			// holds the listening port.
