@@ -607,7 +607,6 @@ namespace IxmeZo.NetConfig
 
         private NetConfigPacket processValue(NetConfigPacket.eKey key, byte[] data, Object parseState)
         {
-            int i;
             NetConfigPacket rxMsg = new NetConfigPacket(data);
             NetConfigPacket txMsg = null;
 
@@ -734,7 +733,7 @@ namespace IxmeZo.NetConfig
                     {
                         mSwLoadByteCount = 0;                   // start with zero
 
-                        for (i = 0; i < 4; i++)
+                        for (int i = 0; i < Constants.NUM_BYTECOUNT_BYTES; i++)
                         {
                             mSwLoadByteCount <<= 8;
                             mSwLoadByteCount += rxMsg.ReadByte();
@@ -1067,8 +1066,8 @@ namespace IxmeZo.NetConfig
                 case NetConfigPacket.eKey.DEV_MAC_ADDR:
                     {
                         packet.GenerateWord(key);
-                        val = packet.GenerateWord(6);
-                        for (int i = 0; i < 6; i++)
+                        val = packet.GenerateWord(Constants.NUM_MAC_BYTES);
+                        for (int i = 0; i < Constants.NUM_MAC_BYTES; i++)
                         {
                             if (ipNic.macAddr != null)
                             {

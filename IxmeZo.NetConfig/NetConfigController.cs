@@ -733,10 +733,10 @@ namespace IxmeZo.NetConfig
                 case NetConfigPacket.eKey.DEV_MAC_ADDR:
                     // Fewer than 6 bytes leaves macAddr unchanged; only the first 6 bytes are
                     // copied.
-                    if (data.Length < 6)
+                    if (data.Length < Constants.NUM_MAC_BYTES)
                         break;
-                    ipNic.macAddr = new byte[6];
-                    for (int i = 0; i < 6; i++)
+                    ipNic.macAddr = new byte[Constants.NUM_MAC_BYTES];
+                    for (int i = 0; i < Constants.NUM_MAC_BYTES; i++)
                     {
                         ipNic.macAddr[i] = data[i];
                     }

@@ -419,9 +419,9 @@ namespace IxmeZo.NetConfig
                 case eKey.DEV_MAC_ADDR:
                     {
                         GenerateWord(key);
-                        storedPos = base.GenerateWord((short)6);
+                        storedPos = base.GenerateWord(Constants.NUM_MAC_BYTES);
                         // Reads exactly 6 bytes, so macAddr must hold at least 6.
-                        for (int i = 0; i < 6; i++)
+                        for (int i = 0; i < Constants.NUM_MAC_BYTES; i++)
                             GenerateByte(deviceInfo.macAddr[i]);
                     }
                     break;
