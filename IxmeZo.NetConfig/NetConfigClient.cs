@@ -139,7 +139,7 @@ namespace IxmeZo.NetConfig
             while (true)
             {
                 int size = 0;
-                EndPoint ep = (EndPoint)ipep;
+                EndPoint ep = ipep;
                 SocketFlags flags = SocketFlags.None;
                 try
                 {
@@ -515,20 +515,19 @@ namespace IxmeZo.NetConfig
 
             Router.dwForwardIfIndex = Convert.ToUInt32(iInterfaceIndex);
 
-            Router.dwForwardType = Convert.ToUInt32(3); // Local
-            Router.dwForwardProto = Convert.ToUInt32(3); // Local network route
+            Router.dwForwardType = 3; // Local
+            Router.dwForwardProto = 3; // Local network route
             Router.dwForwardAge = 0; //not used although arp table has it!
-            Router.dwForwardNextHopAS = Convert.ToUInt32(0);// not used. supposed to be AS number if you are using AS number(or the protocol above?).
+            Router.dwForwardNextHopAS = 0;// not used. supposed to be AS number if you are using AS number(or the protocol above?).
             Router.dwForwardMetric1 = 0; // not used
             Router.dwForwardMetric2 = 0; // not used
             Router.dwForwardMetric3 = 0; // not used
             Router.dwForwardMetric4 = 0; // not used
             Router.dwForwardMetric5 = 0; // not used
 
-            int result;
             try
             {
-                result = CreateIpForwardEntry(ref Router);
+                CreateIpForwardEntry(ref Router);
 
             }
             catch (Exception)
@@ -703,7 +702,7 @@ namespace IxmeZo.NetConfig
 
                 case NetConfigPacket.eKey.SUBSYS_IDENTIFIER:
                     {
-                        mCurrentDeviceIndex = (uint)rxMsg.ReadDWord();
+                        mCurrentDeviceIndex = rxMsg.ReadDWord();
                     }
                     break;
 
@@ -765,9 +764,7 @@ namespace IxmeZo.NetConfig
 
                 case NetConfigPacket.eKey.DURATION:
                     {
-                        short temp = (short)rxMsg.ReadWord();
-
-                        mDuration = (int)temp;
+                        mDuration = rxMsg.ReadWord();
                     }
                     break;
 
@@ -920,7 +917,7 @@ namespace IxmeZo.NetConfig
             while (requestPacketValues.BytesRemaining > 0)
             {
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();          // config data {KLVs)
-                short length = (short)requestPacketValues.ReadWord();
+                short length = requestPacketValues.ReadWord();
                 if (length < 0 || length > requestPacketValues.BytesRemaining)
                     break;
                 byte[] data = requestPacketValues.ReadData(length);
@@ -974,7 +971,7 @@ namespace IxmeZo.NetConfig
             {
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();          // config data {KLVs)
 
-                short length = (short)requestPacketValues.ReadWord();
+                short length = requestPacketValues.ReadWord();
                 byte[] data = requestPacketValues.ReadData(length);
                 processValue(key, data, null);
             }
@@ -1002,7 +999,7 @@ namespace IxmeZo.NetConfig
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();
 
                 /* ok part 2 - contains K, L and data */
-                short length = (short)requestPacketValues.ReadWord();
+                short length = requestPacketValues.ReadWord();
                 byte[] data = requestPacketValues.ReadData(length);
                 processValue(key, data, null);
             }
@@ -1023,7 +1020,7 @@ namespace IxmeZo.NetConfig
             while (requestPacketValues.BytesRemaining > 0)
             {
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();          // config data {KLVs)
-                short length = (short)requestPacketValues.ReadWord();
+                short length = requestPacketValues.ReadWord();
                 if (length < 0 || length > requestPacketValues.BytesRemaining)
                     break;
                 byte[] data = requestPacketValues.ReadData(length);

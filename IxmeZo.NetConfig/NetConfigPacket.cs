@@ -160,7 +160,7 @@ namespace IxmeZo.NetConfig
 
 				while (klvLength-- > 0)
 				{
-					byte byteValue = this.ReadByte();
+					this.ReadByte();
 				}
 
 			} while (this.CurrentPosition < startPosition + length);
@@ -342,23 +342,23 @@ namespace IxmeZo.NetConfig
             {
                 case eKey.DISCOVERY_REQ:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.DISCOVERY_RSP:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.CONFIG_REQ:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.CONFIG_RSP:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.STATUS_RSP:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.HOP_COUNT:
                     {
@@ -372,31 +372,31 @@ namespace IxmeZo.NetConfig
                     break;
                 case eKey.SUBSYS_DISCOVERY_RSP:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.DEVICE_IDENTIFY_REQ:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.SWUPDATE_STATUS_RSP:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.BYE_RSP:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.NWIFX_INFOLIST_REQ:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.NWIFX_INFOLIST_RSP:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 case eKey.NWIFX_INFO:
                     GenerateWord(key);
-                    storedPos = GenerateWord((eKey)0);
+                    storedPos = GenerateWord(0);
                     break;
                 // These keys write nothing and return 0.
                 case eKey.SVR1_NWADDR_DATA:

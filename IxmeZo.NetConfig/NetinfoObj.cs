@@ -186,7 +186,7 @@ namespace IxmeZo.NetConfig
 
             // Each byte becomes two upper-case hex digits joined by colons, e.g.
             // {0x00,0x1A,0x2B,0x3C,0x4D,0x5E} gives "00:1A:2B:3C:4D:5E". An empty array gives "".
-            for (int i = 0; i < (int)macAddr.Length; i++)
+            for (int i = 0; i < macAddr.Length; i++)
             {
                 if (i > 0)
                     macAddrStr += ":";
@@ -231,7 +231,7 @@ namespace IxmeZo.NetConfig
 
         static public uint GetIPAddress(string ipAddress)
         {
-            uint retIPAddress = (uint)0x00000000;
+            uint retIPAddress = 0x00000000;
 
             IPAddress ipAddr;
 

@@ -220,7 +220,7 @@ namespace IxmeZo.NetConfig
 		public byte[] ReadData(short dataLength)
 		{
 			byte[] dataBytes = new byte[dataLength];
-			System.Buffer.BlockCopy(m_Data, m_currDataOffset, dataBytes, 0, (int)dataLength);
+			System.Buffer.BlockCopy(m_Data, m_currDataOffset, dataBytes, 0, dataLength);
 			m_currDataOffset += dataLength;
 			return dataBytes;
 		}
