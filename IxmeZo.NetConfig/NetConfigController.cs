@@ -168,24 +168,24 @@ namespace IxmeZo.NetConfig
                 return;
 
 
-            NetConfigPacket device = new NetConfigPacket();
+            NetConfigPacket request = new NetConfigPacket();
 
-            device.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
+            request.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
             // generateKLV returns the offset of the key's length word. It is patched once the body
             // has been written, because the body length is not known in advance.
-            int posOfLength = device.generateKLV(NetConfigPacket.eKey.DEVICE_IDENTIFY_REQ);
-            int netConfigStart = device.CurrentPosition;
+            int posOfLength = request.generateKLV(NetConfigPacket.eKey.DEVICE_IDENTIFY_REQ);
+            int netConfigStart = request.CurrentPosition;
 
-            device.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, deviceInfo);
-            device.generateKLV(NetConfigPacket.eKey.DURATION, identifyDurationInSeconds);
+            request.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, deviceInfo);
+            request.generateKLV(NetConfigPacket.eKey.DURATION, identifyDurationInSeconds);
             
             // The length counts only the bytes written after the request header. For example, with
             // a body running from offset 20 to offset 36, the word written is 16.
-            short netConfigLength = (short)(device.CurrentPosition - netConfigStart);
-            device.SetWord(netConfigLength, posOfLength);
+            short netConfigLength = (short)(request.CurrentPosition - netConfigStart);
+            request.SetWord(netConfigLength, posOfLength);
 
 
-            this.Transmit(device, null);
+            this.Transmit(request, null);
         }
 
 
@@ -194,33 +194,33 @@ namespace IxmeZo.NetConfig
         public void SendConfigRequest(tDeviceInfo deviceInfo)
         {
             // create the packet to actually send
-            NetConfigPacket device = new NetConfigPacket();
+            NetConfigPacket request = new NetConfigPacket();
 
-            device.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
-            int posOfLength = device.generateKLV(NetConfigPacket.eKey.CONFIG_REQ);
-            int netConfigStart = device.CurrentPosition;
+            request.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
+            int posOfLength = request.generateKLV(NetConfigPacket.eKey.CONFIG_REQ);
+            int netConfigStart = request.CurrentPosition;
 
             // add the non-optional device attributes
-            device.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, deviceInfo);
+            request.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, deviceInfo);
 
             // PRIMARY_NET is sent in both branches; the DHCP KLV is added only when DHCP is
             // enabled.
             if (deviceInfo.primaryNicDHCP == true)
             {
-                device.generateKLV(NetConfigPacket.eKey.PRIMARY_NET, deviceInfo);
-                device.generateKLV(NetConfigPacket.eKey.NWIFX_DHCP, deviceInfo);
+                request.generateKLV(NetConfigPacket.eKey.PRIMARY_NET, deviceInfo);
+                request.generateKLV(NetConfigPacket.eKey.NWIFX_DHCP, deviceInfo);
             }
             else
             {
-                device.generateKLV(NetConfigPacket.eKey.PRIMARY_NET, deviceInfo);
+                request.generateKLV(NetConfigPacket.eKey.PRIMARY_NET, deviceInfo);
             }
 
             // seek back to the beginning and write the length KLV field
-            short netConfigLength = (short)(device.CurrentPosition - netConfigStart);
-            device.SetWord(netConfigLength, posOfLength);
+            short netConfigLength = (short)(request.CurrentPosition - netConfigStart);
+            request.SetWord(netConfigLength, posOfLength);
 
 
-            this.Transmit(device, null);
+            this.Transmit(request, null);
         }
 
 
@@ -230,22 +230,22 @@ namespace IxmeZo.NetConfig
         // sure it contains valid data or the reboot wont occur.
         public void SendRebootRequest(tDeviceInfo deviceInfo)
         {
-            NetConfigPacket device = new NetConfigPacket();
+            NetConfigPacket request = new NetConfigPacket();
 
-            device.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
-            int posOfLength = device.generateKLV(NetConfigPacket.eKey.CONFIG_REQ);
-            int netConfigStart = device.CurrentPosition;
+            request.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
+            int posOfLength = request.generateKLV(NetConfigPacket.eKey.CONFIG_REQ);
+            int netConfigStart = request.CurrentPosition;
             
-            device.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, deviceInfo);
+            request.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, deviceInfo);
             // The reboot flag is a single byte set to 1; apart from the MAC address, the config
             // request carries no other settings.
-            device.generateKLV(NetConfigPacket.eKey.REBOOT_WHEN_COMPLETE, (byte)1);
+            request.generateKLV(NetConfigPacket.eKey.REBOOT_WHEN_COMPLETE, (byte)1);
 
 
-            short netConfigLength = (short)(device.CurrentPosition - netConfigStart);
-            device.SetWord(netConfigLength, posOfLength);
+            short netConfigLength = (short)(request.CurrentPosition - netConfigStart);
+            request.SetWord(netConfigLength, posOfLength);
 
-            this.Transmit(device, null);
+            this.Transmit(request, null);
         }
         
         public void SendNicInfoListRequest(tDeviceInfo deviceInfo)
@@ -269,23 +269,23 @@ namespace IxmeZo.NetConfig
 
         public void SendChangeDeviceNameRequest(tDeviceInfo deviceInfo, string deviceName)
         {
-            NetConfigPacket Device = new NetConfigPacket();
+            NetConfigPacket request = new NetConfigPacket();
 
-            Device.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
-            int posOfLength = Device.generateKLV(NetConfigPacket.eKey.CONFIG_REQ);
-            int netConfigStart = Device.CurrentPosition;
+            request.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
+            int posOfLength = request.generateKLV(NetConfigPacket.eKey.CONFIG_REQ);
+            int netConfigStart = request.CurrentPosition;
             
             // add the non-optional device attributes
-            Device.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, deviceInfo);
+            request.generateKLV(NetConfigPacket.eKey.DEV_MAC_ADDR, deviceInfo);
 
             // add the new device name
-            Device.generateKLV(NetConfigPacket.eKey.DEV_NAME, deviceName);
+            request.generateKLV(NetConfigPacket.eKey.DEV_NAME, deviceName);
 
             // seek back to the beginning and write the length KLV field
-            short netConfigLength = (short)(Device.CurrentPosition - netConfigStart);
-            Device.SetWord(netConfigLength, posOfLength);
+            short netConfigLength = (short)(request.CurrentPosition - netConfigStart);
+            request.SetWord(netConfigLength, posOfLength);
 
-            this.Transmit(Device, null);
+            this.Transmit(request, null);
         }
 
         #endregion
@@ -1054,11 +1054,11 @@ namespace IxmeZo.NetConfig
         }
 
 
-        private void Transmit(NetConfigPacket discoveryRequest, string destIPAddress)
+        private void Transmit(NetConfigPacket packet, string destIPAddress)
         {
             lock (m_TransmitQueue.SyncRoot)
             {
-                m_TransmitQueue.Enqueue(new NetConfigPacketRequest(discoveryRequest, destIPAddress));
+                m_TransmitQueue.Enqueue(new NetConfigPacketRequest(packet, destIPAddress));
                 // The event is set inside the lock, after the enqueue, so the transmit thread
                 // cannot wake and find the queue still empty for this packet.
                 m_EventTransmitPacketReady.Set();
@@ -1077,47 +1077,47 @@ namespace IxmeZo.NetConfig
         /// </summary>
         private NetConfigPacket generateDiscoveryRequest()
         {
-            NetConfigPacket Device = new NetConfigPacket();
+            NetConfigPacket request = new NetConfigPacket();
 
             // the hop count is always 0x01
-            Device.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
+            request.generateKLV(NetConfigPacket.eKey.HOP_COUNT);
 
             // generate the NetConfig DiscoveryRequest KLV header
-            int posOfLength = Device.generateKLV(NetConfigPacket.eKey.DISCOVERY_REQ);
-            int netConfigStart = Device.CurrentPosition;
+            int posOfLength = request.generateKLV(NetConfigPacket.eKey.DISCOVERY_REQ);
+            int netConfigStart = request.CurrentPosition;
 
             // generate KLV headers for the information we want to request in the DiscoveryReq
-            Device.GenerateWord(NetConfigPacket.eKey.DEV_MAC_ADDR);
-            Device.GenerateWord(NetConfigPacket.eKey.DEV_CLASS_ID);
-            Device.GenerateWord(NetConfigPacket.eKey.SW_APP_NAME);
-            Device.GenerateWord(NetConfigPacket.eKey.SW_APP_VER);
-            Device.GenerateWord(NetConfigPacket.eKey.SW_APP_DATE);
-            Device.GenerateWord(NetConfigPacket.eKey.DEV_DESCRIPTION);
-            Device.GenerateWord(NetConfigPacket.eKey.SYS_DESCRIPTION);
-            Device.GenerateWord(NetConfigPacket.eKey.PRIMARY_NET);
-            Device.GenerateWord(NetConfigPacket.eKey.SECONDARY_NET);
-            Device.GenerateWord(NetConfigPacket.eKey.TERTIARY_NET);
-            Device.GenerateWord(NetConfigPacket.eKey.DEV_NAME);
-            Device.GenerateWord(NetConfigPacket.eKey.SUBSYS_INSTALLED);
-            Device.GenerateWord(NetConfigPacket.eKey.SUBSYS_ONLINE);
-            Device.GenerateWord(NetConfigPacket.eKey.PART_NUMBER);
-            Device.GenerateWord(NetConfigPacket.eKey.SERIAL_NUMBER);
-            Device.GenerateWord(NetConfigPacket.eKey.HARDWARE_REVISION_NUMBER);
-            Device.GenerateWord(NetConfigPacket.eKey.ASSET_TAG);
-            Device.GenerateWord(NetConfigPacket.eKey.DEV_LOCATION);
-            Device.GenerateWord(NetConfigPacket.eKey.DEVICE_CAPABILITY_DATA);
+            request.GenerateWord(NetConfigPacket.eKey.DEV_MAC_ADDR);
+            request.GenerateWord(NetConfigPacket.eKey.DEV_CLASS_ID);
+            request.GenerateWord(NetConfigPacket.eKey.SW_APP_NAME);
+            request.GenerateWord(NetConfigPacket.eKey.SW_APP_VER);
+            request.GenerateWord(NetConfigPacket.eKey.SW_APP_DATE);
+            request.GenerateWord(NetConfigPacket.eKey.DEV_DESCRIPTION);
+            request.GenerateWord(NetConfigPacket.eKey.SYS_DESCRIPTION);
+            request.GenerateWord(NetConfigPacket.eKey.PRIMARY_NET);
+            request.GenerateWord(NetConfigPacket.eKey.SECONDARY_NET);
+            request.GenerateWord(NetConfigPacket.eKey.TERTIARY_NET);
+            request.GenerateWord(NetConfigPacket.eKey.DEV_NAME);
+            request.GenerateWord(NetConfigPacket.eKey.SUBSYS_INSTALLED);
+            request.GenerateWord(NetConfigPacket.eKey.SUBSYS_ONLINE);
+            request.GenerateWord(NetConfigPacket.eKey.PART_NUMBER);
+            request.GenerateWord(NetConfigPacket.eKey.SERIAL_NUMBER);
+            request.GenerateWord(NetConfigPacket.eKey.HARDWARE_REVISION_NUMBER);
+            request.GenerateWord(NetConfigPacket.eKey.ASSET_TAG);
+            request.GenerateWord(NetConfigPacket.eKey.DEV_LOCATION);
+            request.GenerateWord(NetConfigPacket.eKey.DEVICE_CAPABILITY_DATA);
             // generate KLV headers for the information we want to request in the DiscoveryReq
-            Device.GenerateWord(NetConfigPacket.eKey.NWIFX_NAME);
-            Device.GenerateWord(NetConfigPacket.eKey.NWIFX_TYPE);
-            Device.GenerateWord(NetConfigPacket.eKey.NWIFX_ORDINAL);
-            Device.GenerateWord(NetConfigPacket.eKey.NWIFX_DHCP);
+            request.GenerateWord(NetConfigPacket.eKey.NWIFX_NAME);
+            request.GenerateWord(NetConfigPacket.eKey.NWIFX_TYPE);
+            request.GenerateWord(NetConfigPacket.eKey.NWIFX_ORDINAL);
+            request.GenerateWord(NetConfigPacket.eKey.NWIFX_DHCP);
 
 
             // seek back to the beginning and write the length KLV field
-            short netConfigLength = (short)(Device.CurrentPosition - netConfigStart);
-            Device.SetWord(netConfigLength, posOfLength);
+            short netConfigLength = (short)(request.CurrentPosition - netConfigStart);
+            request.SetWord(netConfigLength, posOfLength);
 
-            return Device;
+            return request;
         }
         #endregion
 
