@@ -106,13 +106,13 @@ namespace IxmeZo.NetConfig
         public void Listen(ManualResetEvent stopEvent)
         {
             List<String> nicIDs = new List<string>();
-            Socket m_sock = new Socket(AddressFamily.InterNetwork,
+            Socket sock = new Socket(AddressFamily.InterNetwork,
               SocketType.Dgram, ProtocolType.Udp);
             IPEndPoint ipep = new IPEndPoint(IPAddress.Any, Constants.UDP_NETCONFIG_CLIENT_LISTEN_PORT);
             /* incoming messages on 18263 to any address */
             IPEndPoint iepBroadcast = new IPEndPoint(Constants.BROADCAST_ADDRESS, Constants.UDP_NETCONFIG_SERVER_LISTEN_PORT);                 /* outgoing messages on 18264 to broadcast address */
-            m_sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
-            m_sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
+            sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
+            sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
             // We'll wait a while for the IP addresses to propagate before we give up, but we'll also check
             // for need to shut down in the meantime.
@@ -121,14 +121,14 @@ namespace IxmeZo.NetConfig
             {
                 try
                 {
-                    m_sock.Bind(ipep);
+                    sock.Bind(ipep);
                     success = true;
                 }
                 catch (Exception)
                 {
                     if (stopEvent.WaitOne(5000))
                     {
-                        m_sock.Close();
+                        sock.Close();
                         return;
                     }
                 }
@@ -145,14 +145,14 @@ namespace IxmeZo.NetConfig
                 {
                     if (pendingRead == null)
                     {
-                        pendingRead = m_sock.BeginReceiveFrom(buf, 0, buf.Length, flags, ref ep, null, null);
+                        pendingRead = sock.BeginReceiveFrom(buf, 0, buf.Length, flags, ref ep, null, null);
                     }
 
                     int signaledItem = WaitHandle.WaitAny(new WaitHandle[] { stopEvent, pendingRead.AsyncWaitHandle, m_EventAddedToQueue });
 
                     if (signaledItem == 1)
                     {
-                        size = m_sock.EndReceiveFrom(pendingRead, ref ep);
+                        size = sock.EndReceiveFrom(pendingRead, ref ep);
                         mCurrentRxInterfaceIndex = GetNetworkInterfaceIndexForAddress(((IPEndPoint)ep).Address);
                         pendingRead = null;
                     }
@@ -171,7 +171,7 @@ namespace IxmeZo.NetConfig
                             mpDev.setPrimaryNetworkInterfaceID(command.NicID);
                             if (command.Add)
                             {
-                                SendImplicitDiscoveryResponse(m_sock, iepBroadcast);
+                                SendImplicitDiscoveryResponse(sock, iepBroadcast);
                                 bool bFoundIt = false;
                                 foreach (String id in nicIDs)
                                 {
@@ -187,7 +187,7 @@ namespace IxmeZo.NetConfig
                             }
                             else
                             {
-                                SendBye(m_sock, iepBroadcast);
+                                SendBye(sock, iepBroadcast);
                                 bool bFoundIt = false;
                                 foreach (String id in nicIDs)
                                 {
@@ -239,13 +239,13 @@ namespace IxmeZo.NetConfig
                     if (txMsg != null && txMsg.validateTransmitMessage())                   // Validate the response message??
                     {
 
-                        var ep2 = ep.Serialize();
-                        var ipo = new byte[4];
+                        var socketAddress = ep.Serialize();
+                        var addressBytes = new byte[4];
                         for (int i = 0; i < 4; i++)
                         {
-                            ipo[i] = ep2[i + 4];
+                            addressBytes[i] = socketAddress[i + 4];
                         }
-                        IPAddress address = new IPAddress(ipo);
+                        IPAddress address = new IPAddress(addressBytes);
                         IPEndPoint epDest = new IPEndPoint(address, Constants.UDP_NETCONFIG_SERVER_LISTEN_PORT);
 
                         if (0 != (mDebug & TRACE_RX) && 0 != (mDebug & TRACE_VERBOSE))
@@ -256,7 +256,7 @@ namespace IxmeZo.NetConfig
                         {
                             routeNetAdd(address.ToString(), tDeviceInfo.GetIPAddressString(mpDi.net[0].ipAddr), mCurrentRxInterfaceIndex);
 
-                            m_sock.SendTo(txMsg.Data, epDest);
+                            sock.SendTo(txMsg.Data, epDest);
                         }
                         catch (System.Net.Sockets.SocketException exc)
                         {
@@ -265,7 +265,7 @@ namespace IxmeZo.NetConfig
                                 routeNetAdd(address.ToString(), tDeviceInfo.GetIPAddressString(mpDi.net[0].ipAddr), mCurrentRxInterfaceIndex);
                                 try
                                 {
-                                    m_sock.SendTo(txMsg.Data, epDest);
+                                    sock.SendTo(txMsg.Data, epDest);
                                 }
                                 catch (Exception)
                                 {
@@ -287,7 +287,7 @@ namespace IxmeZo.NetConfig
                         foreach (String nicID in nicIDs)
                         {
                             dev.setPrimaryNetworkInterfaceID(nicID);
-                            SendBye(m_sock, iepBroadcast);
+                            SendBye(sock, iepBroadcast);
                         }
                         nicIDs.Clear();
                         dev.wait(500);
@@ -298,10 +298,10 @@ namespace IxmeZo.NetConfig
             foreach (string nicID in nicIDs)
             {
                 mpDev.setPrimaryNetworkInterfaceID(nicID);
-                SendBye(m_sock, iepBroadcast);
+                SendBye(sock, iepBroadcast);
             }
             nicIDs.Clear();
-            m_sock.Close();
+            sock.Close();
         }
 
         private void SendImplicitDiscoveryResponse(Socket sock, IPEndPoint iepBroadcast)
@@ -690,12 +690,12 @@ namespace IxmeZo.NetConfig
 
                 case NetConfigPacket.eKey.SYS_DESCRIPTION:
                     {
-                        String temp = rxMsg.ReadString(rxMsg.BytesRemaining);
+                        String description = rxMsg.ReadString(rxMsg.BytesRemaining);
 
-                        mpDev.setSystemwideDescription(temp);
-                        if (temp.Length <= rxMsg.TotalLength)
+                        mpDev.setSystemwideDescription(description);
+                        if (description.Length <= rxMsg.TotalLength)
                         {
-                            mpDi.systemwideDescription = temp;
+                            mpDi.systemwideDescription = description;
                         }
                     }
                     break;
@@ -708,11 +708,11 @@ namespace IxmeZo.NetConfig
 
                 case NetConfigPacket.eKey.FILENAME:
                     {
-                        String temp = rxMsg.ReadString(rxMsg.BytesRemaining);
+                        String filename = rxMsg.ReadString(rxMsg.BytesRemaining);
 
-                        if (temp.Length <= rxMsg.TotalLength)
+                        if (filename.Length <= rxMsg.TotalLength)
                         {
-                            mFilename = temp;
+                            mFilename = filename;
                         }
 
                     }
@@ -772,8 +772,8 @@ namespace IxmeZo.NetConfig
                     {
                         if (mbNewConfigValid)
                         {
-                            String temp = rxMsg.ReadString(rxMsg.BytesRemaining);
-                            if (mpDev.setDeviceName(temp))
+                            String deviceName = rxMsg.ReadString(rxMsg.BytesRemaining);
+                            if (mpDev.setDeviceName(deviceName))
                             {
                                 mRebootWhenComplete = true;
                             }
@@ -785,8 +785,8 @@ namespace IxmeZo.NetConfig
                     {
                         if (mbNewConfigValid)
                         {
-                            byte temp = rxMsg.ReadByte();
-                            if (temp != 0)
+                            byte bDHCP = rxMsg.ReadByte();
+                            if (bDHCP != 0)
                             {
                                 mpDev.enableDHCP();
                             }
