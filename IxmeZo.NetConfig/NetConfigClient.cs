@@ -363,7 +363,7 @@ namespace IxmeZo.NetConfig
 
 
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.DISCOVERY_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.DISCOVERY_RSP);
             int current = answerPacket.CurrentPosition;
 
             generateKLV(answerPacket, NetConfigPacket.eKey.DEV_MAC_ADDR);
@@ -389,7 +389,7 @@ namespace IxmeZo.NetConfig
             generateKLV(answerPacket, NetConfigPacket.eKey.NWIFX_DHCP);
 
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
             return answerPacket;
         }
@@ -407,7 +407,7 @@ namespace IxmeZo.NetConfig
 
 
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.BYE_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.BYE_RSP);
             int current = answerPacket.CurrentPosition;
 
             generateKLV(answerPacket, NetConfigPacket.eKey.DEV_MAC_ADDR);
@@ -424,7 +424,7 @@ namespace IxmeZo.NetConfig
             generateKLV(answerPacket, NetConfigPacket.eKey.NWIFX_DHCP);
 
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
             return answerPacket;
         }
@@ -443,7 +443,7 @@ namespace IxmeZo.NetConfig
                 answerPacket = new NetConfigPacket();
 
                 generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-                int tok = generateKLV(answerPacket, NetConfigPacket.eKey.NWIFX_INFOLIST_RSP);
+                int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.NWIFX_INFOLIST_RSP);
                 int current = answerPacket.CurrentPosition;
 
                 foreach (nicInfo nic in nics)
@@ -452,14 +452,14 @@ namespace IxmeZo.NetConfig
                 }
 
                 short length = (short)(answerPacket.CurrentPosition - current);
-                answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+                answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
             }
             return answerPacket;
         }
 
         private void addNicInfo(NetConfigPacket packet, nicInfo nic)
         {
-            int tok = generateKLV(packet, NetConfigPacket.eKey.NWIFX_INFO);
+            int posOfLength = generateKLV(packet, NetConfigPacket.eKey.NWIFX_INFO);
             int current = packet.CurrentPosition;
             generateKLV(packet, NetConfigPacket.eKey.NWIFX_TYPE, nic);
             generateKLV(packet, NetConfigPacket.eKey.NWIFX_ORDINAL, nic);
@@ -484,7 +484,7 @@ namespace IxmeZo.NetConfig
                 }
             }
             short length = (short)(packet.CurrentPosition - current);
-            packet.SetWord(length, tok);                      // insert number of bytes between these two points;
+            packet.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
         }
 
 
@@ -811,7 +811,7 @@ namespace IxmeZo.NetConfig
             NetConfigPacket answerPacket = new NetConfigPacket();
 
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.DISCOVERY_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.DISCOVERY_RSP);
             int current = answerPacket.CurrentPosition;
             while (requestPacketValues.BytesRemaining > 0)
             {
@@ -819,7 +819,7 @@ namespace IxmeZo.NetConfig
                 generateKLV(answerPacket, key);
             }
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
             // delay response..
 
             mpDev.wait(mpDi.macAddr[5] * 8);
@@ -846,7 +846,7 @@ namespace IxmeZo.NetConfig
 
 
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.STATUS_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.STATUS_RSP);
             int current = answerPacket.CurrentPosition;
             while (requestPacketValues.BytesRemaining > 0)
             {
@@ -854,7 +854,7 @@ namespace IxmeZo.NetConfig
                 generateKLV(answerPacket, key);
             }
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
             return answerPacket;
         }
@@ -877,7 +877,7 @@ namespace IxmeZo.NetConfig
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
             generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_IDENTIFIER, mCurrentDeviceIndex);
 
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_DISCOVERY_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_DISCOVERY_RSP);
             int current = answerPacket.CurrentPosition;
             while (requestPacketValues.BytesRemaining > 0)
             {
@@ -885,7 +885,7 @@ namespace IxmeZo.NetConfig
                 generateKLV(answerPacket, key);
             }
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
             return answerPacket;
         }
@@ -906,7 +906,7 @@ namespace IxmeZo.NetConfig
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
             generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_IDENTIFIER, mCurrentDeviceIndex);
 
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.CONFIG_RSP);               // tok or tag
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.CONFIG_RSP);
 
             mbNewConfigValid = false;               // reset to force new valid request
 
@@ -953,7 +953,7 @@ namespace IxmeZo.NetConfig
             answerPacket.generateKLV(NetConfigPacket.eKey.REBOOT_WHEN_COMPLETE, wantReboot);
 
             short len = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(len, tok);
+            answerPacket.SetWord(len, posOfLength);
             if (mRebootWhenComplete)
             {
                 mbResetSystem = mRebootWhenComplete;
@@ -1037,12 +1037,12 @@ namespace IxmeZo.NetConfig
 
                 answerPacket = new NetConfigPacket();
                 generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-                int tok = generateKLV(answerPacket, NetConfigPacket.eKey.SWUPDATE_STATUS_RSP);
+                int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.SWUPDATE_STATUS_RSP);
                 int current = answerPacket.CurrentPosition;
                 generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_IDENTIFIER, mCurrentDeviceIndex);
                 generateKLV(answerPacket, NetConfigPacket.eKey.PERCENT_COMPLETE, percentComplete);
                 short length = (short)(answerPacket.CurrentPosition - current);
-                answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+                answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
                 if (percentComplete >= 100)
                 {
