@@ -33,9 +33,9 @@ namespace IxmeZo.NetConfig
         public abstract void setSystemwideDescription(string sysDescription);
         public abstract void setAssetTag(string assetTag);
         public abstract void setLocation(string location);
-        public abstract void updateSoftware(System.Net.EndPoint mCurrentRxIpAddress, string mFilename, uint mSwLoadByteCount);
+        public abstract void updateSoftware(System.Net.EndPoint sourceAddress, string filename, uint byteCount);
 
-        public abstract void identifyYourself(int mDuration);
+        public abstract void identifyYourself(int durationInSeconds);
         public abstract uint getSoftwareLoadStatus();
 
         public abstract void resetDevice();

@@ -586,14 +586,14 @@ namespace IxmeZo.NetConfig.NetworkDevice
 		}
 		
         
-        public override void updateSoftware(EndPoint mCurrentRxIpAddress, string mFilename, uint mSwLoadByteCount)
+        public override void updateSoftware(EndPoint sourceAddress, string filename, uint byteCount)
         {
             throw new Exception("The method or operation is not implemented.");
         }
 
-        public override void identifyYourself(int mDuration)
+        public override void identifyYourself(int durationInSeconds)
         {
-            m_di.Identify(mDuration);
+            m_di.Identify(durationInSeconds);
         }
 
         public override UInt32 getSoftwareLoadStatus()
