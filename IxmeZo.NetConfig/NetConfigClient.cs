@@ -500,7 +500,7 @@ namespace IxmeZo.NetConfig
                 }
             }
 
-            MIB_IPFORWARDROW Router = new MIB_IPFORWARDROW();
+            MIB_IPFORWARDROW route = new MIB_IPFORWARDROW();
 
             // These values are in network byte order
             int destinationIp = System.Net.IPAddress.HostToNetworkOrder((int)tDeviceInfo.GetIPAddress(remoteIPAddress));
@@ -508,26 +508,26 @@ namespace IxmeZo.NetConfig
             int nextHop = System.Net.IPAddress.HostToNetworkOrder((int)tDeviceInfo.GetIPAddress(localIPAddress));
 
 
-            Router.dwForwardDest = (uint)destinationIp;
-            Router.dwForwardMask = (uint)subnetMask;
-            Router.dwForwardPolicy = 0; // not used
-            Router.dwForwardNextHop = (uint)nextHop;
+            route.dwForwardDest = (uint)destinationIp;
+            route.dwForwardMask = (uint)subnetMask;
+            route.dwForwardPolicy = 0; // not used
+            route.dwForwardNextHop = (uint)nextHop;
 
-            Router.dwForwardIfIndex = Convert.ToUInt32(iInterfaceIndex);
+            route.dwForwardIfIndex = Convert.ToUInt32(iInterfaceIndex);
 
-            Router.dwForwardType = 3; // Local
-            Router.dwForwardProto = 3; // Local network route
-            Router.dwForwardAge = 0; //not used although arp table has it!
-            Router.dwForwardNextHopAS = 0;// not used. supposed to be AS number if you are using AS number(or the protocol above?).
-            Router.dwForwardMetric1 = 0; // not used
-            Router.dwForwardMetric2 = 0; // not used
-            Router.dwForwardMetric3 = 0; // not used
-            Router.dwForwardMetric4 = 0; // not used
-            Router.dwForwardMetric5 = 0; // not used
+            route.dwForwardType = 3; // Local
+            route.dwForwardProto = 3; // Local network route
+            route.dwForwardAge = 0; //not used although arp table has it!
+            route.dwForwardNextHopAS = 0;// not used. supposed to be AS number if you are using AS number(or the protocol above?).
+            route.dwForwardMetric1 = 0; // not used
+            route.dwForwardMetric2 = 0; // not used
+            route.dwForwardMetric3 = 0; // not used
+            route.dwForwardMetric4 = 0; // not used
+            route.dwForwardMetric5 = 0; // not used
 
             try
             {
-                CreateIpForwardEntry(ref Router);
+                CreateIpForwardEntry(ref route);
 
             }
             catch (Exception)
