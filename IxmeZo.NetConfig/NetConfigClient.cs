@@ -106,13 +106,13 @@ namespace IxmeZo.NetConfig
         public void Listen(ManualResetEvent stopEvent)
         {
             List<String> nicIDs = new List<string>();
-            Socket m_sock = new Socket(AddressFamily.InterNetwork,
+            Socket sock = new Socket(AddressFamily.InterNetwork,
               SocketType.Dgram, ProtocolType.Udp);
-            IPEndPoint ipep = new IPEndPoint(IPAddress.Any, 18263);
+            IPEndPoint ipep = new IPEndPoint(IPAddress.Any, Constants.UDP_NETCONFIG_CLIENT_LISTEN_PORT);
             /* incoming messages on 18263 to any address */
-            IPEndPoint iepBroadcast = new IPEndPoint(Constants.BROADCAST_ADDRESS, 18264);                 /* outgoing messages on 18264 to broadcast address */
-            m_sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
-            m_sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
+            IPEndPoint iepBroadcast = new IPEndPoint(Constants.BROADCAST_ADDRESS, Constants.UDP_NETCONFIG_SERVER_LISTEN_PORT);                 /* outgoing messages on 18264 to broadcast address */
+            sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
+            sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
             // We'll wait a while for the IP addresses to propagate before we give up, but we'll also check
             // for need to shut down in the meantime.
@@ -121,14 +121,14 @@ namespace IxmeZo.NetConfig
             {
                 try
                 {
-                    m_sock.Bind(ipep);
+                    sock.Bind(ipep);
                     success = true;
                 }
                 catch (Exception)
                 {
                     if (stopEvent.WaitOne(5000))
                     {
-                        m_sock.Close();
+                        sock.Close();
                         return;
                     }
                 }
@@ -139,20 +139,20 @@ namespace IxmeZo.NetConfig
             while (true)
             {
                 int size = 0;
-                EndPoint ep = (EndPoint)ipep;
+                EndPoint ep = ipep;
                 SocketFlags flags = SocketFlags.None;
                 try
                 {
                     if (pendingRead == null)
                     {
-                        pendingRead = m_sock.BeginReceiveFrom(buf, 0, buf.Length, flags, ref ep, null, null);
+                        pendingRead = sock.BeginReceiveFrom(buf, 0, buf.Length, flags, ref ep, null, null);
                     }
 
                     int signaledItem = WaitHandle.WaitAny(new WaitHandle[] { stopEvent, pendingRead.AsyncWaitHandle, m_EventAddedToQueue });
 
                     if (signaledItem == 1)
                     {
-                        size = m_sock.EndReceiveFrom(pendingRead, ref ep);
+                        size = sock.EndReceiveFrom(pendingRead, ref ep);
                         mCurrentRxInterfaceIndex = GetNetworkInterfaceIndexForAddress(((IPEndPoint)ep).Address);
                         pendingRead = null;
                     }
@@ -171,7 +171,7 @@ namespace IxmeZo.NetConfig
                             mpDev.setPrimaryNetworkInterfaceID(command.NicID);
                             if (command.Add)
                             {
-                                SendImplicitDiscoveryResponse(m_sock, iepBroadcast);
+                                SendImplicitDiscoveryResponse(sock, iepBroadcast);
                                 bool bFoundIt = false;
                                 foreach (String id in nicIDs)
                                 {
@@ -187,7 +187,7 @@ namespace IxmeZo.NetConfig
                             }
                             else
                             {
-                                SendBye(m_sock, iepBroadcast);
+                                SendBye(sock, iepBroadcast);
                                 bool bFoundIt = false;
                                 foreach (String id in nicIDs)
                                 {
@@ -239,14 +239,14 @@ namespace IxmeZo.NetConfig
                     if (txMsg != null && txMsg.validateTransmitMessage())                   // Validate the response message??
                     {
 
-                        var ep2 = ep.Serialize();
-                        var ipo = new byte[4];
+                        var socketAddress = ep.Serialize();
+                        var addressBytes = new byte[4];
                         for (int i = 0; i < 4; i++)
                         {
-                            ipo[i] = ep2[i + 4];
+                            addressBytes[i] = socketAddress[i + 4];
                         }
-                        IPAddress address = new IPAddress(ipo);
-                        IPEndPoint epDest = new IPEndPoint(address, 18264);
+                        IPAddress address = new IPAddress(addressBytes);
+                        IPEndPoint epDest = new IPEndPoint(address, Constants.UDP_NETCONFIG_SERVER_LISTEN_PORT);
 
                         if (0 != (mDebug & TRACE_RX) && 0 != (mDebug & TRACE_VERBOSE))
                         {
@@ -256,7 +256,7 @@ namespace IxmeZo.NetConfig
                         {
                             routeNetAdd(address.ToString(), tDeviceInfo.GetIPAddressString(mpDi.net[0].ipAddr), mCurrentRxInterfaceIndex);
 
-                            m_sock.SendTo(txMsg.Data, epDest);
+                            sock.SendTo(txMsg.Data, epDest);
                         }
                         catch (System.Net.Sockets.SocketException exc)
                         {
@@ -265,7 +265,7 @@ namespace IxmeZo.NetConfig
                                 routeNetAdd(address.ToString(), tDeviceInfo.GetIPAddressString(mpDi.net[0].ipAddr), mCurrentRxInterfaceIndex);
                                 try
                                 {
-                                    m_sock.SendTo(txMsg.Data, epDest);
+                                    sock.SendTo(txMsg.Data, epDest);
                                 }
                                 catch (Exception)
                                 {
@@ -287,7 +287,7 @@ namespace IxmeZo.NetConfig
                         foreach (String nicID in nicIDs)
                         {
                             dev.setPrimaryNetworkInterfaceID(nicID);
-                            SendBye(m_sock, iepBroadcast);
+                            SendBye(sock, iepBroadcast);
                         }
                         nicIDs.Clear();
                         dev.wait(500);
@@ -298,10 +298,10 @@ namespace IxmeZo.NetConfig
             foreach (string nicID in nicIDs)
             {
                 mpDev.setPrimaryNetworkInterfaceID(nicID);
-                SendBye(m_sock, iepBroadcast);
+                SendBye(sock, iepBroadcast);
             }
             nicIDs.Clear();
-            m_sock.Close();
+            sock.Close();
         }
 
         private void SendImplicitDiscoveryResponse(Socket sock, IPEndPoint iepBroadcast)
@@ -363,7 +363,7 @@ namespace IxmeZo.NetConfig
 
 
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.DISCOVERY_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.DISCOVERY_RSP);
             int current = answerPacket.CurrentPosition;
 
             generateKLV(answerPacket, NetConfigPacket.eKey.DEV_MAC_ADDR);
@@ -389,7 +389,7 @@ namespace IxmeZo.NetConfig
             generateKLV(answerPacket, NetConfigPacket.eKey.NWIFX_DHCP);
 
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
             return answerPacket;
         }
@@ -407,7 +407,7 @@ namespace IxmeZo.NetConfig
 
 
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.BYE_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.BYE_RSP);
             int current = answerPacket.CurrentPosition;
 
             generateKLV(answerPacket, NetConfigPacket.eKey.DEV_MAC_ADDR);
@@ -424,7 +424,7 @@ namespace IxmeZo.NetConfig
             generateKLV(answerPacket, NetConfigPacket.eKey.NWIFX_DHCP);
 
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
             return answerPacket;
         }
@@ -443,7 +443,7 @@ namespace IxmeZo.NetConfig
                 answerPacket = new NetConfigPacket();
 
                 generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-                int tok = generateKLV(answerPacket, NetConfigPacket.eKey.NWIFX_INFOLIST_RSP);
+                int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.NWIFX_INFOLIST_RSP);
                 int current = answerPacket.CurrentPosition;
 
                 foreach (nicInfo nic in nics)
@@ -452,14 +452,14 @@ namespace IxmeZo.NetConfig
                 }
 
                 short length = (short)(answerPacket.CurrentPosition - current);
-                answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+                answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
             }
             return answerPacket;
         }
 
         private void addNicInfo(NetConfigPacket packet, nicInfo nic)
         {
-            int tok = generateKLV(packet, NetConfigPacket.eKey.NWIFX_INFO);
+            int posOfLength = generateKLV(packet, NetConfigPacket.eKey.NWIFX_INFO);
             int current = packet.CurrentPosition;
             generateKLV(packet, NetConfigPacket.eKey.NWIFX_TYPE, nic);
             generateKLV(packet, NetConfigPacket.eKey.NWIFX_ORDINAL, nic);
@@ -484,7 +484,7 @@ namespace IxmeZo.NetConfig
                 }
             }
             short length = (short)(packet.CurrentPosition - current);
-            packet.SetWord(length, tok);                      // insert number of bytes between these two points;
+            packet.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
         }
 
 
@@ -500,7 +500,7 @@ namespace IxmeZo.NetConfig
                 }
             }
 
-            MIB_IPFORWARDROW Router = new MIB_IPFORWARDROW();
+            MIB_IPFORWARDROW route = new MIB_IPFORWARDROW();
 
             // These values are in network byte order
             int destinationIp = System.Net.IPAddress.HostToNetworkOrder((int)tDeviceInfo.GetIPAddress(remoteIPAddress));
@@ -508,27 +508,26 @@ namespace IxmeZo.NetConfig
             int nextHop = System.Net.IPAddress.HostToNetworkOrder((int)tDeviceInfo.GetIPAddress(localIPAddress));
 
 
-            Router.dwForwardDest = (uint)destinationIp;
-            Router.dwForwardMask = (uint)subnetMask;
-            Router.dwForwardPolicy = 0; // not used
-            Router.dwForwardNextHop = (uint)nextHop;
+            route.dwForwardDest = (uint)destinationIp;
+            route.dwForwardMask = (uint)subnetMask;
+            route.dwForwardPolicy = 0; // not used
+            route.dwForwardNextHop = (uint)nextHop;
 
-            Router.dwForwardIfIndex = Convert.ToUInt32(iInterfaceIndex);
+            route.dwForwardIfIndex = Convert.ToUInt32(iInterfaceIndex);
 
-            Router.dwForwardType = Convert.ToUInt32(3); // Local
-            Router.dwForwardProto = Convert.ToUInt32(3); // Local network route
-            Router.dwForwardAge = 0; //not used although arp table has it!
-            Router.dwForwardNextHopAS = Convert.ToUInt32(0);// not used. supposed to be AS number if you are using AS number(or the protocol above?).
-            Router.dwForwardMetric1 = 0; // not used
-            Router.dwForwardMetric2 = 0; // not used
-            Router.dwForwardMetric3 = 0; // not used
-            Router.dwForwardMetric4 = 0; // not used
-            Router.dwForwardMetric5 = 0; // not used
+            route.dwForwardType = 3; // Local
+            route.dwForwardProto = 3; // Local network route
+            route.dwForwardAge = 0; //not used although arp table has it!
+            route.dwForwardNextHopAS = 0;// not used. supposed to be AS number if you are using AS number(or the protocol above?).
+            route.dwForwardMetric1 = 0; // not used
+            route.dwForwardMetric2 = 0; // not used
+            route.dwForwardMetric3 = 0; // not used
+            route.dwForwardMetric4 = 0; // not used
+            route.dwForwardMetric5 = 0; // not used
 
-            int result;
             try
             {
-                result = CreateIpForwardEntry(ref Router);
+                CreateIpForwardEntry(ref route);
 
             }
             catch (Exception)
@@ -607,7 +606,6 @@ namespace IxmeZo.NetConfig
 
         private NetConfigPacket processValue(NetConfigPacket.eKey key, byte[] data, Object parseState)
         {
-            int i;
             NetConfigPacket rxMsg = new NetConfigPacket(data);
             NetConfigPacket txMsg = null;
 
@@ -692,29 +690,29 @@ namespace IxmeZo.NetConfig
 
                 case NetConfigPacket.eKey.SYS_DESCRIPTION:
                     {
-                        String temp = rxMsg.ReadString(rxMsg.BytesRemaining);
+                        String description = rxMsg.ReadString(rxMsg.BytesRemaining);
 
-                        mpDev.setSystemwideDescription(temp);
-                        if (temp.Length <= rxMsg.TotalLength)
+                        mpDev.setSystemwideDescription(description);
+                        if (description.Length <= rxMsg.TotalLength)
                         {
-                            mpDi.systemwideDescription = temp;
+                            mpDi.systemwideDescription = description;
                         }
                     }
                     break;
 
                 case NetConfigPacket.eKey.SUBSYS_IDENTIFIER:
                     {
-                        mCurrentDeviceIndex = (uint)rxMsg.ReadDWord();
+                        mCurrentDeviceIndex = rxMsg.ReadDWord();
                     }
                     break;
 
                 case NetConfigPacket.eKey.FILENAME:
                     {
-                        String temp = rxMsg.ReadString(rxMsg.BytesRemaining);
+                        String filename = rxMsg.ReadString(rxMsg.BytesRemaining);
 
-                        if (temp.Length <= rxMsg.TotalLength)
+                        if (filename.Length <= rxMsg.TotalLength)
                         {
-                            mFilename = temp;
+                            mFilename = filename;
                         }
 
                     }
@@ -734,7 +732,7 @@ namespace IxmeZo.NetConfig
                     {
                         mSwLoadByteCount = 0;                   // start with zero
 
-                        for (i = 0; i < 4; i++)
+                        for (int i = 0; i < Constants.NUM_BYTECOUNT_BYTES; i++)
                         {
                             mSwLoadByteCount <<= 8;
                             mSwLoadByteCount += rxMsg.ReadByte();
@@ -766,9 +764,7 @@ namespace IxmeZo.NetConfig
 
                 case NetConfigPacket.eKey.DURATION:
                     {
-                        short temp = (short)rxMsg.ReadWord();
-
-                        mDuration = (int)temp;
+                        mDuration = rxMsg.ReadWord();
                     }
                     break;
 
@@ -776,8 +772,8 @@ namespace IxmeZo.NetConfig
                     {
                         if (mbNewConfigValid)
                         {
-                            String temp = rxMsg.ReadString(rxMsg.BytesRemaining);
-                            if (mpDev.setDeviceName(temp))
+                            String deviceName = rxMsg.ReadString(rxMsg.BytesRemaining);
+                            if (mpDev.setDeviceName(deviceName))
                             {
                                 mRebootWhenComplete = true;
                             }
@@ -789,8 +785,8 @@ namespace IxmeZo.NetConfig
                     {
                         if (mbNewConfigValid)
                         {
-                            byte temp = rxMsg.ReadByte();
-                            if (temp != 0)
+                            byte bDHCP = rxMsg.ReadByte();
+                            if (bDHCP != 0)
                             {
                                 mpDev.enableDHCP();
                             }
@@ -815,7 +811,7 @@ namespace IxmeZo.NetConfig
             NetConfigPacket answerPacket = new NetConfigPacket();
 
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.DISCOVERY_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.DISCOVERY_RSP);
             int current = answerPacket.CurrentPosition;
             while (requestPacketValues.BytesRemaining > 0)
             {
@@ -823,7 +819,7 @@ namespace IxmeZo.NetConfig
                 generateKLV(answerPacket, key);
             }
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
             // delay response..
 
             mpDev.wait(mpDi.macAddr[5] * 8);
@@ -850,7 +846,7 @@ namespace IxmeZo.NetConfig
 
 
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.STATUS_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.STATUS_RSP);
             int current = answerPacket.CurrentPosition;
             while (requestPacketValues.BytesRemaining > 0)
             {
@@ -858,7 +854,7 @@ namespace IxmeZo.NetConfig
                 generateKLV(answerPacket, key);
             }
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
             return answerPacket;
         }
@@ -881,7 +877,7 @@ namespace IxmeZo.NetConfig
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
             generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_IDENTIFIER, mCurrentDeviceIndex);
 
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_DISCOVERY_RSP);
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_DISCOVERY_RSP);
             int current = answerPacket.CurrentPosition;
             while (requestPacketValues.BytesRemaining > 0)
             {
@@ -889,7 +885,7 @@ namespace IxmeZo.NetConfig
                 generateKLV(answerPacket, key);
             }
             short length = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+            answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
             return answerPacket;
         }
@@ -910,7 +906,7 @@ namespace IxmeZo.NetConfig
             generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
             generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_IDENTIFIER, mCurrentDeviceIndex);
 
-            int tok = generateKLV(answerPacket, NetConfigPacket.eKey.CONFIG_RSP);               // tok or tag
+            int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.CONFIG_RSP);
 
             mbNewConfigValid = false;               // reset to force new valid request
 
@@ -921,7 +917,7 @@ namespace IxmeZo.NetConfig
             while (requestPacketValues.BytesRemaining > 0)
             {
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();          // config data {KLVs)
-                short length = (short)requestPacketValues.ReadWord();
+                short length = requestPacketValues.ReadWord();
                 if (length < 0 || length > requestPacketValues.BytesRemaining)
                     break;
                 byte[] data = requestPacketValues.ReadData(length);
@@ -957,7 +953,7 @@ namespace IxmeZo.NetConfig
             answerPacket.generateKLV(NetConfigPacket.eKey.REBOOT_WHEN_COMPLETE, wantReboot);
 
             short len = (short)(answerPacket.CurrentPosition - current);
-            answerPacket.SetWord(len, tok);
+            answerPacket.SetWord(len, posOfLength);
             if (mRebootWhenComplete)
             {
                 mbResetSystem = mRebootWhenComplete;
@@ -975,7 +971,7 @@ namespace IxmeZo.NetConfig
             {
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();          // config data {KLVs)
 
-                short length = (short)requestPacketValues.ReadWord();
+                short length = requestPacketValues.ReadWord();
                 byte[] data = requestPacketValues.ReadData(length);
                 processValue(key, data, null);
             }
@@ -1003,7 +999,7 @@ namespace IxmeZo.NetConfig
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();
 
                 /* ok part 2 - contains K, L and data */
-                short length = (short)requestPacketValues.ReadWord();
+                short length = requestPacketValues.ReadWord();
                 byte[] data = requestPacketValues.ReadData(length);
                 processValue(key, data, null);
             }
@@ -1024,7 +1020,7 @@ namespace IxmeZo.NetConfig
             while (requestPacketValues.BytesRemaining > 0)
             {
                 NetConfigPacket.eKey key = (NetConfigPacket.eKey)requestPacketValues.ReadWord();          // config data {KLVs)
-                short length = (short)requestPacketValues.ReadWord();
+                short length = requestPacketValues.ReadWord();
                 if (length < 0 || length > requestPacketValues.BytesRemaining)
                     break;
                 byte[] data = requestPacketValues.ReadData(length);
@@ -1041,12 +1037,12 @@ namespace IxmeZo.NetConfig
 
                 answerPacket = new NetConfigPacket();
                 generateKLV(answerPacket, NetConfigPacket.eKey.HOP_COUNT);
-                int tok = generateKLV(answerPacket, NetConfigPacket.eKey.SWUPDATE_STATUS_RSP);
+                int posOfLength = generateKLV(answerPacket, NetConfigPacket.eKey.SWUPDATE_STATUS_RSP);
                 int current = answerPacket.CurrentPosition;
                 generateKLV(answerPacket, NetConfigPacket.eKey.SUBSYS_IDENTIFIER, mCurrentDeviceIndex);
                 generateKLV(answerPacket, NetConfigPacket.eKey.PERCENT_COMPLETE, percentComplete);
                 short length = (short)(answerPacket.CurrentPosition - current);
-                answerPacket.SetWord(length, tok);                      // insert number of bytes between these two points;
+                answerPacket.SetWord(length, posOfLength);                      // insert number of bytes between these two points;
 
                 if (percentComplete >= 100)
                 {
@@ -1067,8 +1063,8 @@ namespace IxmeZo.NetConfig
                 case NetConfigPacket.eKey.DEV_MAC_ADDR:
                     {
                         packet.GenerateWord(key);
-                        val = packet.GenerateWord(6);
-                        for (int i = 0; i < 6; i++)
+                        val = packet.GenerateWord(Constants.NUM_MAC_BYTES);
+                        for (int i = 0; i < Constants.NUM_MAC_BYTES; i++)
                         {
                             if (ipNic.macAddr != null)
                             {

@@ -165,13 +165,13 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
 			if (ipadList.StaticIPAddresses.Length > 0)
 			{
-				string s1 = ipadList.StaticIPAddresses[0].IPAddress;
-				string s2 = ipadList.StaticIPAddresses[0].SubnetMask;
-				string s3 = ipadList.StaticIPAddresses[0].GatewayIP;
+				string ip = ipadList.StaticIPAddresses[0].IPAddress;
+				string mask = ipadList.StaticIPAddresses[0].SubnetMask;
+				string gateway = ipadList.StaticIPAddresses[0].GatewayIP;
 
-                m_ipAddress = (s1 == null) ? 0 : tDeviceInfo.GetIPAddress(s1);
-                m_subnetMask = (s2 == null) ? 0 : tDeviceInfo.GetIPAddress(s2);
-				m_gatewayAddress = (s3 == null) ? 0 : tDeviceInfo.GetIPAddress( s3 );
+                m_ipAddress = (ip == null) ? 0 : tDeviceInfo.GetIPAddress(ip);
+                m_subnetMask = (mask == null) ? 0 : tDeviceInfo.GetIPAddress(mask);
+				m_gatewayAddress = (gateway == null) ? 0 : tDeviceInfo.GetIPAddress( gateway );
 
                 m_bDHCP = ipadList.StaticIPAddresses[0].DHCP;
 
@@ -275,13 +275,13 @@ namespace IxmeZo.NetConfig.NetworkDevice
             {
                 if (ipadList.StaticIPAddresses.Length > 0)
                 {
-                    string s1 = ipadList.StaticIPAddresses[0].IPAddress;
-                    string s2 = ipadList.StaticIPAddresses[0].SubnetMask;
-                    string s3 = ipadList.StaticIPAddresses[0].GatewayIP;
+                    string ip = ipadList.StaticIPAddresses[0].IPAddress;
+                    string mask = ipadList.StaticIPAddresses[0].SubnetMask;
+                    string gateway = ipadList.StaticIPAddresses[0].GatewayIP;
 
-                    if (m_ipAddress != tDeviceInfo.GetIPAddress(s1) ||
-                        m_subnetMask != tDeviceInfo.GetIPAddress(s2) ||
-                        m_gatewayAddress != tDeviceInfo.GetIPAddress(s3) ||
+                    if (m_ipAddress != tDeviceInfo.GetIPAddress(ip) ||
+                        m_subnetMask != tDeviceInfo.GetIPAddress(mask) ||
+                        m_gatewayAddress != tDeviceInfo.GetIPAddress(gateway) ||
                         m_bDHCP != ipadList.StaticIPAddresses[0].DHCP)
                     {
                         bModified = true;
@@ -466,7 +466,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         public override void createDeviceInfo()
         {
             // Update Nic related info with the primary Nic's actual info, if available, otherwise use default
-            NICData primaryNICData = (NICData)GetNICDataByID(primaryNICID);
+            NICData primaryNICData = GetNICDataByID(primaryNICID);
             if (primaryNICData != null)
             {
                 bool bSuccessful = primaryNICData.Update();
@@ -513,7 +513,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         /// </summary>
         public override void setIpAddress(int nicNumber, uint addr)
         {
-            NICData nicData = (NICData)GetNICDataByIndex(nicNumber);
+            NICData nicData = GetNICDataByIndex(nicNumber);
             if (nicData != null)
             {
                 nicData.ipAddress = addr;
@@ -524,7 +524,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
         public override void setSubnetMask(int nicNumber, uint addr)
         {
-            NICData nicData = (NICData)GetNICDataByIndex(nicNumber);
+            NICData nicData = GetNICDataByIndex(nicNumber);
             if (nicData != null)
             {
                 nicData.subnetMask = addr;
@@ -535,7 +535,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
         public override void setGatewayAddress(int nicNumber, uint addr)
         {
-            NICData nicData = (NICData)GetNICDataByIndex(nicNumber);
+            NICData nicData = GetNICDataByIndex(nicNumber);
             if (nicData != null)
             {
                 nicData.gatewayAddress = addr;
@@ -586,14 +586,14 @@ namespace IxmeZo.NetConfig.NetworkDevice
 		}
 		
         
-        public override void updateSoftware(EndPoint mCurrentRxIpAddress, string mFilename, uint mSwLoadByteCount)
+        public override void updateSoftware(EndPoint sourceAddress, string filename, uint byteCount)
         {
             throw new Exception("The method or operation is not implemented.");
         }
 
-        public override void identifyYourself(int mDuration)
+        public override void identifyYourself(int durationInSeconds)
         {
-            m_di.Identify(mDuration);
+            m_di.Identify(durationInSeconds);
         }
 
         public override UInt32 getSoftwareLoadStatus()
@@ -610,7 +610,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         {
             uint retVal = 0;
 
-            NICData nicData = (NICData)GetNICDataByIndex(nicNum);
+            NICData nicData = GetNICDataByIndex(nicNum);
             if (nicData != null)
             {
                 retVal = nicData.ipAddress;
@@ -623,7 +623,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
             uint retVal = 0;
 
-            NICData nicData = (NICData)GetNICDataByIndex(nicNum);
+            NICData nicData = GetNICDataByIndex(nicNum);
             if (nicData != null)
             {
                 retVal = nicData.subnetMask;
@@ -636,7 +636,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         {
             uint retVal = 0;
 
-            NICData nicData = (NICData)GetNICDataByIndex(nicNum);
+            NICData nicData = GetNICDataByIndex(nicNum);
             if (nicData != null)
             {
                 retVal = nicData.gatewayAddress;
@@ -744,7 +744,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
             bSignificantIPConfigurationChange = false;
 
             // Update the primary NIC's configuration if it's changed
-            NICData primaryNIC = (NICData)GetNICDataByID(primaryNICID);
+            NICData primaryNIC = GetNICDataByID(primaryNICID);
             if (primaryNIC != null)
             {
                 // Only modify if changed
@@ -790,8 +790,8 @@ namespace IxmeZo.NetConfig.NetworkDevice
             bool bRebootRequired = false;
             if (deviceName.Length > 0)
             {
-                string[] temp = deviceName.Split(new char[]{'.'});
-                if (temp.Length > 0)
+                string[] labels = deviceName.Split(new char[]{'.'});
+                if (labels.Length > 0)
                 {
                     // Defaults to true before the call in case SetHostName does not assign the
                     // flag.
@@ -799,9 +799,9 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
                     string errMessage = "";
 
-                    if (m_nim.SetHostName(temp[0], ref errMessage, ref bRebootRequired) && temp.Length > 1)
+                    if (m_nim.SetHostName(labels[0], ref errMessage, ref bRebootRequired) && labels.Length > 1)
                     {
-                        string domainName = deviceName.Substring(temp[0].Length + 1);
+                        string domainName = deviceName.Substring(labels[0].Length + 1);
                         m_nim.SetDNSDomainName("", domainName, ref errMessage, ref bRebootRequired);
                     }
                 }
@@ -816,7 +816,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         /// </summary>
         public override void setPrimaryNetworkInterfaceID(string nicID)
         {
-            NICData newPrimaryNic = (NICData)GetNICDataByID(nicID);
+            NICData newPrimaryNic = GetNICDataByID(nicID);
             if (newPrimaryNic != null)
             {
                 primaryNICID = nicID;
@@ -850,7 +850,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         /// </summary>
         public override void setPrimaryNetworkinterface(byte[] macAddress)
         {
-            if (macAddress.Length == 6)
+            if (macAddress.Length == Constants.NUM_MAC_BYTES)
             {
                 string primaryNICid = null;
                 foreach (NICData nicData in m_NicData)
@@ -860,7 +860,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
                         continue;
                     }
                     bool bEqual = true;
-                    for (int j = 0; j < 6; ++j)
+                    for (int j = 0; j < Constants.NUM_MAC_BYTES; ++j)
                     {
                         if (macAddress[j] != nicData.macAddress[j])
                         {
@@ -888,7 +888,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
         public override string isMACAddressMatching(byte[] macAddress)
         {
             string targetNICid = null;
-            if (macAddress.Length == 6)
+            if (macAddress.Length == Constants.NUM_MAC_BYTES)
             {
                 foreach (NICData nicData in m_NicData)
                 {
@@ -897,7 +897,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
                         continue;
                     }
                     bool bEqual = true;
-                    for (int j = 0; j < 6; ++j)
+                    for (int j = 0; j < Constants.NUM_MAC_BYTES; ++j)
                     {
                         if (macAddress[j] != nicData.macAddress[j])
                         {
@@ -918,7 +918,7 @@ namespace IxmeZo.NetConfig.NetworkDevice
 
         public override void enableDHCP()
         {
-            NICData nicData = (NICData)GetNICDataByID(primaryNICID);
+            NICData nicData = GetNICDataByID(primaryNICID);
             if (nicData != null)
             {
                 nicData.DHCP = true;
@@ -933,8 +933,8 @@ namespace IxmeZo.NetConfig.NetworkDevice
         {
             string networkInterfaceId = null;
 
-            IPAddress nullCheck;
-            if (IPAddress.TryParse( ipAddress, out nullCheck))
+            IPAddress parsedAddress;
+            if (IPAddress.TryParse( ipAddress, out parsedAddress))
             {
                 uint test_ipAddress = tDeviceInfo.GetIPAddress(ipAddress);
                 for (int i = 0; i < m_NicData.Count; i++)
