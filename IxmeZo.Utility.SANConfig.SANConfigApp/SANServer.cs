@@ -5,7 +5,6 @@ using System.Runtime.Remoting;
 
 using IxmeZo.Utility.SANConfig.CommonLib;
 using IxmeZo.Utility.SANConfig.SANCfgCommonInterface;
-using IxmeZo.Utility.SANConfig.SANGeneralTab;
 using IxmeZo.Utility.SANConfig.SANServerInterface;
 
 namespace IxmeZo.Utility.SANConfig.SANConfigApp

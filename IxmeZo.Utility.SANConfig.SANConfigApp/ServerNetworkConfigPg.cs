@@ -1,9 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Xml;
-using IxmeZo.Utility.NetworkUtil;
-using IxmeZo.Utility.NetUty;
-using IxmeZo.Utility.SANConfig.KasaAppProxy;
 using System.Text.RegularExpressions;
 
 namespace IxmeZo.Utility.SANConfig.SANConfigApp
