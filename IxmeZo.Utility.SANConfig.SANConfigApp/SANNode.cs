@@ -277,69 +277,69 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
 				XmlElement    sanElement = (XmlElement)sanDesc.SANConfigXmlDoc.SelectSingleNode("/SAN");
 				XmlElement    deviceNode = sanDesc.SANConfigXmlDoc.CreateElement("Device");
-				XmlAttribute  devicetypeveribute = sanDesc.SANConfigXmlDoc.CreateAttribute("DeviceType");
+				XmlAttribute  deviceTypeAttribute = sanDesc.SANConfigXmlDoc.CreateAttribute("DeviceType");
 				XmlAttribute  hostnameattribute = sanDesc.SANConfigXmlDoc.CreateAttribute("Hostname");
 
                 if (deviceTypeToAdd == DeviceTypeEnum.K2Server)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.K2Server.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.K2Server.ToString();
                     // A placeholder name is built from the current count plus one, for example
                     // "[K2 Server2]" when one server already exists.
                     hostnameattribute.Value = String.Format("[K2 Server{0}]", sanDesc.GetServerCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.EthernetSwitch)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.EthernetSwitch.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.EthernetSwitch.ToString();
                     hostnameattribute.Value = String.Format("[EthernetSwitch{0}]", sanDesc.GetEthernetSwitchCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.GenericClient)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.GenericClient.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.GenericClient.ToString();
                     hostnameattribute.Value = String.Format("[GenericClient{0}]", sanDesc.GetiSCSIClientCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.MediaClient)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.MediaClient.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.MediaClient.ToString();
                     hostnameattribute.Value = String.Format("[K2 Media Client{0}]", sanDesc.GetMXiSCSIClientCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.FibreChannelSwitch)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.FibreChannelSwitch.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.FibreChannelSwitch.ToString();
                     hostnameattribute.Value = String.Format("[FibreChannelSwitch{0}]", sanDesc.GetFCSwitchCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.K2Appliance)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.K2Appliance.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.K2Appliance.ToString();
                     hostnameattribute.Value = String.Format("[K2Appliance{0}]", sanDesc.GetK2ApplianceCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.SummitSCSIClient)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.SummitSCSIClient.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.SummitSCSIClient.ToString();
                     hostnameattribute.Value = String.Format("[K2 Summit{0}]", sanDesc.GetSummitSCSIClientCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.MacClient)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.MacClient.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.MacClient.ToString();
                     hostnameattribute.Value = String.Format("[MacClient{0}]", sanDesc.GetMacClientCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.STRATUSServer)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.STRATUSServer.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.STRATUSServer.ToString();
                     hostnameattribute.Value = String.Format("[STRATUS Server{0}]", sanDesc.GetStratusServerCount() + 1);
                 }
                 else if (deviceTypeToAdd == DeviceTypeEnum.GVIOClient)
                 {
-                    devicetypeveribute.Value = DeviceTypeEnum.GVIOClient.ToString();
+                    deviceTypeAttribute.Value = DeviceTypeEnum.GVIOClient.ToString();
                     hostnameattribute.Value = String.Format("[GVIO Client{0}]", sanDesc.GetGVIOCount() + 1);
                 }
 
 				// A device type with no branch above still gets a Device element, with empty
 				// DeviceType and Hostname.
-				deviceNode.Attributes.SetNamedItem(devicetypeveribute);	
+				deviceNode.Attributes.SetNamedItem(deviceTypeAttribute);	
 				deviceNode.Attributes.SetNamedItem(hostnameattribute);	
 				sanElement.AppendChild(deviceNode);
 
-                AddDeviceNode(devicetypeveribute.Value, hostnameattribute.Value);
+                AddDeviceNode(deviceTypeAttribute.Value, hostnameattribute.Value);
                 // Every unconfigured device is disabled first, so that afterwards only the devices
                 // chosen by FindNextDeviceToConfigure are enabled.
                 ResetEnableConfigFlag();
