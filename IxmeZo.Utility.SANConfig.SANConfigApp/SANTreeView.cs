@@ -127,8 +127,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         public void Initialize(MainForm frm)
         {
             appForm = frm;
-            // The app toolbar shares this image list, so command ImageIndex values such as 13 and
-            // 14 refer to entries in treeViewImageList.
+            // The app toolbar shares this image list, so command ImageIndex values (TreeIconValues)
+            // refer to entries in treeViewImageList.
             appForm.AppToolBar.ImageList = treeViewImageList;
 
             AddCreateSANBtn();
@@ -299,7 +299,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         {
             ToolBarButton createK2System_Btn = new ToolBarButton();
             SANTreeNodeCommand CreateK2System_Command = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate ( this.CreateSAN ), "New K2 System" );
-            createK2System_Btn.ImageIndex = 13;
+            createK2System_Btn.ImageIndex = (int)TreeIconValues.SanIcon;
             createK2System_Btn.Text = "New K2 System";
             createK2System_Btn.Tag = CreateK2System_Command.Method;
             appForm.AppToolBar.Buttons.Add(createK2System_Btn);
@@ -316,7 +316,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         {
             ToolBarButton retrieveCfg_Btn = new ToolBarButton();
             SANTreeNodeCommand retrieveCfg_Command = new SANTreeNodeCommand ( new SANTreeNodeCommand.CommandMethodDelegate ( ConnectSAN ), "Retrieve Configuration" );
-            retrieveCfg_Btn.ImageIndex = 14;
+            retrieveCfg_Btn.ImageIndex = (int)TreeIconValues.ConnectSanAction;
             retrieveCfg_Btn.Text = "Retrieve Configuration";
             retrieveCfg_Btn.Tag = retrieveCfg_Command.Method;
             appForm.AppToolBar.Buttons.Add ( retrieveCfg_Btn );
