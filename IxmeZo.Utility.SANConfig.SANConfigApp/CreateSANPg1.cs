@@ -13,20 +13,20 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
     /// </summary>
     public class CreateSANPg1 : WizardPage
     {
-        public const string TYPE1 = "Level 1";
-        public const string TYPE2 = "Level 2";
-        public const string TYPE3 = "Level 3";
-        public const string TYPE4 = "Level 10";
-        public const string TYPE5 = "Level 20";
-        public const string TYPE6 = "Level 30";
-        public const string TYPE7 = "Custom Online";
-        public const string TYPE8 = "Nearline";
-        public const string TYPE9 = "Site Design Glide Path";
-        public const string TYPE10 = "Site Design Isolated Metadata";
-        public const string TYPE11 = "Proxy Storage";
-        public const string TYPE12 = "Site Design Always On";
+        public const string TYPE_LEVEL1 = "Level 1";
+        public const string TYPE_LEVEL2 = "Level 2";
+        public const string TYPE_LEVEL3 = "Level 3";
+        public const string TYPE_LEVEL10 = "Level 10";
+        public const string TYPE_LEVEL20 = "Level 20";
+        public const string TYPE_LEVEL30 = "Level 30";
+        public const string TYPE_CUSTOM_ONLINE = "Custom Online";
+        public const string TYPE_NEARLINE = "Nearline";
+        public const string TYPE_GLIDE_PATH = "Site Design Glide Path";
+        public const string TYPE_ISOLATED_METADATA = "Site Design Isolated Metadata";
+        public const string TYPE_PROXY_STORAGE = "Proxy Storage";
+        public const string TYPE_ALWAYS_ON = "Site Design Always On";
 
-        public static readonly string[] Types = { TYPE1, TYPE2, TYPE3, TYPE4, TYPE5, TYPE6, TYPE7, TYPE8, TYPE9, TYPE10, TYPE11, TYPE12 };
+        public static readonly string[] Types = { TYPE_LEVEL1, TYPE_LEVEL2, TYPE_LEVEL3, TYPE_LEVEL10, TYPE_LEVEL20, TYPE_LEVEL30, TYPE_CUSTOM_ONLINE, TYPE_NEARLINE, TYPE_GLIDE_PATH, TYPE_ISOLATED_METADATA, TYPE_PROXY_STORAGE, TYPE_ALWAYS_ON };
         static readonly SANTypeEnum[] TypeValues = { SANTypeEnum.SNFS, SANTypeEnum.IFS, SANTypeEnum.LAN,
             SANTypeEnum.CustomSAN, SANTypeEnum.CustomSAN, SANTypeEnum.CustomSAN, SANTypeEnum.CustomSAN, SANTypeEnum.IAM,
             SANTypeEnum.SiteDesign_GlidePath, SANTypeEnum.SiteDesign_SNFSiS, SANTypeEnum.SiteDesign_CustomSAN, SANTypeEnum.SiteDesign_KDS };

@@ -365,15 +365,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				{
 					// Online SANs are split further by CustomSANType, compared against the
 					// CreateSANPg1 constants.
-					if (sanDesc.CustomSANType == CreateSANPg1.TYPE4)
+					if (sanDesc.CustomSANType == CreateSANPg1.TYPE_LEVEL10)
 					{
 						typeStr = "Level 10 ";
 					}
-					else if (sanDesc.CustomSANType == CreateSANPg1.TYPE5)
+					else if (sanDesc.CustomSANType == CreateSANPg1.TYPE_LEVEL20)
 					{
 						typeStr = "Level 20 ";
 					}
-					else if (sanDesc.CustomSANType == CreateSANPg1.TYPE6)
+					else if (sanDesc.CustomSANType == CreateSANPg1.TYPE_LEVEL30)
 					{
 						typeStr = "Level 30 ";
 					}

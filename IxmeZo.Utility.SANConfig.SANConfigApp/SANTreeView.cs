@@ -813,7 +813,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                         ArrayList roleList = new ArrayList();
                         // A new Guid is generated because the site file supplies no id for the
                         // proxy system; it is non-redundant and not live production.
-                        SANDescriptor newSANDesc = CreateNewSAN ( "ProxyStorage_" + devHostname, Guid.NewGuid().ToString(), false, CreateSANPg1.TYPE11, false );
+                        SANDescriptor newSANDesc = CreateNewSAN ( "ProxyStorage_" + devHostname, Guid.NewGuid().ToString(), false, CreateSANPg1.TYPE_PROXY_STORAGE, false );
                         AddDevice ( ref newSANDesc, devHostname, DeviceTypeEnum.STRATUSServer, roleList );
 
                         newSANDesc.SaveSanConfig( false );
@@ -1014,48 +1014,48 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
             // A sanType matching none of the TYPE constants leaves SANType unset, so the SANType
             // attribute is written from whatever default the descriptor holds.
-            if ( sanType == CreateSANPg1.TYPE1 )
+            if ( sanType == CreateSANPg1.TYPE_LEVEL1 )
             {
                 newSANDesc.SANType = SANTypeEnum.SNFS.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE2 )
+            else if ( sanType == CreateSANPg1.TYPE_LEVEL2 )
             {
                 newSANDesc.SANType = SANTypeEnum.IFS.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE3 )
+            else if ( sanType == CreateSANPg1.TYPE_LEVEL3 )
             {
                 newSANDesc.SANType = SANTypeEnum.LAN.ToString();
             }
 
             // It requires seperate custom SAN type for configuration file.
             // Otherwise, the configuration file is messed up. 
-            else if ( sanType == CreateSANPg1.TYPE4 || sanType == CreateSANPg1.TYPE5 || sanType == CreateSANPg1.TYPE6 )
+            else if ( sanType == CreateSANPg1.TYPE_LEVEL10 || sanType == CreateSANPg1.TYPE_LEVEL20 || sanType == CreateSANPg1.TYPE_LEVEL30 )
             {
                 newSANDesc.SANType = SANTypeEnum.CustomSAN.ToString();
                 newSANDesc.CustomSANType = sanType;
             }
-            else if ( sanType == CreateSANPg1.TYPE7 )
+            else if ( sanType == CreateSANPg1.TYPE_CUSTOM_ONLINE )
             {
                 newSANDesc.SANType = SANTypeEnum.CustomSAN.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE8 )
+            else if ( sanType == CreateSANPg1.TYPE_NEARLINE )
             {
                 newSANDesc.SANType = SANTypeEnum.IAM.ToString();
             }
 
-            else if ( sanType == CreateSANPg1.TYPE9  )
+            else if ( sanType == CreateSANPg1.TYPE_GLIDE_PATH  )
             {
                 newSANDesc.SANType = SANTypeEnum.SiteDesign_GlidePath.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE10 )
+            else if ( sanType == CreateSANPg1.TYPE_ISOLATED_METADATA )
             {
                 newSANDesc.SANType = SANTypeEnum.SiteDesign_SNFSiS.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE11 )
+            else if ( sanType == CreateSANPg1.TYPE_PROXY_STORAGE )
             {
                 newSANDesc.SANType = SANTypeEnum.SiteDesign_CustomSAN.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE12 )
+            else if ( sanType == CreateSANPg1.TYPE_ALWAYS_ON )
             {
                 newSANDesc.SANType = SANTypeEnum.SiteDesign_KDS.ToString();
             }
