@@ -318,14 +318,14 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
 
         private bool GetRAIDConfigFromServer(string serverName)
         {
-            int timeout;
-            Utility.ServerUtil.ChannelSettings.GetStorageUtilityChannelSettings("IxmeZo K2 Config", out timeout);
+            int storageUtilityPort;
+            Utility.ServerUtil.ChannelSettings.GetStorageUtilityChannelSettings("IxmeZo K2 Config", out storageUtilityPort);
 
             try
             {
                 StorageUtility.StorageUtilSrvInterfaces.IStorageMgr storageMgr;
                 Type controllerObjType = typeof(StorageUtility.StorageUtilSrvInterfaces.IStorageMgr);
-                string url = string.Format("tcp://{0}:{1}/StorageMgr", serverName, timeout);
+                string url = string.Format("tcp://{0}:{1}/StorageMgr", serverName, storageUtilityPort);
                 storageMgr = Activator.GetObject(controllerObjType, url) as StorageUtility.StorageUtilSrvInterfaces.IStorageMgr;
 
                 storageMgr.Initialize();
