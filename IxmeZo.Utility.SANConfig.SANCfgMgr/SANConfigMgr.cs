@@ -54,8 +54,6 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
         /// </summary>
         public string GetConfiguration(string sanId)
         {
-            string toReturnVal = String.Empty;
-
             // Clean at first
             if (xdocFromK2.DocumentElement != null)
             {
@@ -101,9 +99,7 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
                 log.Write("GetConfiguration() failed : " + e.Message);
             }
 
-            toReturnVal = xdocToReturn.OuterXml;
-
-            return toReturnVal;
+            return xdocToReturn.OuterXml;
         }
 
         /// <summary>
