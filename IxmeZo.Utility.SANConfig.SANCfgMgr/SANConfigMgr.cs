@@ -212,7 +212,7 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
             string hostName;
             XmlNodeList sourceNodes = xdocFromK2.SelectNodes("/SAN/Device");
             XmlNode xdevConfig;
-            XmlNode xfsnodevConfig;
+            XmlNode xfsServerConfig;
             foreach (XmlElement xdeviceNode in sourceNodes)
             {
                 devType = xdeviceNode.GetAttribute("DeviceType");
@@ -227,21 +227,21 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
                 xdevConfig = xdeviceNode.SelectSingleNode("DeviceConfiguration");
                 if (xdevConfig != null)
                 {
-                    xfsnodevConfig = null;
+                    xfsServerConfig = null;
                     if ((san_type.Equals(CommonLib.SANTypeEnum.SiteDesign_SNFSiS.ToString())) ||
                    (san_type.Equals(CommonLib.SANTypeEnum.SiteDesign_KDS.ToString())))
                     {
-                        xfsnodevConfig = xdevConfig.SelectSingleNode("IsolatedMetadataFileSystemServerConfiguration");
+                        xfsServerConfig = xdevConfig.SelectSingleNode("IsolatedMetadataFileSystemServerConfiguration");
                     }
                     else
                     {
-                        xfsnodevConfig = xdevConfig.SelectSingleNode("FileSystemServerConfiguration");
+                        xfsServerConfig = xdevConfig.SelectSingleNode("FileSystemServerConfiguration");
                     }
 
 
-                    if (xfsnodevConfig != null)
+                    if (xfsServerConfig != null)
                     {
-                        int fsservPriority = Int32.Parse(xfsnodevConfig.Attributes.GetNamedItem("FSServerPriority").Value);
+                        int fsservPriority = Int32.Parse(xfsServerConfig.Attributes.GetNamedItem("FSServerPriority").Value);
                         if (fsservPriority == 0)
                         {
                             AddDeviceNode(xRoot_SAN, devType, hostName, true);
