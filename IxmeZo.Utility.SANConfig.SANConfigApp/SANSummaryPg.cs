@@ -481,15 +481,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         {
             // Selects the root SAN element whose UniqueId attribute equals the descriptor's.
             string xPath = string.Format("/SAN[@UniqueId='{0}']", sanDesc.UniqueId);
-            XmlElement SANNode = sanDesc.SANConfigXmlDoc.SelectSingleNode(xPath) as XmlElement;
+            XmlElement sanElement = sanDesc.SANConfigXmlDoc.SelectSingleNode(xPath) as XmlElement;
             
             // The boxes hold whole numbers within their ranges, so the decimal-to-uint cast is
             // exact.
             sanDesc.IPBase = (uint)ipBaseBox.Value;
             sanDesc.PortBase = (uint)portBaseBox.Value;
 
-            SANNode.SetAttribute("MulticastIPBase", sanDesc.IPBase.ToString());
-            SANNode.SetAttribute("MulticastPortBase", sanDesc.PortBase.ToString());
+            sanElement.SetAttribute("MulticastIPBase", sanDesc.IPBase.ToString());
+            sanElement.SetAttribute("MulticastPortBase", sanDesc.PortBase.ToString());
             sanDesc.SaveSanConfig(false);
 
             SetSummitProxyConfiguration();
