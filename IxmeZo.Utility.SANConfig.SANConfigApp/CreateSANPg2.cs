@@ -646,7 +646,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 			{
 				//remove items to be replaced
 				//This provides individual control of nearline or windows servers
-				bool isNonLinear = (sanDesc.SANType == SANTypeEnum.SiteDesign_CustomSAN.ToString());
+				bool isProxyStorage = (sanDesc.SANType == SANTypeEnum.SiteDesign_CustomSAN.ToString());
 				bool isStratus = (sanDesc.SANType == SANTypeEnum.STRATUS_GV_IO.ToString());
 
 				//remove the whole config
@@ -673,7 +673,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 						&& item.Text != CreateSANPg2.K2SUMMIT
 						&& item.Text != CreateSANPg2.MACCLIENT)
 					{
-						if (!isNonLinear)
+						if (!isProxyStorage)
 						{
 							if(item.Text != CreateSANPg2.STRATUS_SERVER)
 							{
@@ -684,7 +684,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                                 }
 							}
 						}
-						else if (isNonLinear)
+						else if (isProxyStorage)
 						{
 							if(item.Text != CreateSANPg2.GVIOCLIENT)
 							{
@@ -710,7 +710,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				{
 					if(item.Text != CreateSANPg2.SANSERVER)
 					{
-						if(isNonLinear && item.Text == CreateSANPg2.STRATUS_SERVER)
+						if(isProxyStorage && item.Text == CreateSANPg2.STRATUS_SERVER)
 						{
 							//do nothing
 						}
@@ -730,7 +730,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 								AddSummitNode(item.Tag.ToString(), ++k2SummitId);
 							else if(item.Text == CreateSANPg2.MACCLIENT)
 								AddMacClientNode(item.Tag.ToString(), ++k2MacClientId);
-							else if(!isNonLinear && item.Text == CreateSANPg2.STRATUS_SERVER)
+							else if(!isProxyStorage && item.Text == CreateSANPg2.STRATUS_SERVER)
 							{
 								AddStratusServerNode(item.Tag.ToString(), ++k2StratusId);
 							}
