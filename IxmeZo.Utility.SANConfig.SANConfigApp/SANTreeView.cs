@@ -769,11 +769,11 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             string sanGuid = siteNode.SelectSingleNode ( "Site:Guid", xmlnsManager ).InnerText;
             // The // axis matches DeviceType elements at any depth under Groups, so nested groups
             // are included.
-            string K2Server = string.Format( "Site:Groups//Device:DeviceType[@Id='{0}']", "K2Server" );
-            string CoreServicesServer = string.Format( "Site:Groups//Device:DeviceType[@Id='{0}']", "StratusCoreServicesServer" );
+            string k2ServerXPath = string.Format( "Site:Groups//Device:DeviceType[@Id='{0}']", "K2Server" );
+            string coreServicesServerXPath = string.Format( "Site:Groups//Device:DeviceType[@Id='{0}']", "StratusCoreServicesServer" );
 
-            XmlNodeList k2ServerDevices = siteNode.SelectNodes( K2Server, xmlnsManager );
-            XmlNodeList coreServicesServerList = siteNode.SelectNodes ( CoreServicesServer, xmlnsManager );
+            XmlNodeList k2ServerDevices = siteNode.SelectNodes( k2ServerXPath, xmlnsManager );
+            XmlNodeList coreServicesServerList = siteNode.SelectNodes ( coreServicesServerXPath, xmlnsManager );
             ArrayList coreServerNodes = new ArrayList();
             
             // If there are any proxy storage clients, create must be done separately so the server isn't a client of a custom SAN
@@ -846,8 +846,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
                     SANDescriptor newSANDesc = CreateNewSAN ( sanName, sanGuid, isRedundant, sanType, getSANTypeDlg.LiveProduction );
 
-                    string nodeList = "Site:Groups//Group:Device";
-                    XmlNodeList anyDeviceList = siteNode.SelectNodes( nodeList, xmlnsManager );
+                    string anyDeviceXPath = "Site:Groups//Group:Device";
+                    XmlNodeList anyDeviceList = siteNode.SelectNodes( anyDeviceXPath, xmlnsManager );
                     if ( anyDeviceList.Count != 0 )
                     {
                         // For each device node in the site update add it in the descriptor
