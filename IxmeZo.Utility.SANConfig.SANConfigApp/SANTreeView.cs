@@ -1068,7 +1068,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             // declaration.
             doc.CreateXmlDeclaration ( "1.0", null, null );
 
-            XmlElement saneRootNode = doc.CreateElement ( "SAN" );
+            XmlElement sanRootNode = doc.CreateElement ( "SAN" );
 
             XmlAttribute sanTypeAttribute = doc.CreateAttribute ( "SANType" );
             XmlAttribute isRedundantAttribute = doc.CreateAttribute ( "IsRedundant" );
@@ -1090,15 +1090,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             multicastIPBaseAttribute.Value = newSANDesc.IPBase.ToString();
             multicastPortBaseAttribute.Value = newSANDesc.PortBase.ToString();
 
-            saneRootNode.Attributes.SetNamedItem ( sanTypeAttribute );
-            saneRootNode.Attributes.SetNamedItem ( isRedundantAttribute );
-            saneRootNode.Attributes.SetNamedItem ( labelAttribute );
-            saneRootNode.Attributes.SetNamedItem ( customSANAttribute );
-            saneRootNode.Attributes.SetNamedItem ( uniqueIdAttribute );
-            saneRootNode.Attributes.SetNamedItem ( liveProductionAttribute );
-            saneRootNode.Attributes.SetNamedItem ( multicastIPBaseAttribute );
-            saneRootNode.Attributes.SetNamedItem ( multicastPortBaseAttribute );
-            doc.AppendChild( saneRootNode );
+            sanRootNode.Attributes.SetNamedItem ( sanTypeAttribute );
+            sanRootNode.Attributes.SetNamedItem ( isRedundantAttribute );
+            sanRootNode.Attributes.SetNamedItem ( labelAttribute );
+            sanRootNode.Attributes.SetNamedItem ( customSANAttribute );
+            sanRootNode.Attributes.SetNamedItem ( uniqueIdAttribute );
+            sanRootNode.Attributes.SetNamedItem ( liveProductionAttribute );
+            sanRootNode.Attributes.SetNamedItem ( multicastIPBaseAttribute );
+            sanRootNode.Attributes.SetNamedItem ( multicastPortBaseAttribute );
+            doc.AppendChild( sanRootNode );
             newSANDesc.SANConfigXmlDoc = doc;
 
             return newSANDesc;
