@@ -1046,7 +1046,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             bool success = false;
             // fsname starts as empty, so an empty result together with a false return means
             // nothing was read.
-            fsname = String.Empty; ;
+            fsname = String.Empty;
 
             if (svrFSClientIf != null)
             {
