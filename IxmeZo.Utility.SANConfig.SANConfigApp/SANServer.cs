@@ -498,9 +498,9 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         {
             try
             {
-                string http = (tcp == false) ? "http" : "tcp";
+                string scheme = (tcp == false) ? "http" : "tcp";
                 Type t = typeof(IDevice);
-                string url = (String.Format("{0}://{1}:{2}/SANDevice", http, hostname, MainForm.sanConfigPort));
+                string url = (String.Format("{0}://{1}:{2}/SANDevice", scheme, hostname, MainForm.sanConfigPort));
 
                 svrIf = (IDevice)Activator.GetObject(t, url);
             }
