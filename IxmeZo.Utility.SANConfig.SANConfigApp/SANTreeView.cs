@@ -894,7 +894,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                             // in the dialog, so it is the same for every device in this site.
                             bool isAlwaysOnCustomSystem = newSANDesc.SANType.Equals(SANTypeEnum.SiteDesign_KDS.ToString(), StringComparison.OrdinalIgnoreCase);
                             bool isCommonServicesServer = false;
-                            bool isSNSFSOnlySystem = false;
+                            bool isSNFSOnlySystem = false;
 
                             if ( isValidDevice == true )
                             {
@@ -934,7 +934,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                                                 // Special case for FIS server that is a client of a Proxy Storage (CustomSAN) installation as opposed to being part of
                                                 // the custom SAN. Don't add it as part of the SAN in this case since it is an SNFS system being converted and
                                                 // it is a client of a different SAN
-                                                isSNSFSOnlySystem = true;
+                                                isSNFSOnlySystem = true;
                                             }
 
                                             // Role ids with no mapping are dropped silently, but
@@ -964,10 +964,10 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
                                 // && binds tighter than | and ||, so this reads
                                 // (serverIsClientOfCoreServices | isCommonServicesServer) ||
-                                // (!isAlwaysOnCustomSystem && !isSNSFSOnlySystem); a custom SAN
+                                // (!isAlwaysOnCustomSystem && !isSNFSOnlySystem); a custom SAN
                                 // server is kept only when none of the first two hold and the
                                 // system is SiteDesign_KDS or the device has an SNFSClient role.
-                                if ( serverIsClientOfCoreServices | isCommonServicesServer || !isAlwaysOnCustomSystem && !isSNSFSOnlySystem )
+                                if ( serverIsClientOfCoreServices | isCommonServicesServer || !isAlwaysOnCustomSystem && !isSNFSOnlySystem )
                                 {
                                     badDesign = true;
                                 }
