@@ -452,19 +452,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                     this.baseButton.Visible = false;
                 }
 
-                int count = 0;
                 // The server total includes Stratus servers.
-                count = sanDesc.GetServerCount() + sanDesc.GetStratusServerCount();
-                svrCount.Text = count.ToString();
+                svrCount.Text = (sanDesc.GetServerCount() + sanDesc.GetStratusServerCount()).ToString();
                 swCount.Text = (sanDesc.GetEthernetSwitchCount()).ToString();
                 numFcSwitches.Text = (sanDesc.GetFCSwitchCount()).ToString();
 
-                int clcount = 0;
                 // The client total sums six separate client categories.
-                clcount = sanDesc.GetiSCSIClientCount() + sanDesc.GetMXiSCSIClientCount() + 
+                clientCount.Text = (sanDesc.GetiSCSIClientCount() + sanDesc.GetMXiSCSIClientCount() + 
                     sanDesc.GetK2ApplianceCount() + sanDesc.GetSummitSCSIClientCount()+ 
-                    sanDesc.GetMacClientCount() + sanDesc.GetGVIOCount();
-                clientCount.Text = clcount.ToString();
+                    sanDesc.GetMacClientCount() + sanDesc.GetGVIOCount()).ToString();
             }
             return true;
         }
@@ -510,10 +506,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             try
             {
                 // See if there are any Summit Proxies
-                XmlNodeList devNodes = null;
-
-                string xp = string.Format("/SAN/Device", new object[] { });
-                devNodes = sanDesc.SANConfigXmlDoc.SelectNodes(xp);
+                XmlNodeList devNodes = sanDesc.SANConfigXmlDoc.SelectNodes("/SAN/Device");
 
                 if (devNodes != null)
                 {
