@@ -366,13 +366,13 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                 XmlElement root = sanDesc.SANConfigXmlDoc.DocumentElement;
 				XPathNavigator nav = root.CreateNavigator();
 
-				XslTransform xsLt = new XslTransform();
-				xsLt.Load(strXsl);
+				XslTransform xslt = new XslTransform();
+				xslt.Load(strXsl);
 
 				// The writer is opened by relative name, which resolves to the same current
 				// directory as strHtml.
 				xtw =  new XmlTextWriter("PortAssignments.html", null);
-				xsLt.Transform(nav, null, xtw, null);
+				xslt.Transform(nav, null, xtw, null);
 				// Closed before the browser opens it, so the report is complete on disk.
 				xtw.Close();
 
