@@ -54,8 +54,6 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
         /// </summary>
         public string GetConfiguration(string sanId)
         {
-            string toReturnVal = String.Empty;
-
             // Clean at first
             if (xdocFromK2.DocumentElement != null)
             {
@@ -101,9 +99,7 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
                 log.Write("GetConfiguration() failed : " + e.Message);
             }
 
-            toReturnVal = xdocToReturn.OuterXml;
-
-            return toReturnVal;
+            return xdocToReturn.OuterXml;
         }
 
         /// <summary>
@@ -216,7 +212,7 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
             string hostName;
             XmlNodeList sourceNodes = xdocFromK2.SelectNodes("/SAN/Device");
             XmlNode xdevConfig;
-            XmlNode xfsnodevConfig;
+            XmlNode xfsServerConfig;
             foreach (XmlElement xdeviceNode in sourceNodes)
             {
                 devType = xdeviceNode.GetAttribute("DeviceType");
@@ -231,21 +227,21 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
                 xdevConfig = xdeviceNode.SelectSingleNode("DeviceConfiguration");
                 if (xdevConfig != null)
                 {
-                    xfsnodevConfig = null;
+                    xfsServerConfig = null;
                     if ((san_type.Equals(CommonLib.SANTypeEnum.SiteDesign_SNFSiS.ToString())) ||
                    (san_type.Equals(CommonLib.SANTypeEnum.SiteDesign_KDS.ToString())))
                     {
-                        xfsnodevConfig = xdevConfig.SelectSingleNode("IsolatedMetadataFileSystemServerConfiguration");
+                        xfsServerConfig = xdevConfig.SelectSingleNode("IsolatedMetadataFileSystemServerConfiguration");
                     }
                     else
                     {
-                        xfsnodevConfig = xdevConfig.SelectSingleNode("FileSystemServerConfiguration");
+                        xfsServerConfig = xdevConfig.SelectSingleNode("FileSystemServerConfiguration");
                     }
 
 
-                    if (xfsnodevConfig != null)
+                    if (xfsServerConfig != null)
                     {
-                        int fsservPriority = Int32.Parse(xfsnodevConfig.Attributes.GetNamedItem("FSServerPriority").Value);
+                        int fsservPriority = Int32.Parse(xfsServerConfig.Attributes.GetNamedItem("FSServerPriority").Value);
                         if (fsservPriority == 0)
                         {
                             AddDeviceNode(xRoot_SAN, devType, hostName, true);
@@ -318,14 +314,14 @@ namespace IxmeZo.Utility.SANConfig.SANCfgMgr
 
         private bool GetRAIDConfigFromServer(string serverName)
         {
-            int timeout;
-            Utility.ServerUtil.ChannelSettings.GetStorageUtilityChannelSettings("IxmeZo K2 Config", out timeout);
+            int storageUtilityPort;
+            Utility.ServerUtil.ChannelSettings.GetStorageUtilityChannelSettings("IxmeZo K2 Config", out storageUtilityPort);
 
             try
             {
                 StorageUtility.StorageUtilSrvInterfaces.IStorageMgr storageMgr;
                 Type controllerObjType = typeof(StorageUtility.StorageUtilSrvInterfaces.IStorageMgr);
-                string url = string.Format("tcp://{0}:{1}/StorageMgr", serverName, timeout);
+                string url = string.Format("tcp://{0}:{1}/StorageMgr", serverName, storageUtilityPort);
                 storageMgr = Activator.GetObject(controllerObjType, url) as StorageUtility.StorageUtilSrvInterfaces.IStorageMgr;
 
                 storageMgr.Initialize();

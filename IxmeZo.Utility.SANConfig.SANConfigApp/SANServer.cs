@@ -5,7 +5,6 @@ using System.Runtime.Remoting;
 
 using IxmeZo.Utility.SANConfig.CommonLib;
 using IxmeZo.Utility.SANConfig.SANCfgCommonInterface;
-using IxmeZo.Utility.SANConfig.SANGeneralTab;
 using IxmeZo.Utility.SANConfig.SANServerInterface;
 
 namespace IxmeZo.Utility.SANConfig.SANConfigApp
@@ -499,9 +498,9 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         {
             try
             {
-                string http = (tcp == false) ? "http" : "tcp";
+                string scheme = (tcp == false) ? "http" : "tcp";
                 Type t = typeof(IDevice);
-                string url = (String.Format("{0}://{1}:{2}/SANDevice", http, hostname, MainForm.sanConfigPort));
+                string url = (String.Format("{0}://{1}:{2}/SANDevice", scheme, hostname, MainForm.sanConfigPort));
 
                 svrIf = (IDevice)Activator.GetObject(t, url);
             }
@@ -1047,7 +1046,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             bool success = false;
             // fsname starts as empty, so an empty result together with a false return means
             // nothing was read.
-            fsname = String.Empty; ;
+            fsname = String.Empty;
 
             if (svrFSClientIf != null)
             {

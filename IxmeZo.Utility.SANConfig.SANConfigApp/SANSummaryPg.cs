@@ -365,15 +365,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 				{
 					// Online SANs are split further by CustomSANType, compared against the
 					// CreateSANPg1 constants.
-					if (sanDesc.CustomSANType == CreateSANPg1.TYPE4)
+					if (sanDesc.CustomSANType == CreateSANPg1.TYPE_LEVEL10)
 					{
 						typeStr = "Level 10 ";
 					}
-					else if (sanDesc.CustomSANType == CreateSANPg1.TYPE5)
+					else if (sanDesc.CustomSANType == CreateSANPg1.TYPE_LEVEL20)
 					{
 						typeStr = "Level 20 ";
 					}
-					else if (sanDesc.CustomSANType == CreateSANPg1.TYPE6)
+					else if (sanDesc.CustomSANType == CreateSANPg1.TYPE_LEVEL30)
 					{
 						typeStr = "Level 30 ";
 					}
@@ -452,19 +452,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                     this.baseButton.Visible = false;
                 }
 
-                int count = 0;
                 // The server total includes Stratus servers.
-                count = sanDesc.GetServerCount() + sanDesc.GetStratusServerCount();
-                svrCount.Text = count.ToString();
+                svrCount.Text = (sanDesc.GetServerCount() + sanDesc.GetStratusServerCount()).ToString();
                 swCount.Text = (sanDesc.GetEthernetSwitchCount()).ToString();
                 numFcSwitches.Text = (sanDesc.GetFCSwitchCount()).ToString();
 
-                int clcount = 0;
                 // The client total sums six separate client categories.
-                clcount = sanDesc.GetiSCSIClientCount() + sanDesc.GetMXiSCSIClientCount() + 
+                clientCount.Text = (sanDesc.GetiSCSIClientCount() + sanDesc.GetMXiSCSIClientCount() + 
                     sanDesc.GetK2ApplianceCount() + sanDesc.GetSummitSCSIClientCount()+ 
-                    sanDesc.GetMacClientCount() + sanDesc.GetGVIOCount();
-                clientCount.Text = clcount.ToString();
+                    sanDesc.GetMacClientCount() + sanDesc.GetGVIOCount()).ToString();
             }
             return true;
         }
@@ -481,15 +477,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         {
             // Selects the root SAN element whose UniqueId attribute equals the descriptor's.
             string xPath = string.Format("/SAN[@UniqueId='{0}']", sanDesc.UniqueId);
-            XmlElement SANNode = sanDesc.SANConfigXmlDoc.SelectSingleNode(xPath) as XmlElement;
+            XmlElement sanElement = sanDesc.SANConfigXmlDoc.SelectSingleNode(xPath) as XmlElement;
             
             // The boxes hold whole numbers within their ranges, so the decimal-to-uint cast is
             // exact.
             sanDesc.IPBase = (uint)ipBaseBox.Value;
             sanDesc.PortBase = (uint)portBaseBox.Value;
 
-            SANNode.SetAttribute("MulticastIPBase", sanDesc.IPBase.ToString());
-            SANNode.SetAttribute("MulticastPortBase", sanDesc.PortBase.ToString());
+            sanElement.SetAttribute("MulticastIPBase", sanDesc.IPBase.ToString());
+            sanElement.SetAttribute("MulticastPortBase", sanDesc.PortBase.ToString());
             sanDesc.SaveSanConfig(false);
 
             SetSummitProxyConfiguration();
@@ -510,10 +506,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             try
             {
                 // See if there are any Summit Proxies
-                XmlNodeList devNodes = null;
-
-                string xp = string.Format("/SAN/Device", new object[] { });
-                devNodes = sanDesc.SANConfigXmlDoc.SelectNodes(xp);
+                XmlNodeList devNodes = sanDesc.SANConfigXmlDoc.SelectNodes("/SAN/Device");
 
                 if (devNodes != null)
                 {

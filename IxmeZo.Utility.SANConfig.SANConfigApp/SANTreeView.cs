@@ -127,8 +127,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         public void Initialize(MainForm frm)
         {
             appForm = frm;
-            // The app toolbar shares this image list, so command ImageIndex values such as 13 and
-            // 14 refer to entries in treeViewImageList.
+            // The app toolbar shares this image list, so command ImageIndex values (TreeIconValues)
+            // refer to entries in treeViewImageList.
             appForm.AppToolBar.ImageList = treeViewImageList;
 
             AddCreateSANBtn();
@@ -299,7 +299,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         {
             ToolBarButton createK2System_Btn = new ToolBarButton();
             SANTreeNodeCommand CreateK2System_Command = new SANTreeNodeCommand(new SANTreeNodeCommand.CommandMethodDelegate ( this.CreateSAN ), "New K2 System" );
-            createK2System_Btn.ImageIndex = 13;
+            createK2System_Btn.ImageIndex = (int)TreeIconValues.SanIcon;
             createK2System_Btn.Text = "New K2 System";
             createK2System_Btn.Tag = CreateK2System_Command.Method;
             appForm.AppToolBar.Buttons.Add(createK2System_Btn);
@@ -316,7 +316,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
         {
             ToolBarButton retrieveCfg_Btn = new ToolBarButton();
             SANTreeNodeCommand retrieveCfg_Command = new SANTreeNodeCommand ( new SANTreeNodeCommand.CommandMethodDelegate ( ConnectSAN ), "Retrieve Configuration" );
-            retrieveCfg_Btn.ImageIndex = 14;
+            retrieveCfg_Btn.ImageIndex = (int)TreeIconValues.ConnectSanAction;
             retrieveCfg_Btn.Text = "Retrieve Configuration";
             retrieveCfg_Btn.Tag = retrieveCfg_Command.Method;
             appForm.AppToolBar.Buttons.Add ( retrieveCfg_Btn );
@@ -769,11 +769,11 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             string sanGuid = siteNode.SelectSingleNode ( "Site:Guid", xmlnsManager ).InnerText;
             // The // axis matches DeviceType elements at any depth under Groups, so nested groups
             // are included.
-            string K2Server = string.Format( "Site:Groups//Device:DeviceType[@Id='{0}']", "K2Server" );
-            string CoreServicesServer = string.Format( "Site:Groups//Device:DeviceType[@Id='{0}']", "StratusCoreServicesServer" );
+            string k2ServerXPath = string.Format( "Site:Groups//Device:DeviceType[@Id='{0}']", "K2Server" );
+            string coreServicesServerXPath = string.Format( "Site:Groups//Device:DeviceType[@Id='{0}']", "StratusCoreServicesServer" );
 
-            XmlNodeList k2ServerDevices = siteNode.SelectNodes( K2Server, xmlnsManager );
-            XmlNodeList coreServicesServerList = siteNode.SelectNodes ( CoreServicesServer, xmlnsManager );
+            XmlNodeList k2ServerDevices = siteNode.SelectNodes( k2ServerXPath, xmlnsManager );
+            XmlNodeList coreServicesServerList = siteNode.SelectNodes ( coreServicesServerXPath, xmlnsManager );
             ArrayList coreServerNodes = new ArrayList();
             
             // If there are any proxy storage clients, create must be done separately so the server isn't a client of a custom SAN
@@ -813,7 +813,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                         ArrayList roleList = new ArrayList();
                         // A new Guid is generated because the site file supplies no id for the
                         // proxy system; it is non-redundant and not live production.
-                        SANDescriptor newSANDesc = CreateNewSAN ( "ProxyStorage_" + devHostname, Guid.NewGuid().ToString(), false, CreateSANPg1.TYPE11, false );
+                        SANDescriptor newSANDesc = CreateNewSAN ( "ProxyStorage_" + devHostname, Guid.NewGuid().ToString(), false, CreateSANPg1.TYPE_PROXY_STORAGE, false );
                         AddDevice ( ref newSANDesc, devHostname, DeviceTypeEnum.STRATUSServer, roleList );
 
                         newSANDesc.SaveSanConfig( false );
@@ -846,8 +846,8 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
                     SANDescriptor newSANDesc = CreateNewSAN ( sanName, sanGuid, isRedundant, sanType, getSANTypeDlg.LiveProduction );
 
-                    string nodeList = "Site:Groups//Group:Device";
-                    XmlNodeList anyDeviceList = siteNode.SelectNodes( nodeList, xmlnsManager );
+                    string anyDeviceXPath = "Site:Groups//Group:Device";
+                    XmlNodeList anyDeviceList = siteNode.SelectNodes( anyDeviceXPath, xmlnsManager );
                     if ( anyDeviceList.Count != 0 )
                     {
                         // For each device node in the site update add it in the descriptor
@@ -894,7 +894,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                             // in the dialog, so it is the same for every device in this site.
                             bool isAlwaysOnCustomSystem = newSANDesc.SANType.Equals(SANTypeEnum.SiteDesign_KDS.ToString(), StringComparison.OrdinalIgnoreCase);
                             bool isCommonServicesServer = false;
-                            bool isSNSFSOnlySystem = false;
+                            bool isSNFSOnlySystem = false;
 
                             if ( isValidDevice == true )
                             {
@@ -934,7 +934,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
                                                 // Special case for FIS server that is a client of a Proxy Storage (CustomSAN) installation as opposed to being part of
                                                 // the custom SAN. Don't add it as part of the SAN in this case since it is an SNFS system being converted and
                                                 // it is a client of a different SAN
-                                                isSNSFSOnlySystem = true;
+                                                isSNFSOnlySystem = true;
                                             }
 
                                             // Role ids with no mapping are dropped silently, but
@@ -964,10 +964,10 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
                                 // && binds tighter than | and ||, so this reads
                                 // (serverIsClientOfCoreServices | isCommonServicesServer) ||
-                                // (!isAlwaysOnCustomSystem && !isSNSFSOnlySystem); a custom SAN
+                                // (!isAlwaysOnCustomSystem && !isSNFSOnlySystem); a custom SAN
                                 // server is kept only when none of the first two hold and the
                                 // system is SiteDesign_KDS or the device has an SNFSClient role.
-                                if ( serverIsClientOfCoreServices | isCommonServicesServer || !isAlwaysOnCustomSystem && !isSNSFSOnlySystem )
+                                if ( serverIsClientOfCoreServices | isCommonServicesServer || !isAlwaysOnCustomSystem && !isSNFSOnlySystem )
                                 {
                                     badDesign = true;
                                 }
@@ -1014,48 +1014,48 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
 
             // A sanType matching none of the TYPE constants leaves SANType unset, so the SANType
             // attribute is written from whatever default the descriptor holds.
-            if ( sanType == CreateSANPg1.TYPE1 )
+            if ( sanType == CreateSANPg1.TYPE_LEVEL1 )
             {
                 newSANDesc.SANType = SANTypeEnum.SNFS.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE2 )
+            else if ( sanType == CreateSANPg1.TYPE_LEVEL2 )
             {
                 newSANDesc.SANType = SANTypeEnum.IFS.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE3 )
+            else if ( sanType == CreateSANPg1.TYPE_LEVEL3 )
             {
                 newSANDesc.SANType = SANTypeEnum.LAN.ToString();
             }
 
             // It requires seperate custom SAN type for configuration file.
             // Otherwise, the configuration file is messed up. 
-            else if ( sanType == CreateSANPg1.TYPE4 || sanType == CreateSANPg1.TYPE5 || sanType == CreateSANPg1.TYPE6 )
+            else if ( sanType == CreateSANPg1.TYPE_LEVEL10 || sanType == CreateSANPg1.TYPE_LEVEL20 || sanType == CreateSANPg1.TYPE_LEVEL30 )
             {
                 newSANDesc.SANType = SANTypeEnum.CustomSAN.ToString();
                 newSANDesc.CustomSANType = sanType;
             }
-            else if ( sanType == CreateSANPg1.TYPE7 )
+            else if ( sanType == CreateSANPg1.TYPE_CUSTOM_ONLINE )
             {
                 newSANDesc.SANType = SANTypeEnum.CustomSAN.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE8 )
+            else if ( sanType == CreateSANPg1.TYPE_NEARLINE )
             {
                 newSANDesc.SANType = SANTypeEnum.IAM.ToString();
             }
 
-            else if ( sanType == CreateSANPg1.TYPE9  )
+            else if ( sanType == CreateSANPg1.TYPE_GLIDE_PATH  )
             {
                 newSANDesc.SANType = SANTypeEnum.SiteDesign_GlidePath.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE10 )
+            else if ( sanType == CreateSANPg1.TYPE_ISOLATED_METADATA )
             {
                 newSANDesc.SANType = SANTypeEnum.SiteDesign_SNFSiS.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE11 )
+            else if ( sanType == CreateSANPg1.TYPE_PROXY_STORAGE )
             {
                 newSANDesc.SANType = SANTypeEnum.SiteDesign_CustomSAN.ToString();
             }
-            else if ( sanType == CreateSANPg1.TYPE12 )
+            else if ( sanType == CreateSANPg1.TYPE_ALWAYS_ON )
             {
                 newSANDesc.SANType = SANTypeEnum.SiteDesign_KDS.ToString();
             }
@@ -1068,7 +1068,7 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             // declaration.
             doc.CreateXmlDeclaration ( "1.0", null, null );
 
-            XmlElement saneRootNode = doc.CreateElement ( "SAN" );
+            XmlElement sanRootNode = doc.CreateElement ( "SAN" );
 
             XmlAttribute sanTypeAttribute = doc.CreateAttribute ( "SANType" );
             XmlAttribute isRedundantAttribute = doc.CreateAttribute ( "IsRedundant" );
@@ -1090,15 +1090,15 @@ namespace IxmeZo.Utility.SANConfig.SANConfigApp
             multicastIPBaseAttribute.Value = newSANDesc.IPBase.ToString();
             multicastPortBaseAttribute.Value = newSANDesc.PortBase.ToString();
 
-            saneRootNode.Attributes.SetNamedItem ( sanTypeAttribute );
-            saneRootNode.Attributes.SetNamedItem ( isRedundantAttribute );
-            saneRootNode.Attributes.SetNamedItem ( labelAttribute );
-            saneRootNode.Attributes.SetNamedItem ( customSANAttribute );
-            saneRootNode.Attributes.SetNamedItem ( uniqueIdAttribute );
-            saneRootNode.Attributes.SetNamedItem ( liveProductionAttribute );
-            saneRootNode.Attributes.SetNamedItem ( multicastIPBaseAttribute );
-            saneRootNode.Attributes.SetNamedItem ( multicastPortBaseAttribute );
-            doc.AppendChild( saneRootNode );
+            sanRootNode.Attributes.SetNamedItem ( sanTypeAttribute );
+            sanRootNode.Attributes.SetNamedItem ( isRedundantAttribute );
+            sanRootNode.Attributes.SetNamedItem ( labelAttribute );
+            sanRootNode.Attributes.SetNamedItem ( customSANAttribute );
+            sanRootNode.Attributes.SetNamedItem ( uniqueIdAttribute );
+            sanRootNode.Attributes.SetNamedItem ( liveProductionAttribute );
+            sanRootNode.Attributes.SetNamedItem ( multicastIPBaseAttribute );
+            sanRootNode.Attributes.SetNamedItem ( multicastPortBaseAttribute );
+            doc.AppendChild( sanRootNode );
             newSANDesc.SANConfigXmlDoc = doc;
 
             return newSANDesc;
